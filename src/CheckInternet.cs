@@ -1,12 +1,6 @@
 using LitJson;
 using UnityEngine;
 
-public enum InternetType
-{
-    wifi,
-    Data
-}
-
 public class CheckInternet : Singleton<CheckInternet>
 {
     public InternetType currentType;

@@ -91,7 +91,7 @@ public class ConfirmConditionWindow : BaseUIWindow
 
             // A successful reply with no gameInfo means no challenge is available, and the end
             // panel is shown.
-            if (!data.Contains("gameInfo"))
+            if (!data.ContainsKey("gameInfo"))
             {
                 GameEnd.Show();
             }

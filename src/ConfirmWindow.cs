@@ -143,7 +143,7 @@ public class ConfirmWindow : BaseUIWindow
 			int paragraphId = int.Parse(userInfo.paragraphId);
 			string roleid;
 			// When the reply has no roleId, role "29" is used to find the local avatar file.
-			if (userCheckoutInfo.Contains("roleId"))
+			if (userCheckoutInfo.ContainsKey("roleId"))
 				roleid = userInfo.roleId.ToString();
 			else
 				roleid = "29";

@@ -36,6 +36,7 @@ public enum AnimationName : int {
     Num_Boom5 = 30,
     Num_Boom6 = 31,
     OverStar1 = 32,
+    StarOver32 = 32,
     OverStar2 = 33,
     OverStar3 = 34,
     OverStar4 = 35,
@@ -152,6 +153,7 @@ public enum EMidiState : int {
     Stop = 0,
     Play = 1,
     Pause = 2,
+    ClosePlay = 0,
 }
 
 public enum InternetType : int {
@@ -274,6 +276,7 @@ public enum ScreenRatio : int {
     none = 0,
     ratio1080 = 1,
     ratio1200 = 2,
+    tenswo = 0,
 }
 
 /// <summary>
@@ -342,6 +345,7 @@ public enum TipStyle : int {
     exit = 5,
     socketExp = 6,
     connectTimeOut = 7,
+    None = 0,
 }
 
 public enum UIWindowLucenyType : int {

@@ -1,10 +1,4 @@
 using System.Collections.Generic;
-using UI;
-using UI.Music;
-using UI.Role;
-using UI.Song;
-using UI.Upload;
-using UI.VIP;
 using UnityEngine;
 
 public class GameManager : Singleton<GameManager>

@@ -6,8 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.SocialPlatforms.GameCenter;
 using UnityMidi;
 using UnityEngine.Rendering;
-using util.pub;
-using LorbebexDrumRoyaleGame;
 
 public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
 {

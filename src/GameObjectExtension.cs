@@ -64,4 +64,61 @@ public static class GameObjectExtension
         // the rest of this frame.
         Object.Destroy(selfObj);
     }
+
+    //Button
+    public static void ChangeImage(this Button btn, string image_path)
+    {
+        // Sets the sprite on the button's own Image and, when present, also on its Image_Child
+        // component. Each target loads the same path through its own callback.
+        Image image = btn.GetComponent<Image>();
+        if (image != null)
+        {
+            ResourceManager.LoadSprite_Fun(image_path, (old, spr) =>
+            {
+                // The sprite may arrive after the button has been destroyed, so the Image is
+                // checked again inside the callback.
+                if (image != null)
+                    image.sprite = spr;
+            });
+        }
+        Image_Child child = btn.GetComponent<Image_Child>();
+        if (child != null)
+        {
+            ResourceManager.LoadSprite_Fun(image_path, (old, spr) =>
+            {
+                if (child != null)
+                    child.ChangeImage(spr);
+            });
+        }
+    }
+
+    /// <summary>
+    /// Only the Image_Child normal-state sprite changes; the Image that is currently shown is not
+    /// touched.
+    /// </summary>
+    public static void SetNormalImage(this Button btn, string image_path)
+    {
+        Image_Child child = btn.GetComponent<Image_Child>();
+        if (child != null)
+        {
+            ResourceManager.LoadSprite_Fun(image_path, (old, spr) =>
+            {
+                if (child != null)
+                    child.normalsprite = spr;
+            });
+        }
+    }
+
+    public static void SetDisableImage(this Button btn, string image_path)
+    {
+        Image_Child child = btn.GetComponent<Image_Child>();
+        if (child != null)
+        {
+            ResourceManager.LoadSprite_Fun(image_path, (old, spr) =>
+            {
+                if (child != null)
+                    child.disablesprite = spr;
+            });
+        }
+    }
 }

@@ -2,6 +2,14 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+public interface IMsgReceiver
+{
+}
+
+public interface IMsgSender
+{
+}
+
 /// <summary>
 /// Routes messages by module name, then by message name. Both names come from ToString, so an enum
 /// value and a string with the same text reach the same handlers.

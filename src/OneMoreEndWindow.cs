@@ -5,10 +5,6 @@ using LitJson;
 using UnityEngine;
 using UnityEngine.UI;
 
-using MusicGameClient.Model;
-using MusicGameClient.Net;
-using MusicGameClient.Pao;
-using MusicGameClient.Pao.Entity;
 
 using UnityMidi;
 

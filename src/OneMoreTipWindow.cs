@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-using MusicGameClient.Net;
 
 /// <summary>
 /// Popup whose image and buttons depend on GameManager.tipStyle, which the caller has to set before

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-using MusicGameClient.Net;
 
 /// <summary>
 /// Pause popup with restart, continue and exit; what each choice does depends on the mission,

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Video;
 using DG.Tweening;
 using UnityEngine.UI;
-using MusicGame;
 public class VideoWindow : BaseUIWindow
 {
 
