@@ -190,7 +190,7 @@ public class AnimalGameWindow : BaseUIWindow
     public void ShowPuaseBg(object[] obj)
     {
         int num = 0;
-        if (obj != null)
+        if (obj != null && obj.Length > 0)
         {
             num = (int)obj[0];
         }

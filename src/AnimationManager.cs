@@ -99,6 +99,14 @@ public class AnimationManager : MonoBehaviour
         BaseAnimation sunMove = new BaseAnimation(8, string.Empty, true, true);
         AddAnimation(AnimationName.SunMove, sunMove);
         sunMove.SetAssetBundle(AssetBundleName.androidsunmove);
+        //手打击动画
+        for (int i = 0; i < 9; i++)
+        {
+            BaseAnimation obj = new BaseAnimation(0.5f, "HandHitAnim/", false, false);
+            AnimationName name = (AnimationName)(i + 46);
+            AddAnimation(name, obj);
+            obj.SetAssetBundle(AssetBundleName.androidhandhit);
+        }
 
     }
     /// <summary>

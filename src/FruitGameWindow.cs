@@ -165,7 +165,7 @@ public class FruitGameWindow : BaseUIWindow
     public void ShowPuaseBg(object[] obj)
     {
         int temp = 0;
-        if (obj != null)
+        if (obj != null && obj.Length > 0)
         {
             // A first argument of 1 always hides the pause background, whatever the pause state.
             temp = (int)obj[0];

@@ -224,7 +224,7 @@ public class HandGameWindow : BaseUIWindow
     public void ShowPuaseBg(object[] obj)
     {
         int i = 0;
-        if (obj != null)
+        if (obj != null && obj.Length > 0)
         {
             i = (int)obj[0];
         }

@@ -117,7 +117,10 @@ public class MusicProObject : MonoBehaviour, IMsgSender, IMsgReceiver
                 ProGameWindow prowindow = (ProGameWindow)UIManager.GetInstance().GetWindowByName(WindowName.ProGameWindow.ToString());
                 if (prowindow != null)
                 {
-                    prowindow.PerfectHit();
+                    if (Singleton<GameManager>.Instance.isAB)
+                        prowindow.ABDanPerfectHit((int)_MidiInfo.MidiSignal);
+                    else
+                        prowindow.PerfectHit();
                 }
             }
         }

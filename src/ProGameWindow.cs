@@ -192,7 +192,7 @@ public class ProGameWindow : BaseUIWindow
     public void ShowPuaseBg(object[] obj)
     {
         int type = 0;
-        if (obj != null)
+        if (obj != null && obj.Length > 0)
         {
             // The first argument is taken as an int; a type of 1 always hides the pause
             // background, whatever the pause state is.

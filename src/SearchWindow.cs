@@ -192,7 +192,7 @@ public class SearchWindow : BaseUIWindow
                  }
                  GameInterface.GetInstance().SearchTex = searchtxt;
              }
-         },isClick: true);
+         },isChange: true);
 
         EventTriggerListener.Get(windowGrid.parent.gameObject).my_DragEnd = (GameObject go) =>
         {

@@ -56,18 +56,7 @@ namespace StandInServer
                 return 0;
             }
 
-            HttpListener http = new HttpListener();
-            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
-            http.Start();
-            Classroom.Start(socketPort);
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    HttpListenerContext c = http.GetContext();
-                    Task.Run(() => Serve(c));
-                }
-            }) { IsBackground = true }.Start();
+            Start(port, socketPort);
             Console.WriteLine("stand-in server: http://127.0.0.1:" + port + "/ (data " + data + "), classroom 127.0.0.1:" + socketPort + ", apkVersion " + apkVersion);
             Console.WriteLine(Classroom.Help);
 
@@ -84,8 +73,25 @@ namespace StandInServer
             return 0;
         }
 
+        // Serves HTTP and the classroom on background threads (tests start it in-process after Store.Load).
+        public static void Start(int port, int socketPort)
+        {
+            HttpListener http = new HttpListener();
+            http.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            http.Start();
+            Classroom.Start(socketPort);
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    HttpListenerContext c = http.GetContext();
+                    Task.Run(() => Serve(c));
+                }
+            }) { IsBackground = true }.Start();
+        }
+
         // The folder holding data.json: next to the sources, found upward from the program or the current directory.
-        static string FindData()
+        public static string FindData()
         {
             foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
             {

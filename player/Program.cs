@@ -1,0 +1,210 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+/// <summary>
+/// The start: does Unity's part and no more. Creates the scene's root object "GameStart", runs frames
+/// on the real clock and turns typed lines into touches, text input and drum hits:
+///   tap PATH | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit
+/// PATH names an object by the last segments of its path, e.g. LoginWindow/Btn_Sure.
+/// </summary>
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string data = Arg(args, "--data", "run");
+        string server = Arg(args, "--server", "http://127.0.0.1:8089/");
+        string root = System.IO.Path.GetFullPath(data) + "/";
+        string ipFile = root + "LorbeTra/ip.txt";
+        if (!File.Exists(ipFile))
+        {
+            Directory.CreateDirectory(root + "LorbeTra");
+            File.WriteAllText(ipFile, server + "\n" + server + "download/\n");
+        }
+        Engine.Init(root, System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
+        Start();
+
+        var lines = new BlockingCollection<string>();
+        new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null)
+                lines.Add(line);
+            lines.CompleteAdding();
+        }) { IsBackground = true }.Start();
+
+        DateTime waitUntil = DateTime.MinValue;
+        while (!Engine.QuitRequested)
+        {
+            Engine.Frame();
+            Thread.Sleep(15);
+            if (DateTime.Now < waitUntil)
+                continue;
+            string cmd;
+            if (lines.TryTake(out cmd))
+                waitUntil = Run(cmd.Trim());
+            else if (lines.IsCompleted)
+                break;
+        }
+        return 0;
+    }
+
+    /// <summary>The scenes' root objects: scene 0 holds GameStart, the game scene (2) its GameModeManager.</summary>
+    public static void Start()
+    {
+        Engine.Scenes[2] = () => GameObject.Find("GameModeManager").AddComponent<GameModeManager>();
+        new GameObject("GameStart").AddComponent<GameStart>();
+    }
+
+    public static DateTime Run(string cmd)
+    {
+        try
+        {
+            return Do(cmd);
+        }
+        catch (Exception e)
+        {
+            Console.WriteLine("! " + cmd + ": " + e.Message);
+            return DateTime.MinValue;
+        }
+    }
+
+    /// <summary>Carries out one typed line; returns when the next one may run.</summary>
+    public static DateTime Do(string cmd)
+    {
+        string[] part = cmd.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (part.Length == 0)
+            return DateTime.MinValue;
+        switch (part[0])
+        {
+            case "wait":
+                return DateTime.Now.AddSeconds(double.Parse(part[1]));
+            case "quit":
+                Application.Quit();
+                break;
+            case "screen":
+                Screen();
+                break;
+            case "hit":
+                GameObject.Find("AndroidUnity").SendMessage("AndroidBackFunc",
+                    "{\"delayTime\":0,\"command\":144,\"channel\":9,\"note\":" + int.Parse(part[1]) +
+                    ",\"dynamics\":100,\"isRight\":true,\"isTimestamp\":false}");
+                break;
+            case "tap":
+                Tap(Find(string.Join(" ", part.Skip(1))));
+                // At a person's pace: a button ignores taps during its 0.2 s bounce.
+                return DateTime.Now.AddSeconds(0.25);
+            case "type":
+                InputField input = Find(part[1]).GetComponent<InputField>();
+                EventSystem.current.SetSelectedGameObject(input.gameObject);
+                input.text = part.Length > 2 ? part[2] : "";
+                input.onEndEdit.Invoke(input.text);
+                break;
+            default:
+                Console.WriteLine("? tap PATH | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit");
+                break;
+        }
+        return DateTime.MinValue;
+    }
+
+    private static void Tap(GameObject go)
+    {
+        var data = new PointerEventData(EventSystem.current);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
+        ExecuteEvents.Execute(go, data, ExecuteEvents.pointerClickHandler);
+    }
+
+    /// <summary>The last active object in the scene whose path ends with the given segments.</summary>
+    public static GameObject Find(string path)
+    {
+        string[] want = path.Split('/');
+        GameObject found = All().LastOrDefault(t => t.gameObject.activeInHierarchy && EndsWith(t, want))?.gameObject;
+        if (found == null)
+            throw new ArgumentException("no active object " + path);
+        return found;
+    }
+
+    private static bool EndsWith(Transform t, string[] want)
+    {
+        for (int i = want.Length - 1; i >= 0; i--, t = t.parent)
+            if (t == null || Name(t) != want[i])
+                return false;
+        return true;
+    }
+
+    private static string Name(Transform t)
+    {
+        return t.name.Replace("(Clone)", "");
+    }
+
+    private static IEnumerable<Transform> All()
+    {
+        var stack = new Stack<Transform>(Engine.Roots.Select(g => g.transform).Reverse());
+        while (stack.Count > 0)
+        {
+            Transform t = stack.Pop();
+            yield return t;
+            for (int i = t.childCount - 1; i >= 0; i--)
+                stack.Push(t.GetChild(i));
+        }
+    }
+
+    /// <summary>Prints the active windows, the texts shown in them and what can be tapped.</summary>
+    private static void Screen()
+    {
+        foreach (BaseUIWindow window in All().Select(t => Get<BaseUIWindow>(t)))
+        {
+            if (window == null || !window.gameObject.activeInHierarchy)
+                continue;
+            Console.WriteLine("[" + Name(window.transform) + "]");
+            foreach (Transform t in Below(window.transform))
+            {
+                Text text = Get<Text>(t);
+                if (text != null && !string.IsNullOrEmpty(text.text))
+                    Console.WriteLine("  " + Path(t, window.transform) + ": " + text.text);
+                else if (Get<Selectable>(t) != null || Get<EventTriggerListener>(t) != null)
+                    Console.WriteLine("  " + Path(t, window.transform) + " (tap)");
+            }
+        }
+        Console.WriteLine(".");
+    }
+
+    private static IEnumerable<Transform> Below(Transform root)
+    {
+        foreach (Transform child in root)
+        {
+            if (!child.gameObject.activeSelf || Get<BaseUIWindow>(child) != null)
+                continue;
+            yield return child;
+            foreach (Transform t in Below(child))
+                yield return t;
+        }
+    }
+
+    private static string Path(Transform t, Transform window)
+    {
+        string path = Name(t);
+        for (t = t.parent; t != null && t != window.parent; t = t.parent)
+            path = Name(t) + "/" + path;
+        return path;
+    }
+
+    /// <summary>Looks a component up without adding it (GetComponent adds a missing one on placeholders).</summary>
+    private static T Get<T>(Transform t)
+    {
+        return t.gameObject.GetComponents<T>().FirstOrDefault();
+    }
+
+    private static string Arg(string[] args, string name, string fallback)
+    {
+        int i = Array.IndexOf(args, name);
+        return i >= 0 && i + 1 < args.Length ? args[i + 1] : fallback;
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Message names sent through MsgDispatcher as text.
+/// </summary>
+public enum EventDefineEnum
+{
+    OpenTip,
+}

@@ -1,0 +1,36 @@
+using UnityEngine;
+
+// 资源加载：先查缓存，再从 Resources 或 AssetBundle 取
+
+public partial class ResourceLoadManager
+{
+    /// <summary>
+    /// Resources.Load, cached under path when isCatch.
+    /// </summary>
+    public T LoadResource<T>(string path, bool isCatch) where T : UnityEngine.Object
+    {
+        if (ht.ContainsKey(path))
+        {
+            return ht[path] as T;
+        }
+        T resource = Resources.Load<T>(path);
+        CatchAndTips(path, resource, isCatch);
+        return resource;
+    }
+
+    /// <summary>
+    /// An asset of a loaded bundle, cached under "bundle/name" (androiddan and androidipa both use
+    /// numbers as names).
+    /// </summary>
+    public T LoadResource<T>(string name, AssetBundle ab, bool isCatch) where T : UnityEngine.Object
+    {
+        string key = ab.name + "/" + name;
+        if (ht.ContainsKey(key))
+        {
+            return ht[key] as T;
+        }
+        T resource = ab.LoadAsset<T>(name);
+        CatchAndTips(key, resource, isCatch);
+        return resource;
+    }
+}

@@ -1,0 +1,168 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Runs the program as the player does: the server stand-in in this process, a fresh data root,
+/// the root object "GameStart", frames, and the player's own typed commands.
+/// </summary>
+public static class Harness
+{
+    public const int Port = 18089, SocketPort = 19999;
+    public static string Root;
+    private static bool serverUp;
+    private static List<KeyValuePair<FieldInfo, object>> statics;
+
+    /// <summary>Starts the program on a fresh data root and runs it to the login screen.</summary>
+    public static void Boot(string apkVersion = "1.0.0", string root = null)
+    {
+        if (!serverUp)
+        {
+            StandInServer.Store.Load(StandInServer.Program.FindData());
+            StandInServer.Program.Start(Port, SocketPort);
+            serverUp = true;
+        }
+        StandInServer.Store.ApkVersion = apkVersion;
+        Engine.Reset();
+        ResetStatics();
+        Root = root ?? Directory.CreateTempSubdirectory("drum").FullName + "/";
+        Directory.CreateDirectory(Root + "LorbeTra");
+        string server = "http://127.0.0.1:" + Port + "/";
+        File.WriteAllText(Root + "LorbeTra/ip.txt", server + "\n" + server + "download/\n");
+        Engine.Init(Root, Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
+        Program.Start();
+        Until(() => Shown("LoginWindow") || Shown("StartWindow") && apkVersion != "1.0.0");
+    }
+
+    /// <summary>Logs in with the keypad as a player would and waits for the main menu.</summary>
+    public static void Login(string account = "13800000000", string password = "123456")
+    {
+        Do("tap LoginWindow/Btn_Login");
+        Type(account);
+        Do("tap LoginWindow/Btn_Context");
+        Type(password);
+        Do("tap LoginWindow/Btn_Sure");
+        Until(() => Shown("MainWindow"));
+    }
+
+    /// <summary>Types digits on the login keypad.</summary>
+    public static void Type(string digits)
+    {
+        foreach (char c in digits)
+            Do("tap LoginWindow/Num/" + c);
+    }
+
+    /// <summary>A typed player command; a failing one throws.</summary>
+    public static void Do(string command)
+    {
+        Program.Do(command);
+        // At a person's pace: a button ignores taps during its 0.2 s bounce.
+        Frames(15);
+    }
+
+    public static bool Shown(string window)
+    {
+        return UIManager.GetInstance().WindowIsShow(window);
+    }
+
+    public static T Window<T>() where T : BaseUIWindow
+    {
+        return (T)UIManager.GetInstance().GetWindowByName(typeof(T).Name);
+    }
+
+    public static string Text(string path)
+    {
+        return Program.Find(path).GetComponent<Text>().text;
+    }
+
+    public static void Frames(int count, float dt = 0.02f)
+    {
+        for (int i = 0; i < count; i++)
+            Engine.Frame(dt);
+    }
+
+    /// <summary>Runs frames until the condition holds; HTTP and downloads complete on their own threads.</summary>
+    public static void Until(Func<bool> condition, int seconds = 20, float dt = 0.02f)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!condition())
+        {
+            if (DateTime.Now > end)
+                throw new TimeoutException("condition not reached; open: " + string.Join(",", Open()));
+            Engine.Frame(dt);
+            Thread.Sleep(1);
+        }
+    }
+
+    public static IEnumerable<string> Open()
+    {
+        var stack = new Stack<Transform>(Engine.Roots.Select(r => r.transform));
+        while (stack.Count > 0)
+        {
+            Transform t = stack.Pop();
+            foreach (BaseUIWindow w in t.gameObject.GetComponents<BaseUIWindow>())
+                if (w.gameObject.activeInHierarchy)
+                    yield return w.name;
+            foreach (Transform c in t)
+                stack.Push(c);
+        }
+    }
+
+    /// <summary>Credits an account on the server stand-in (its test-only billing call).</summary>
+    public static void Credit(string account, int coins, int gameCoins, int vipDays)
+    {
+        using (var http = new HttpClient())
+        {
+            var form = new FormUrlEncodedContent(new Dictionary<string, string>
+            {
+                { "account", account }, { "coins", "" + coins }, { "gameCoins", "" + gameCoins }, { "vipDays", "" + vipDays }
+            });
+            http.PostAsync("http://127.0.0.1:" + Port + "/stand-in/credit", form).Result.EnsureSuccessStatusCode();
+        }
+    }
+
+    /// <summary>
+    /// Puts every static field of the program back to its first value, as a new process would have
+    /// it (singletons, managers, the message routes, the song state).
+    /// </summary>
+    private static void ResetStatics()
+    {
+        if (statics == null)
+        {
+            statics = new List<KeyValuePair<FieldInfo, object>>();
+            var types = typeof(GameStart).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters).ToList();
+            types.AddRange(types.Select(t => t.BaseType).Where(b => b != null && b.IsConstructedGenericType && b.Assembly == typeof(GameStart).Assembly).Distinct().ToList());
+            foreach (Type t in types)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral)
+                        statics.Add(new KeyValuePair<FieldInfo, object>(f, Copy(f.GetValue(null))));
+            return;
+        }
+        foreach (var s in statics)
+        {
+            if (!s.Key.IsInitOnly)
+                s.Key.SetValue(null, Copy(s.Value));
+            else if (s.Key.GetValue(null) is IDictionary d)
+                d.Clear();
+        }
+    }
+
+    private static object Copy(object value)
+    {
+        if (value is Array a)
+            return a.Clone();
+        if (value is ICollection && value.GetType().IsGenericType)
+            return Activator.CreateInstance(value.GetType(), value);
+        return value;
+    }
+}
