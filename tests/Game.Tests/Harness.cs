@@ -18,7 +18,10 @@ using Xunit;
 /// </summary>
 public static class Harness
 {
-    public const int Port = 18089, SocketPort = 19999;
+    // The client connects to the classroom on port 9999 (src/SocketUnity.cs); other runs side by side
+    // set DRUM_TEST_PORT / DRUM_TEST_SOCKET.
+    public static readonly int Port = int.Parse(Environment.GetEnvironmentVariable("DRUM_TEST_PORT") ?? "18089");
+    public static readonly int SocketPort = int.Parse(Environment.GetEnvironmentVariable("DRUM_TEST_SOCKET") ?? "9999");
     public static string Root;
     private static bool serverUp;
     private static List<KeyValuePair<FieldInfo, object>> statics;
@@ -49,7 +52,7 @@ public static class Harness
     {
         Do("tap LoginWindow/Btn_Login");
         Type(account);
-        Do("tap LoginWindow/Btn_Context");
+        Do("tap LoginBg/Password");
         Type(password);
         Do("tap LoginWindow/Btn_Sure");
         Until(() => Shown("MainWindow"));
@@ -59,7 +62,7 @@ public static class Harness
     public static void Type(string digits)
     {
         foreach (char c in digits)
-            Do("tap LoginWindow/Num/" + c);
+            Do("tap LoginBg/Num/" + c);
     }
 
     /// <summary>A typed player command; a failing one throws.</summary>
