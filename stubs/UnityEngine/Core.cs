@@ -25,8 +25,7 @@ namespace UnityEngine
 
         public override bool Equals(object other)
         {
-            Object o = other as Object;
-            return other == null ? !Alive(this) : o != null && ReferenceEquals(this, o);
+            return other == null ? !Alive(this) : ReferenceEquals(this, other);
         }
 
         public override int GetHashCode()
