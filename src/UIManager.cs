@@ -126,6 +126,12 @@ public class UIManager : MonoBehaviour
         {
             window.transform.SetAsLastSibling();
             window.Visible();
+            // Raised again after its OnEnable: a Normal window opened there (LoginWindow's
+            // BeginAnimationWindow backdrop) stays under it. Pop-ups opened there stay on top.
+            if (window.CurrentUIType.uiWindowType == UIWindowType.Normal)
+            {
+                window.transform.SetAsLastSibling();
+            }
         }
     }
 
