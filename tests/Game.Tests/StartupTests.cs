@@ -1,9 +1,19 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class StartupTests
 {
+    /// <summary>Every downloaded file under the asset folder with its last write time.</summary>
+    private static SortedDictionary<string, DateTime> Downloads()
+    {
+        return new SortedDictionary<string, DateTime>(Directory.GetFiles(Harness.Root + "ValdeDorMoFang", "*", SearchOption.AllDirectories)
+            .Where(f => !f.EndsWith("version.xml")).ToDictionary(f => f, File.GetLastWriteTimeUtc));
+    }
+
     [Fact]
     public void FreshStartDownloadsTheAssetsAndReachesLogin()
     {
@@ -11,6 +21,54 @@ public class StartupTests
         Assert.True(Harness.Shown("LoginWindow"));
         Assert.True(File.Exists(Harness.Root + "ValdeDorMoFang/Effect/androidhandhit"));
         Assert.NotNull(AnimationManager.GetInstance().GetAnimationByName(AnimationName.Hand_SNARE));
+    }
+
+    [Fact]
+    public void ASecondStartDownloadsNothingAndReachesLogin()
+    {
+        Harness.Boot();
+        var first = Downloads();
+        Harness.Boot(root: Harness.Root);
+        Assert.True(Harness.Shown("LoginWindow"));
+        Assert.Equal(0, AliYunDownload.Instance.UpdateCount);
+        Assert.Equal(first, Downloads());
+    }
+
+    [Theory]
+    [InlineData("missing")]
+    [InlineData("outdated")]
+    public void AStartFetchesAgainOnlyAFileMissingOrOutdatedHere(string change)
+    {
+        Harness.Boot();
+        string midi = Harness.Root + "ValdeDorMoFang/Midi/202.mid";
+        string local = Harness.Root + "ValdeDorMoFang/version.xml";
+        if (change == "missing")
+            File.Delete(midi);
+        else
+            File.WriteAllText(local, File.ReadAllText(local).Replace("name=\"midi/202.mid\" version=\"1\"", "name=\"midi/202.mid\" version=\"0\""));
+        var before = Downloads();
+        Harness.Boot(root: Harness.Root);
+        Assert.True(Harness.Shown("LoginWindow"));
+        Assert.Equal(1, AliYunDownload.Instance.UpdateCount);
+        var after = Downloads();
+        Assert.True(File.Exists(midi));
+        Assert.Equal(before.Where(f => f.Key != midi), after.Where(f => f.Key != midi));
+        Assert.Contains("name=\"midi/202.mid\" version=\"1\"", File.ReadAllText(local));
+    }
+
+    [Fact]
+    public void ANewVersionShowsItsNotesAndSureInstallsTheDownloadedApk()
+    {
+        Harness.Boot("2.0.0");
+        Harness.Until(() => Harness.Text("newVersion/version") == "2.0.0");
+        string notes = (string)StandInServer.Store.Data["apkNotice"][0]["content"];
+        Assert.Equal(notes, Harness.Text("newVersion/content/grid/contData"));
+        AndroidJavaObject.Calls.Clear();
+        Harness.Do("tap newVersion/sure");
+        string apk = AliYunDownload.Instance.apkPath;
+        Harness.Until(() => AndroidJavaObject.Calls.Contains("InstallAPK(" + apk + ")"));
+        Assert.True(File.Exists(apk));
+        Assert.False(Harness.Shown("LoginWindow"));
     }
 
     [Fact]
