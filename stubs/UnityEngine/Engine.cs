@@ -113,6 +113,7 @@ namespace UnityEngine
             s_FixedAccum = 0f;
             s_Clock = null;
             QuitRequested = false;
+            AndroidJavaObject.Calls.Clear();
             Time.Reset();
             Resources.Clear();
             EventSystems.EventSystem.Clear();

@@ -143,11 +143,13 @@ namespace UnityEngine
             string view = System.IO.Path.Combine(Root, path + ".txt");
             if (System.IO.File.Exists(view))
             {
+                // A line starting with "-" names a child saved inactive.
                 foreach (string line in System.IO.File.ReadAllLines(view))
                 {
-                    if (line.Trim().Length > 0)
+                    string child = line.Trim().TrimStart('-');
+                    if (child.Length > 0)
                     {
-                        go.transform.Find(line.Trim());
+                        go.transform.Find(child).gameObject.SetActive(!line.Trim().StartsWith("-"));
                     }
                 }
             }

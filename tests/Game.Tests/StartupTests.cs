@@ -60,10 +60,10 @@ public class StartupTests
     public void ANewVersionShowsItsNotesAndSureInstallsTheDownloadedApk()
     {
         Harness.Boot("2.0.0");
-        Harness.Until(() => Harness.Text("newVersion/version") == "2.0.0");
+        Harness.Until(() => UIManager.GetInstance().GetWindowByName("StartWindow").transform.Find("newVersion").gameObject.activeSelf);
+        Assert.Equal("2.0.0", Harness.Text("newVersion/version"));
         string notes = (string)StandInServer.Store.Data["apkNotice"][0]["content"];
         Assert.Equal(notes, Harness.Text("newVersion/content/grid/contData"));
-        AndroidJavaObject.Calls.Clear();
         Harness.Do("tap newVersion/sure");
         string apk = AliYunDownload.Instance.apkPath;
         Harness.Until(() => AndroidJavaObject.Calls.Contains("InstallAPK(" + apk + ")"));
