@@ -852,7 +852,7 @@ namespace StandInServer
                 IEnumerable<JsonObject> songs = h == null ? Enumerable.Empty<JsonObject>() : h["songs"].AsArray().Select(n => n.AsObject());
                 r["praticeSongInfo"] = Page(songs.Select((x, i) => new KeyValuePair<int, JsonObject>(i, x)), f, 20, kv => new JsonObject
                 {
-                    ["index"] = (kv.Key + 1).ToString(), ["songId"] = ((int)kv.Value["songId"]).ToString(), ["songName"] = Store.SongName((int)kv.Value["songId"]),
+                    ["index"] = kv.Key.ToString(), ["songId"] = ((int)kv.Value["songId"]).ToString(), ["songName"] = Store.SongName((int)kv.Value["songId"]),
                     ["songToken"] = (string)kv.Value["songToken"], ["studyMode"] = (int)kv.Value["studyMode"], ["condition"] = (int)kv.Value["condition"],
                     ["conditionNumber"] = (int)kv.Value["conditionNumber"], ["speed"] = (int)kv.Value["speed"],
                     ["isComplete"] = u.HomeworkDone.Contains((string)kv.Value["songToken"]) ? 1 : 2
