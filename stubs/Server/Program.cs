@@ -76,6 +76,8 @@ namespace StandInServer
         // Serves HTTP and the classroom on background threads (tests start it in-process after Store.Load).
         public static void Start(int port, int socketPort)
         {
+            // The addresses the replies name (Store.Url) point at this server.
+            Store.Port = port;
             HttpListener http = new HttpListener();
             http.Prefixes.Add("http://127.0.0.1:" + port + "/");
             http.Start();

@@ -151,6 +151,7 @@ namespace UnityEngine
         internal bool m_LiveActive;       // the activation state the lifecycle has delivered
         internal bool m_Placeholder;      // blank stand-in: Find creates children, GetComponent adds
         internal bool m_DontDestroy;
+        internal readonly int m_Born = Time.frameCount;
         bool m_IsAsset;
         string m_Tag = "Untagged";
         public int layer;
@@ -246,7 +247,13 @@ namespace UnityEngine
             }
             if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
             {
-                return AddComponent(type);
+                Component c = AddComponent(type);
+                // An engine component the prefab held had its Start (a ToggleGroup's check) on the object's first frame.
+                if (c is Behaviour b && m_Born < Time.frameCount && type.Assembly == typeof(GameObject).Assembly)
+                {
+                    b.m_Started = true;
+                }
+                return c;
             }
             return null;
         }
