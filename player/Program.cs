@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: does Unity's part and no more. Creates the scene's root object "GameStart", runs frames
 /// on the real clock and turns typed lines into touches, text input and drum hits:
-///   tap PATH | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit
+///   tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit
 /// PATH names an object by the last segments of its path, e.g. LoginWindow/Btn_Sure.
 /// </summary>
 public static class Program
@@ -100,6 +100,25 @@ public static class Program
                 Tap(Find(string.Join(" ", part.Skip(1))));
                 // At a person's pace: a button ignores taps during its 0.2 s bounce.
                 return DateTime.Now.AddSeconds(0.25);
+            case "drag":
+                // A finger moved DX pixels across the object: begin, move, end.
+                GameObject target = Find(part[1]);
+                float dx = float.Parse(part[2]);
+                Input.mousePosition = Vector3.zero;
+                ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.beginDragHandler);
+                Input.mousePosition = new Vector3(dx, 0, 0);
+                ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.dragHandler);
+                ExecuteEvents.Execute(target, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+                break;
+            case "slide":
+                // A slider or scroll bar moved to VALUE.
+                GameObject bar = Find(part[1]);
+                float value = float.Parse(part[2]);
+                if (Get<Slider>(bar.transform) != null)
+                    Get<Slider>(bar.transform).value = value;
+                else
+                    bar.GetComponent<Scrollbar>().value = value;
+                break;
             case "type":
                 InputField input = Find(part[1]).GetComponent<InputField>();
                 EventSystem.current.SetSelectedGameObject(input.gameObject);
@@ -107,7 +126,7 @@ public static class Program
                 input.onEndEdit.Invoke(input.text);
                 break;
             default:
-                Console.WriteLine("? tap PATH | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit");
+                Console.WriteLine("? tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit");
                 break;
         }
         return DateTime.MinValue;
