@@ -200,10 +200,18 @@ namespace StandInServer
                     Store.Sessions[s.Token] = s;
                     return Fail("400", "1", new JsonObject { ["studentInfo"] = new JsonObject { ["name"] = u.Name, ["username"] = u.Account, ["token"] = s.Token } });
                 }
-                foreach (Session old in Store.Sessions.Values.Where(o => o.Account == u.Account && !o.ForActivation && o.State == "1").ToList())
+                foreach (Session old in Store.Sessions.Values.Where(o => o.Account == u.Account && !o.ForActivation).ToList())
                 {
-                    // A login from another device pushes the old one out; the same device just replaces its token.
-                    old.State = old.Device != s.Device ? "2" : "4";
+                    // A login from another device pushes the old one out; the same device keeps its token (the client
+                    // files its "don't remind" marks under it) in a new session.
+                    if (old.Device == s.Device)
+                    {
+                        s.Token = old.Token;
+                    }
+                    else if (old.State == "1")
+                    {
+                        old.State = "2";
+                    }
                 }
                 Store.Sessions[s.Token] = s;
                 return Ok(new JsonObject { ["userInfo"] = UserInfo(u, s.Token) });

@@ -244,7 +244,9 @@ namespace UnityEngine
                     return c;
                 }
             }
-            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+            // Event triggers are added by the code at run time (it checks for null first), not carried by a prefab.
+            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
+                && !typeof(EventSystems.EventTrigger).IsAssignableFrom(type))
             {
                 return AddComponent(type);
             }
@@ -304,7 +306,9 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || f.IsDefined(typeof(NonSerializedAttribute), false) || f.FieldType.IsAbstract || f.GetValue(c) != null)
+                    // A toggle's group is left empty: "None" is valid, and a group of its own would force it on.
+                    if (!serialized || f.IsDefined(typeof(NonSerializedAttribute), false) || f.FieldType.IsAbstract || f.GetValue(c) != null
+                        || f.FieldType == typeof(UI.ToggleGroup))
                     {
                         continue;
                     }

@@ -23,6 +23,9 @@ namespace UnityEngine
         // Set by Application.Quit; the player program reads it.
         public static bool QuitRequested;
 
+        // The device's network (Application.internetReachability): Wi-Fi until the player or a test cuts it.
+        public static NetworkReachability Network = NetworkReachability.ReachableViaLocalAreaNetwork;
+
         // What each scene holds, built when it loads (the player fills it: scene files are not written).
         public static readonly Dictionary<int, Action> Scenes = new Dictionary<int, Action>();
 
@@ -113,6 +116,7 @@ namespace UnityEngine
             s_FixedAccum = 0f;
             s_Clock = null;
             QuitRequested = false;
+            Network = NetworkReachability.ReachableViaLocalAreaNetwork;
             Time.Reset();
             Resources.Clear();
             EventSystems.EventSystem.Clear();

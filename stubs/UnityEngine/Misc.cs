@@ -22,7 +22,7 @@ namespace UnityEngine
         public static string streamingAssetsPath { get; internal set; } = "";
         public static string version { get { return "1.0.0"; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
-        public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+        public static NetworkReachability internetReachability { get { return Engine.Network; } }
         public static bool runInBackground { get; set; }
 
         public static void Quit()

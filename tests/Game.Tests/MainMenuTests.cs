@@ -1,0 +1,162 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class MainMenuTests
+{
+    private static Image Picture(string path)
+    {
+        return Program.Find(path).GetComponent<Image>();
+    }
+
+    [Theory]
+    [InlineData(0, null)]
+    [InlineData(30, "剩余30天")]
+    public void TheMenuShowsTheUserCoinsAndVip(int vipDays, string vip)
+    {
+        Harness.Boot();
+        string user = LoginHelp.NewUser();
+        Harness.Credit(user, 5, 3, vipDays);
+        Harness.Login(user, "123456");
+        Harness.Until(() => GameManager.Instance.userInfo.headPic != null && Picture("Title/Frame/Head").sprite == GameManager.Instance.userInfo.headPic);
+        Harness.Frames(30);
+        Assert.Equal("新同学", Harness.Text("Title/Frame/Name"));
+        Assert.Equal("5", Harness.Text("Title/GoldFrame/Gold"));
+        Assert.Equal("3", Harness.Text("Title/CoinFrame/Coin"));
+        Assert.Equal(vip, vip == null ? (LoginHelp.Active("MainWindow/Title/Vip") ? "shown" : null) : Harness.Text("Title/Vip/UserTime"));
+    }
+
+    [Fact]
+    public void TheBadgesComeFromTheServer()
+    {
+        Harness.Boot();
+        string user = LoginHelp.NewUser();
+        Harness.Login(user, "123456");
+        Harness.Until(() => Harness.Shown("NoticeWindow"));
+        Assert.Equal("2", Harness.Text("Title/Btn_Notice/count/num"));
+        Harness.Until(() => !LoginHelp.Active("Btn/Homework/new"));
+
+        Harness.Boot();
+        Harness.Login();
+        LoginHelp.Settle();
+        int homework = (int)LoginHelp.Post("androidHomework/unComplete", "token", GameManager.Instance.userInfo.token)["unCompletedCount"];
+        Assert.Equal(homework > 0, LoginHelp.Active("Btn/Homework/new"));
+    }
+
+    [Fact]
+    public void CourseButtonsFollowTheirClassTypes()
+    {
+        Harness.Boot();
+        Harness.Login();
+        Assert.False(LoginHelp.Active("Btn/102/lock"));
+        Assert.True(LoginHelp.Active("Btn/104/lock"));
+        Assert.True(LoginHelp.Active("Btn/105/lock"));
+        Harness.Do("tap Btn/104");
+        Assert.Equal("funk", Picture("Bounced/Tip/tips").sprite.name);
+        Harness.Do("tap Bounced/Tip/sure");
+        Harness.Do("tap Btn/105");
+        Assert.False(LoginHelp.Active("Title/Bounced"));
+        Harness.Do("tap Btn/102");
+        Harness.Until(() => Harness.Shown("LessonWindow"));
+    }
+
+    [Theory]
+    [InlineData("Sound", "Music/close", "BGM", 2)]
+    [InlineData("Sound", "Sound/close", "soundEffect", 2)]
+    [InlineData("Cursor", "cursorSet/move", "cursorSet", 2)]
+    [InlineData("Module", "ModleSet/module3", "soundModule", 3)]
+    public void SettingsAreReadBackOnTheNextStart(string panel, string option, string setting, int value)
+    {
+        Harness.Boot();
+        Harness.Login();
+        Harness.Do("tap Title/Btn_Set");
+        Harness.Do("tap SetBg/" + panel);
+        Harness.Do("tap " + option);
+        Harness.Boot(root: Harness.Root);
+        Assert.Equal(value, typeof(VoiceSetInfo).GetField(setting).GetValue(GameManager.Instance.voiceSetInfo));
+        if (setting == "BGM")
+            Assert.Equal(SetVoice.close, GameManager.Instance.BGM);
+    }
+
+    [Fact]
+    public void LogOutReturnsToLoginAndForgetsTheAccount()
+    {
+        Harness.Boot();
+        Harness.Login();
+        string token = GameManager.Instance.userInfo.token;
+        Harness.Do("tap Title/Btn_Set");
+        Harness.Do("tap SetBg/Exit");
+        Harness.Until(() => Harness.Shown("LoginWindow"));
+        Assert.True(LoginHelp.Active("LoginWindow/Btn_Login"));
+        Assert.False(LoginHelp.Active("LoginWindow/AutomaticLogin"));
+        Harness.Until(() => (string)LoginHelp.Post("androidHeartBeat/heartBeat", "token", token)["serverInfo"]["state"] == "4");
+    }
+
+    [Fact]
+    public void NoticesShowBothTabsAndCountDownTheUnread()
+    {
+        Harness.Boot();
+        string user = LoginHelp.NewUser();
+        Harness.Login(user, "123456");
+        Harness.Until(() => LoginHelp.Active("cont/info") && Harness.Text("cont/info") == "新增课堂模式\n新增闯关与角色");
+        Assert.False(LoginHelp.Active("Btn_Update/Update"));
+        Assert.Equal("1", Harness.Text("Btn_Active/Active/num"));
+        Harness.Do("tap Btn_Control/Btn_Active");
+        Harness.Until(() => LoginHelp.Active("grid/秋季打卡活动") && GameManager.Instance.activeNoticeDic.ContainsKey(2));
+        Assert.Equal(GameManager.Instance.activeNoticeDic[2].Keys.Single(), Picture("cont/infoImg").sprite);
+        Assert.False(LoginHelp.Active("Btn_Active/Active"));
+        Harness.Do("tap NoticeWindow/Close");
+        Assert.False(Harness.Shown("NoticeWindow"));
+        Assert.False(LoginHelp.Active("Btn_Notice/count"));
+    }
+
+    [Theory]
+    [InlineData(1, "UserTime")]
+    [InlineData(2, "NotOpen")]
+    [InlineData(4, "TimeOut")]
+    public void ThePersonalWindowFollowsTheVipState(int vipState, string panel)
+    {
+        Harness.Boot();
+        LoginHelp.LoginWithVip("13800000000", vipState, 30);
+        Harness.Do("tap Title/Frame");
+        Harness.Until(() => Harness.Shown("PersonalWindow"));
+        Assert.Equal("李小鼓", Harness.Text("PersonalWindow/BG/Name"));
+        foreach (string p in new[] { "UserTime", "NotOpen", "TimeOut" })
+            Assert.Equal(p == panel, LoginHelp.Active("PersonalWindow/" + p));
+        Harness.Do("tap " + panel + "/Btn");
+        Assert.True(LoginHelp.Active("buy/buytip"));
+    }
+
+    [Fact]
+    public void TheVipButtonShowsHowToBuy()
+    {
+        Harness.Boot();
+        string user = LoginHelp.NewUser();
+        Harness.Credit(user, 0, 0, 30);
+        Harness.Login(user, "123456");
+        Harness.Do("tap Title/Vip/VipPic");
+        Assert.True(LoginHelp.Active("buy/buytip"));
+        Assert.False(LoginHelp.Active("buy/notTips"));
+        Harness.Do("tap buy/iknow");
+        Assert.False(Harness.Shown("VipTipsWindow"));
+    }
+
+    [Theory]
+    [InlineData(1, 7, "remaintip")]
+    [InlineData(3, 30, "limittip")]
+    public void AVipReminderStaysAwayOnceDismissed(int vipState, int days, string tip)
+    {
+        Harness.Boot();
+        string user = LoginHelp.NewUser();
+        LoginHelp.LoginWithVip(user, vipState, days);
+        Assert.True(LoginHelp.Active("buy/" + tip));
+        Harness.Do("tap buy/notTips");
+        Assert.False(Harness.Shown("VipTipsWindow"));
+        Harness.Do("tap Title/Btn_Set");
+        Harness.Do("tap SetBg/Exit");
+        Harness.Until(() => Harness.Shown("LoginWindow"));
+        LoginHelp.LoginWithVip(user, vipState, days);
+        Assert.False(Harness.Shown("VipTipsWindow"));
+    }
+}
