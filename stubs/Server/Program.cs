@@ -48,7 +48,6 @@ namespace StandInServer
                 return 2;
             }
             Store.Load(data);
-            Store.Port = port;
             Store.ApkVersion = apkVersion;
             if (midiDir != null)
             {

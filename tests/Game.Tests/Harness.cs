@@ -94,7 +94,10 @@ public static class Harness
             Engine.Frame(dt);
     }
 
-    /// <summary>Runs frames until the condition holds; HTTP and downloads complete on their own threads.</summary>
+    /// <summary>
+    /// Runs frames at the real pace until the condition holds (HTTP and downloads complete on their own
+    /// threads, so the game's clock must not run ahead of them).
+    /// </summary>
     public static void Until(Func<bool> condition, int seconds = 20, float dt = 0.02f)
     {
         DateTime end = DateTime.Now.AddSeconds(seconds);
@@ -103,7 +106,7 @@ public static class Harness
             if (DateTime.Now > end)
                 throw new TimeoutException("condition not reached; open: " + string.Join(",", Open()));
             Engine.Frame(dt);
-            Thread.Sleep(1);
+            Thread.Sleep((int)(dt * 1000));
         }
     }
 
