@@ -244,7 +244,9 @@ namespace UnityEngine
                     return c;
                 }
             }
-            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+            // Event triggers are added by code, which looks for one first: a prefab carries none.
+            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
+                && !typeof(EventSystems.EventTrigger).IsAssignableFrom(type))
             {
                 return AddComponent(type);
             }
