@@ -15,10 +15,10 @@ public class CollectClick : MonoBehaviour, IMsgSender
     /// </summary>
     private const int Collect = 1, Cancel = 2;
     /// <summary>
-    /// Level of the collection list (the song list asked for with songState 4); a song whose
-    /// collection is cancelled there leaves the CourseWindow list.
+    /// Level of the collection list (MainWindow 129, the song list asked for with songState 3); a
+    /// song whose collection is cancelled there leaves the CourseWindow list.
     /// </summary>
-    private const int CollectLevelId = 187;
+    private const int CollectLevelId = 129;
     private static float nextClickTime;
 
     void Start()
