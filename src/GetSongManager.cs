@@ -115,8 +115,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
             num_decade = speedWindow.Find("num/decade").GetComponent<Image>();
             num_theunit = speedWindow.Find("num/theunit").GetComponent<Image>();
 
-            // Calling GetSong again appends three more digit images each time, since speedList is
-            // never cleared here.
+            speedList.Clear();
             speedList.Add(num_hundres);
             speedList.Add(num_decade);
             speedList.Add(num_theunit);
