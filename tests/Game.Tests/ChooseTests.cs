@@ -167,9 +167,8 @@ public class ChooseTests
         Harness.Do("tap MainWindow/Btn/14");
         Harness.Until(() => Has("grid/March Beat"));
         Harness.Do("tap grid/March Beat/collect");
-        Harness.Until(() => Store.Users[Account].Collects.Contains(204));
-        Harness.Frames(5);
-        Assert.True(Harness.Shown("CollectTipWindow"));
+        Harness.Until(() => Harness.Shown("CollectTipWindow"));
+        Assert.Contains(204, Store.Users[Account].Collects);
         Assert.Equal(CollectTip.CollectSuccess, GameManager.Instance.collectTip);
         Assert.Equal("red", Program.Find("grid/March Beat/collect").GetComponent<Image>().sprite.name);
         Harness.Do("tap MagicLibraryWindow/Btn_Back");
