@@ -255,6 +255,11 @@ namespace UnityEngine
                 {
                     b.m_Started = true;
                 }
+                // A prefab's toggle group lets all its toggles go off, as the code that clears them expects.
+                if (c is UI.ToggleGroup)
+                {
+                    ((UI.ToggleGroup)c).allowSwitchOff = true;
+                }
                 return c;
             }
             return null;
