@@ -244,7 +244,9 @@ namespace UnityEngine
                     return c;
                 }
             }
-            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+            // Event triggers are not conjured: the program attaches its listeners itself, once (GetComponent == null).
+            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
+                && !typeof(EventSystems.EventTrigger).IsAssignableFrom(type))
             {
                 return AddComponent(type);
             }
