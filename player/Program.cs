@@ -58,7 +58,13 @@ public static class Program
     /// <summary>The scenes' root objects: scene 0 holds GameStart, the game scene (2) its GameModeManager.</summary>
     public static void Start()
     {
-        Engine.Scenes[2] = () => GameObject.Find("GameModeManager").AddComponent<GameModeManager>();
+        Engine.Scenes[2] = () =>
+        {
+            // The notes' spawn points stand above the drums they fall to.
+            foreach (string spawn in new[] { "FruitStartPos", "AnimalStartPos", "HandStartPos" })
+                GameObject.Find(spawn).transform.position = new Vector3(0, 5, 0);
+            GameObject.Find("GameModeManager").AddComponent<GameModeManager>();
+        };
         new GameObject("GameStart").AddComponent<GameStart>();
     }
 
