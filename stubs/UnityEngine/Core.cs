@@ -244,11 +244,17 @@ namespace UnityEngine
                     return c;
                 }
             }
-            // Event triggers are not conjured: the program attaches its listeners itself, once (GetComponent == null).
+            // Event triggers are added by code, which looks for one first: a prefab carries none.
             if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
                 && !typeof(EventSystems.EventTrigger).IsAssignableFrom(type))
             {
-                return AddComponent(type);
+                Component added = AddComponent(type);
+                // A prefab's toggle group lets all its toggles go off, as the code that clears them expects.
+                if (added is UI.ToggleGroup)
+                {
+                    ((UI.ToggleGroup)added).allowSwitchOff = true;
+                }
+                return added;
             }
             return null;
         }
@@ -306,7 +312,9 @@ namespace UnityEngine
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
-                    if (!serialized || f.IsDefined(typeof(NonSerializedAttribute), false) || f.FieldType.IsAbstract || f.GetValue(c) != null)
+                    // A toggle's group is left empty: "None" is valid, and a group of its own would force it on.
+                    if (!serialized || f.IsDefined(typeof(NonSerializedAttribute), false) || f.FieldType.IsAbstract || f.GetValue(c) != null
+                        || f.FieldType == typeof(UI.ToggleGroup))
                     {
                         continue;
                     }
