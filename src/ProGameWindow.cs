@@ -462,7 +462,6 @@ public class ProGameWindow : BaseUIWindow
     public void ABDanPerfectHit(int sign)
     {
         AboutMidi.ABDan_Perfect++;
-        AboutMidi.Game_GetScore++;
         MacroMethod.SetTextNumber(AboutMidi.ABDan_Perfect, perfect, 4);
         ComboEffects();
     }
