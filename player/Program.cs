@@ -60,10 +60,17 @@ public static class Program
     {
         Engine.Scenes[2] = () =>
         {
-            // The notes' spawn points stand above the drums they fall to.
+            // The scene's layout: the notes' spawn points stand above the drums they fall to;
+            // the Animal and Hand canvases hold a hit light per drum.
             foreach (string spawn in new[] { "FruitStartPos", "AnimalStartPos", "HandStartPos" })
                 GameObject.Find(spawn).transform.position = new Vector3(0, 5, 0);
-            GameObject.Find("GameModeManager").AddComponent<GameModeManager>();
+            GameObject manager = GameObject.Find("GameModeManager");
+            for (int i = 0; i < 9; i++)
+            {
+                manager.transform.Find("AnimalCanvas/BG/HitEffect/" + i);
+                manager.transform.Find("HandCanvas/BG/HitEffect/" + i);
+            }
+            manager.AddComponent<GameModeManager>();
         };
         new GameObject("GameStart").AddComponent<GameStart>();
     }
@@ -173,13 +180,30 @@ public static class Program
             foreach (Transform t in Below(window.transform))
             {
                 Text text = Get<Text>(t);
+                string digits = Digits(t);
                 if (text != null && !string.IsNullOrEmpty(text.text))
                     Console.WriteLine("  " + Path(t, window.transform) + ": " + text.text);
+                else if (digits != null)
+                    Console.WriteLine("  " + Path(t, window.transform) + ": " + digits);
                 else if (Get<Selectable>(t) != null || Get<EventTriggerListener>(t) != null)
                     Console.WriteLine("  " + Path(t, window.transform) + " (tap)");
             }
         }
         Console.WriteLine(".");
+    }
+
+    /// <summary>A number drawn with the digit sheets (Image/Score, Image/Num), one child a digit; null when t holds none.</summary>
+    private static string Digits(Transform t)
+    {
+        string digits = "";
+        foreach (Transform child in t)
+        {
+            Sprite sprite = child.gameObject.activeSelf ? Get<Image>(child)?.sprite : null;
+            if (sprite == null || !System.Text.RegularExpressions.Regex.IsMatch(sprite.name, "^(Score|Num)_[0-9]$"))
+                return null;
+            digits += sprite.name[sprite.name.Length - 1];
+        }
+        return digits.Length > 0 ? digits : null;
     }
 
     private static IEnumerable<Transform> Below(Transform root)
