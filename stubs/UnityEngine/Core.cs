@@ -312,7 +312,8 @@ namespace UnityEngine
                     {
                         f.SetValue(c, m_Transform.Find(f.Name).gameObject);
                     }
-                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(Component).Assembly)
+                    // An engine component's own references (a Toggle's group) start empty, as in a new component.
+                    else if (typeof(Component).IsAssignableFrom(f.FieldType) && f.FieldType.Assembly == typeof(Component).Assembly && t.Assembly != typeof(Component).Assembly)
                     {
                         f.SetValue(c, m_Transform.Find(f.Name).gameObject.GetComponent(f.FieldType));
                     }
