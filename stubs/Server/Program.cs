@@ -48,7 +48,6 @@ namespace StandInServer
                 return 2;
             }
             Store.Load(data);
-            Store.Port = port;
             Store.ApkVersion = apkVersion;
             if (midiDir != null)
             {
@@ -76,6 +75,7 @@ namespace StandInServer
         // Serves HTTP and the classroom on background threads (tests start it in-process after Store.Load).
         public static void Start(int port, int socketPort)
         {
+            Store.Port = port;
             HttpListener http = new HttpListener();
             http.Prefixes.Add("http://127.0.0.1:" + port + "/");
             http.Start();

@@ -244,7 +244,9 @@ namespace UnityEngine
                     return c;
                 }
             }
-            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters)
+            // Event triggers are added by the code at run time (it checks for null first), not carried by a prefab.
+            if (m_Placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.ContainsGenericParameters
+                && !typeof(EventSystems.EventTrigger).IsAssignableFrom(type))
             {
                 return AddComponent(type);
             }

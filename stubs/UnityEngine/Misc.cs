@@ -132,7 +132,9 @@ namespace UnityEngine
             return path.Substring(path.LastIndexOf('/') + 1);
         }
 
-        // Where the views live: <Root>/<path>.txt lists a prefab's children, one path a line.
+        // Where the views live: <Root>/<path>.txt lists a prefab's children, one path a line; a line
+        // "PATH:inactive" is a child the prefab holds hidden, "PATH:ToggleGroup" makes the toggles
+        // under PATH one group that may be all off.
         public static string Root = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 
         static GameObject Prefab(string path)
@@ -143,11 +145,29 @@ namespace UnityEngine
             string view = System.IO.Path.Combine(Root, path + ".txt");
             if (System.IO.File.Exists(view))
             {
+                List<Transform> groups = new List<Transform>();
                 foreach (string line in System.IO.File.ReadAllLines(view))
                 {
                     if (line.Trim().Length > 0)
                     {
-                        go.transform.Find(line.Trim());
+                        Transform t = go.transform.Find(line.Trim().Split(':')[0]);
+                        if (line.Trim().EndsWith(":ToggleGroup"))
+                        {
+                            groups.Add(t);
+                        }
+                        else if (line.Trim().EndsWith(":inactive"))
+                        {
+                            t.gameObject.SetActive(false);
+                        }
+                    }
+                }
+                foreach (Transform t in groups)
+                {
+                    UI.ToggleGroup group = t.gameObject.AddComponent<UI.ToggleGroup>();
+                    group.allowSwitchOff = true;
+                    foreach (Transform child in t)
+                    {
+                        child.GetComponent<UI.Toggle>().group = group;
                     }
                 }
             }
