@@ -150,7 +150,10 @@ public class MissionTests : IDisposable
         Run.Start(gameCoins: 30);
         OpenHub();
         Harness.Do("tap ConfirmWindow/role");
-        Harness.Until(() => Run.Active("grid/小鼓手/use"));
+        // The role in use is switched on once the last role's picture is in.
+        Harness.Until(() => System.IO.File.Exists(AliYunDownload.Instance.RolePicPath + "3w.png"));
+        Harness.Frames(10);
+        Assert.True(Run.Active("grid/小鼓手/use"));
         Assert.Equal(3, Run.Rows("ConfirmRoleWindow/Window/grid"));
         Harness.Do("tap grid/孙悟空/exchange");
         Assert.Equal("dui", global::Program.Find("Bunced/bg/content").GetComponent<Image>().sprite.name);
