@@ -132,9 +132,7 @@ namespace UnityEngine
             return path.Substring(path.LastIndexOf('/') + 1);
         }
 
-        // Where the views live: <Root>/<path>.txt lists a prefab's children, one path a line; a line
-        // "PATH:inactive" is a child the prefab holds hidden, "PATH:ToggleGroup" makes the toggles
-        // under PATH one group that may be all off.
+        // Where the views live: <Root>/<path>.txt lists a prefab's children, one path a line.
         public static string Root = System.IO.Path.Combine(AppContext.BaseDirectory, "Resources");
 
         static GameObject Prefab(string path)
@@ -145,29 +143,28 @@ namespace UnityEngine
             string view = System.IO.Path.Combine(Root, path + ".txt");
             if (System.IO.File.Exists(view))
             {
+                // A line starting with "-" names a child saved inactive; "PATH:ToggleGroup", the toggles
+                // under PATH as one group there that may be all off.
                 List<Transform> groups = new List<Transform>();
                 foreach (string line in System.IO.File.ReadAllLines(view))
                 {
-                    if (line.Trim().Length > 0)
+                    string child = line.Trim().TrimStart('-');
+                    if (child.EndsWith(":ToggleGroup"))
                     {
-                        Transform t = go.transform.Find(line.Trim().Split(':')[0]);
-                        if (line.Trim().EndsWith(":ToggleGroup"))
-                        {
-                            groups.Add(t);
-                        }
-                        else if (line.Trim().EndsWith(":inactive"))
-                        {
-                            t.gameObject.SetActive(false);
-                        }
+                        groups.Add(go.transform.Find(child.Substring(0, child.Length - ":ToggleGroup".Length)));
+                    }
+                    else if (child.Length > 0)
+                    {
+                        go.transform.Find(child).gameObject.SetActive(!line.Trim().StartsWith("-"));
                     }
                 }
                 foreach (Transform t in groups)
                 {
                     UI.ToggleGroup group = t.gameObject.AddComponent<UI.ToggleGroup>();
                     group.allowSwitchOff = true;
-                    foreach (Transform child in t)
+                    foreach (Transform toggle in t)
                     {
-                        child.GetComponent<UI.Toggle>().group = group;
+                        toggle.GetComponent<UI.Toggle>().group = group;
                     }
                 }
             }
