@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Text.Json.Nodes;
 using StandInServer;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -42,9 +41,8 @@ public static class Run
     /// <summary>Drags a list to its bottom and lets go, as a finger does.</summary>
     public static void DragToBottom(string list, string scrollbar)
     {
-        global::Program.Find(scrollbar).GetComponent<Scrollbar>().value = 0;
-        ExecuteEvents.Execute(global::Program.Find(list), new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
-        Harness.Frames(15);
+        Harness.Do("slide " + scrollbar + " 0");
+        Harness.Do("drag " + list + " -400");
     }
 
     public static int Rows(string grid)
