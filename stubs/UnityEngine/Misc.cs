@@ -143,13 +143,28 @@ namespace UnityEngine
             string view = System.IO.Path.Combine(Root, path + ".txt");
             if (System.IO.File.Exists(view))
             {
-                // A line starting with "-" names a child saved inactive.
+                // A line starting with "-" names a child saved inactive; "PATH:ToggleGroup", the toggles
+                // under PATH as one group there that may be all off.
+                List<Transform> groups = new List<Transform>();
                 foreach (string line in System.IO.File.ReadAllLines(view))
                 {
                     string child = line.Trim().TrimStart('-');
-                    if (child.Length > 0)
+                    if (child.EndsWith(":ToggleGroup"))
+                    {
+                        groups.Add(go.transform.Find(child.Substring(0, child.Length - ":ToggleGroup".Length)));
+                    }
+                    else if (child.Length > 0)
                     {
                         go.transform.Find(child).gameObject.SetActive(!line.Trim().StartsWith("-"));
+                    }
+                }
+                foreach (Transform t in groups)
+                {
+                    UI.ToggleGroup group = t.gameObject.AddComponent<UI.ToggleGroup>();
+                    group.allowSwitchOff = true;
+                    foreach (Transform toggle in t)
+                    {
+                        toggle.GetComponent<UI.Toggle>().group = group;
                     }
                 }
             }
