@@ -117,6 +117,7 @@ public class ClassroomTests : IDisposable
     public void ClassListPagesOnDragAndRefreshStartsOver()
     {
         JsonArray classes = Store.Data["classes"].AsArray();
+        int before = classes.Count;
         lock (Store.Gate)
             for (int i = 0; i < 11; i++)
                 classes.Add(new JsonObject { ["classNumber"] = "2000" + i, ["teacherName"] = "T" + i, ["teacherToken"] = "t" + i, ["members"] = new JsonArray(Me) });
@@ -130,7 +131,7 @@ public class ClassroomTests : IDisposable
             {
                 Program.Find("JoinClassRoomWindow/Scrollbar").GetComponent<Scrollbar>().value = 0;
                 ExecuteEvents.Execute(window, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
-                Harness.Until(() => Rows("JoinClassRoomWindow/Window/grid").Count == 12);
+                Harness.Until(() => Rows("JoinClassRoomWindow/Window/grid").Count == before + 11);
                 Harness.Frames(20);
             }
             Assert.Contains("&page=2&", Log());
@@ -141,7 +142,7 @@ public class ClassroomTests : IDisposable
         finally
         {
             lock (Store.Gate)
-                while (classes.Count > 1)
+                while (classes.Count > before)
                     classes.RemoveAt(classes.Count - 1);
         }
     }

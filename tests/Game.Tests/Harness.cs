@@ -31,9 +31,17 @@ public static class Harness
     {
         if (!serverUp)
         {
-            StandInServer.Store.Load(StandInServer.Program.FindData());
             StandInServer.Program.Start(Port, SocketPort);
             serverUp = true;
+        }
+        // The server's state back to its data set (users, plays, sessions), so no test sees another's.
+        lock (StandInServer.Store.Gate)
+        {
+            StandInServer.Store.Plays.Clear();
+            StandInServer.Store.Users.Clear();
+            StandInServer.Store.Sessions.Clear();
+            StandInServer.Store.Songs.Clear();
+            StandInServer.Store.Load(StandInServer.Program.FindData());
         }
         StandInServer.Store.ApkVersion = apkVersion;
         Engine.Reset();

@@ -16,21 +16,9 @@ public static class Run
     public static void Start(int coins = 0, int gameCoins = 0)
     {
         Harness.Boot();
-        Fresh();
         if (coins + gameCoins > 0)
             Harness.Credit(Me, coins, gameCoins, 0);
         Harness.Login();
-    }
-
-    /// <summary>The server's state as its data set has it (users, plays), so no test sees another's.</summary>
-    public static void Fresh()
-    {
-        lock (Store.Gate)
-        {
-            Store.Plays.Clear();
-            Store.Users.Clear();
-            Store.Load(StandInServer.Program.FindData());
-        }
     }
 
     public static User User(string account = Me)
@@ -81,13 +69,8 @@ public static class Run
     }
 }
 
-public class MissionTests : IDisposable
+public class MissionTests
 {
-    public void Dispose()
-    {
-        Run.Fresh();
-    }
-
     private static void OpenHub()
     {
         Harness.Do("tap Btn/ToComfirm");

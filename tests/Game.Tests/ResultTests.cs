@@ -4,13 +4,8 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class ResultTests : IDisposable
+public class ResultTests
 {
-    public void Dispose()
-    {
-        Run.Fresh();
-    }
-
     private static void OpenGradeTest()
     {
         Harness.Do("tap Btn/102");
