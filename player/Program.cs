@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: does Unity's part and no more. Creates the scene's root object "GameStart", runs frames
 /// on the real clock and turns typed lines into touches, text input and drum hits:
-///   tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit
+///   tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | network off|on | wait SECONDS | screen | quit
 /// PATH names an object by the last segments of its path, e.g. LoginWindow/Btn_Sure.
 /// </summary>
 public static class Program
@@ -132,6 +132,10 @@ public static class Program
                 else
                     bar.GetComponent<Scrollbar>().value = value;
                 break;
+            case "network":
+                // The tablet's Wi-Fi lost (off) or back (on).
+                Engine.Network = part[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                break;
             case "type":
                 InputField input = Find(part[1]).GetComponent<InputField>();
                 EventSystem.current.SetSelectedGameObject(input.gameObject);
@@ -139,7 +143,7 @@ public static class Program
                 input.onEndEdit.Invoke(input.text);
                 break;
             default:
-                Console.WriteLine("? tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | wait SECONDS | screen | quit");
+                Console.WriteLine("? tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | network off|on | wait SECONDS | screen | quit");
                 break;
         }
         return DateTime.MinValue;

@@ -131,11 +131,11 @@ public class ChooseTests
     [InlineData("Num/P Num/A Num/G Num/E SearchWindow/Search", "SearchWindow/Window", new[] { 20, 21, 21 })]
     public void DraggingToTheEndLoadsTheNextPageUntilTheLast(string taps, string window, int[] rows)
     {
+        Harness.Boot();
         for (int i = 1; i <= 21; i++)
             Store.Songs[900 + i] = new JsonObject { ["songId"] = 900 + i, ["songName"] = "Page Beat " + i, ["difficulty"] = 5, ["level"] = 0 };
         try
         {
-            Harness.Boot();
             Harness.Login();
             Harness.Do("tap MainWindow/Btn/14");
             Harness.Until(() => Rows("MagicLibraryWindow/SongWindow/grid").Length == 2);

@@ -34,14 +34,18 @@ public static class Harness
             StandInServer.Program.Start(Port, SocketPort);
             serverUp = true;
         }
-        // The server's state back to its data set (users, plays, sessions), so no test sees another's.
+        // A fresh tablet starts a new test: the server's state goes back to its data set (users,
+        // plays, sessions), so no test sees another's. A restart of the same tablet keeps it.
         lock (StandInServer.Store.Gate)
         {
-            StandInServer.Store.Plays.Clear();
-            StandInServer.Store.Users.Clear();
-            StandInServer.Store.Sessions.Clear();
-            StandInServer.Store.Songs.Clear();
-            StandInServer.Store.Load(StandInServer.Program.FindData());
+            if (root == null)
+            {
+                StandInServer.Store.Plays.Clear();
+                StandInServer.Store.Users.Clear();
+                StandInServer.Store.Sessions.Clear();
+                StandInServer.Store.Songs.Clear();
+                StandInServer.Store.Load(StandInServer.Program.FindData());
+            }
         }
         StandInServer.Store.ApkVersion = apkVersion;
         Engine.Reset();
