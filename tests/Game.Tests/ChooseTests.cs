@@ -134,28 +134,20 @@ public class ChooseTests
         Harness.Boot();
         for (int i = 1; i <= 21; i++)
             Store.Songs[900 + i] = new JsonObject { ["songId"] = 900 + i, ["songName"] = "Page Beat " + i, ["difficulty"] = 5, ["level"] = 0 };
-        try
+        Harness.Login();
+        Harness.Do("tap MainWindow/Btn/14");
+        Harness.Until(() => Rows("MagicLibraryWindow/SongWindow/grid").Length == 2);
+        if (window.StartsWith("Search"))
+            Harness.Do("tap MagicLibraryWindow/Btn_Serach");
+        foreach (string tap in taps.Split(' '))
+            Harness.Do("tap " + tap);
+        foreach (int count in rows)
         {
-            Harness.Login();
-            Harness.Do("tap MainWindow/Btn/14");
-            Harness.Until(() => Rows("MagicLibraryWindow/SongWindow/grid").Length == 2);
-            if (window.StartsWith("Search"))
-                Harness.Do("tap MagicLibraryWindow/Btn_Serach");
-            foreach (string tap in taps.Split(' '))
-                Harness.Do("tap " + tap);
-            foreach (int count in rows)
-            {
-                Harness.Until(() => Rows(window + "/grid").Length == count);
-                Harness.Frames(20);
-                Assert.Equal(count, Rows(window + "/grid").Distinct().Count());
-                Program.Find(window + "/bar").GetComponent<Scrollbar>().value = 0;
-                ExecuteEvents.Execute(Program.Find(window), new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
-            }
-        }
-        finally
-        {
-            for (int i = 1; i <= 21; i++)
-                Store.Songs.Remove(900 + i);
+            Harness.Until(() => Rows(window + "/grid").Length == count);
+            Harness.Frames(20);
+            Assert.Equal(count, Rows(window + "/grid").Distinct().Count());
+            Program.Find(window + "/bar").GetComponent<Scrollbar>().value = 0;
+            ExecuteEvents.Execute(Program.Find(window), new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
         }
     }
 
@@ -260,14 +252,9 @@ public class ChooseTests
         }
     }
 
-    /// <summary>Leaves the account unpaid (no coins, no VIP), then credits it with the given coins.</summary>
+    /// <summary>Credits the account (unpaid after a fresh boot) with the given coins.</summary>
     private static void Pay(int coins)
     {
-        lock (Store.Gate)
-        {
-            Store.Users[Account].Coins = 0;
-            Store.Users[Account].VipUntil = DateTime.MinValue;
-        }
         if (coins > 0)
             Harness.Credit(Account, coins, 0, 0);
     }

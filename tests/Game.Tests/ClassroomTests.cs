@@ -121,30 +121,21 @@ public class ClassroomTests : IDisposable
         lock (Store.Gate)
             for (int i = 0; i < 11; i++)
                 classes.Add(new JsonObject { ["classNumber"] = "2000" + i, ["teacherName"] = "T" + i, ["teacherToken"] = "t" + i, ["members"] = new JsonArray(Me) });
-        try
+        OpenList();
+        Harness.Frames(10);
+        Assert.Equal(10, Rows("JoinClassRoomWindow/Window/grid").Count);
+        GameObject window = Program.Find("JoinClassRoomWindow/Window");
+        for (int drag = 0; drag < 2; drag++)
         {
-            OpenList();
-            Harness.Frames(10);
-            Assert.Equal(10, Rows("JoinClassRoomWindow/Window/grid").Count);
-            GameObject window = Program.Find("JoinClassRoomWindow/Window");
-            for (int drag = 0; drag < 2; drag++)
-            {
-                Program.Find("JoinClassRoomWindow/Scrollbar").GetComponent<Scrollbar>().value = 0;
-                ExecuteEvents.Execute(window, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
-                Harness.Until(() => Rows("JoinClassRoomWindow/Window/grid").Count == before + 11);
-                Harness.Frames(20);
-            }
-            Assert.Contains("&page=2&", Log());
-            Assert.DoesNotContain("&page=3&", Log());
-            Harness.Do("tap JoinClassRoomWindow/Refresh");
-            Harness.Until(() => Rows("JoinClassRoomWindow/Window/grid").Count == 10);
+            Program.Find("JoinClassRoomWindow/Scrollbar").GetComponent<Scrollbar>().value = 0;
+            ExecuteEvents.Execute(window, new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+            Harness.Until(() => Rows("JoinClassRoomWindow/Window/grid").Count == before + 11);
+            Harness.Frames(20);
         }
-        finally
-        {
-            lock (Store.Gate)
-                while (classes.Count > before)
-                    classes.RemoveAt(classes.Count - 1);
-        }
+        Assert.Contains("&page=2&", Log());
+        Assert.DoesNotContain("&page=3&", Log());
+        Harness.Do("tap JoinClassRoomWindow/Refresh");
+        Harness.Until(() => Rows("JoinClassRoomWindow/Window/grid").Count == 10);
     }
 
     [Fact]

@@ -12,19 +12,15 @@ public class HomeworkTests
 {
     const string Account = "13800000000";
 
-    // Boots; the server keeps its state across tests, so the student starts each test unpaid and with only
-    // the given homework songs done.
+    // Boots (the server back to its data set) with only the given homework songs done.
     static User Fresh(params string[] done)
     {
         Harness.Boot();
         lock (Store.Gate)
         {
             User u = Store.Users[Account];
-            u.Coins = 0;
-            u.VipUntil = DateTime.MinValue;
             u.HomeworkDone.Clear();
             u.HomeworkDone.UnionWith(done);
-            Store.Plays.RemoveAll(p => p.Kind == "homework" && p.Account == Account);
             return u;
         }
     }
@@ -95,24 +91,13 @@ public class HomeworkTests
             classes.Add(new JsonObject { ["classNumber"] = "3000" + i, ["teacherName"] = "T", ["teacherToken"] = "t" + i, ["members"] = new JsonArray(Account) });
             homework.Add(new JsonObject { ["classNumber"] = "3000" + i, ["completedTime"] = "2099-01-01", ["homeworkDescribe"] = "", ["songs"] = new JsonArray(new JsonObject { ["songId"] = 201, ["songToken"] = "t" + i, ["studyMode"] = 2, ["condition"] = 1, ["conditionNumber"] = 1, ["speed"] = 90 }) });
         }
-        try
-        {
-            OpenList();
-            Assert.Equal(10, Grid("HomeworkWindow").childCount);
-            DragToBottom("HomeworkWindow");
-            Harness.Until(() => Grid("HomeworkWindow").childCount == 12);
-            Assert.Equal("yes", Sprite("19163/complete"));
-            Assert.Equal("qi", Sprite("19164/complete"));
-            Assert.Equal("no", Sprite("30000/complete"));
-        }
-        finally
-        {
-            for (int i = 0; i < 10; i++)
-            {
-                classes.RemoveAt(classes.Count - 1);
-                homework.RemoveAt(homework.Count - 1);
-            }
-        }
+        OpenList();
+        Assert.Equal(10, Grid("HomeworkWindow").childCount);
+        DragToBottom("HomeworkWindow");
+        Harness.Until(() => Grid("HomeworkWindow").childCount == 12);
+        Assert.Equal("yes", Sprite("19163/complete"));
+        Assert.Equal("qi", Sprite("19164/complete"));
+        Assert.Equal("no", Sprite("30000/complete"));
     }
 
     [Fact]

@@ -11,7 +11,6 @@ using Xunit;
 public class VideoTests : IDisposable
 {
     const string Account = "13800000000";
-    int coinsBefore = -1;
 
     public VideoTests()
     {
@@ -22,16 +21,12 @@ public class VideoTests : IDisposable
     public void Dispose()
     {
         VideoPlayer.DefaultLength = 10;
-        if (coinsBefore >= 0)
-            Coins(coinsBefore);
     }
 
-    /// <summary>Sets the account's practice coins through the server's credit call; Dispose puts them back.</summary>
+    /// <summary>Sets the account's practice coins through the server's credit call.</summary>
     void Coins(int coins)
     {
-        int now = Store.Users[Account].Coins;
-        coinsBefore = coinsBefore < 0 ? now : coinsBefore;
-        Harness.Credit(Account, coins - now, 0, 0);
+        Harness.Credit(Account, coins - Store.Users[Account].Coins, 0, 0);
     }
 
     static VideoPlayer Player
