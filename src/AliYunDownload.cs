@@ -105,17 +105,9 @@ public class AliYunDownload : Singleton<AliYunDownload>
             HashSet<string> videos = new HashSet<string>();
             ReadManifest(new XmlFile(new MemoryStream(data)), order, files, videos);
             Dictionary<string, string> local = new Dictionary<string, string>();
-            try
+            if (File.Exists(LocalVersionPath))
             {
-                if (File.Exists(LocalVersionPath))
-                {
-                    ReadManifest(new XmlFile(LocalVersionPath), new List<string>(), local, null);
-                }
-            }
-            catch (XmlException)
-            {
-                // An unreadable local copy counts as no file fetched yet.
-                local.Clear();
+                ReadManifest(new XmlFile(LocalVersionPath), new List<string>(), local, null);
             }
             remoteOrder = order;
             remoteFiles = files;
@@ -253,8 +245,7 @@ public class AliYunDownload : Singleton<AliYunDownload>
     {
         string path = LocalPath(name);
         Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllBytes(path + ".part", data);
-        File.Move(path + ".part", path, true);
+        File.WriteAllBytes(path, data);
         string version;
         if (!remoteFiles.TryGetValue(name, out version))
         {

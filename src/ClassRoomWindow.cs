@@ -87,7 +87,7 @@ public class ClassRoomWindow : BaseUIWindow
                 GO.transform.Find("name").GetComponent<Text>().text = Singleton<GameManager>.Instance.studentClassState[i].name;
                 string account = Singleton<GameManager>.Instance.studentClassState[i].account;
                 // Masks the account by length: "12" becomes "**", "1234" becomes "12**", "1234567"
-                // becomes "1***567", "13812345678" becomes "1381***5678".
+                // becomes "1***567", "13812345678" becomes "138****5678".
                 if (account.Length < 3)
                 {
                     account = "**";
@@ -102,7 +102,7 @@ public class ClassRoomWindow : BaseUIWindow
                 }
                 else
                 {
-                    account = account.Substring(0, 4) + "***" + account.Substring(7);
+                    account = account.Substring(0, 3) + "****" + account.Substring(7);
                 }
                 GO.transform.Find("phone").GetComponent<Text>().text = account;
                 Image image = GO.transform.Find("state").GetComponent<Image>();

@@ -50,7 +50,6 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
             AndroidInterface.GetInstance().OpenMidiDevice();
         }
         _Mode = Singleton<MusicGameManager>.Instance.MGMode;
-        Singleton<MusicGameManager>.Instance.Init(transform);
         canvas.Add(EGameMode.FruitMode, FruitCanvas);
         canvas.Add(EGameMode.AnimalMode, AnimalCanvas);
         canvas.Add(EGameMode.ProMode, ProCanvas);

@@ -141,8 +141,8 @@ public class GameNet
             while (ReadFull(net, head))
             {
                 int length = BinaryPrimitives.ReadInt32LittleEndian(head);
-                byte[] body = new byte[Math.Max(length, 0)];
-                if (length < 0 || !ReadFull(net, body))
+                byte[] body = new byte[length];
+                if (!ReadFull(net, body))
                 {
                     break;
                 }

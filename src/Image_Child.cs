@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 按钮状态图片: the normal and disabled sprites of a button; ChangeImage shows one on its Image.
+/// The normal and disabled sprites of a button; ChangeImage shows one on its Image.
 /// </summary>
 public class Image_Child : MonoBehaviour
 {

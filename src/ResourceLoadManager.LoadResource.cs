@@ -1,7 +1,5 @@
 using UnityEngine;
 
-// 资源加载：先查缓存，再从 Resources 或 AssetBundle 取
-
 public partial class ResourceLoadManager
 {
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// 资源加载: sprites for the button image helpers in GameObjectExtension, handed back with their path.
+/// Sprites for the button image helpers in GameObjectExtension, handed back with their path.
 /// </summary>
 public static class ResourceManager
 {

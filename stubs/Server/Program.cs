@@ -26,7 +26,7 @@ namespace StandInServer
         public static int Main(string[] args)
         {
             int port = 8089, socketPort = 9999;
-            string apkVersion = "1.0.0", data = null, midiDir = null;
+            string apkVersion = "1.0.0", data = null;
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
@@ -35,9 +35,8 @@ namespace StandInServer
                     case "--socket-port": socketPort = int.Parse(args[i + 1]); break;
                     case "--apk-version": apkVersion = args[i + 1]; break;
                     case "--data": data = args[i + 1]; break;
-                    case "--make-midi": midiDir = args[i + 1]; break;
                     default:
-                        Console.Error.WriteLine("usage: Server [--port N] [--socket-port N] [--apk-version X] [--data DIR] [--make-midi DIR]");
+                        Console.Error.WriteLine("usage: Server [--port N] [--socket-port N] [--apk-version X] [--data DIR]");
                         return 2;
                 }
             }
@@ -49,11 +48,6 @@ namespace StandInServer
             }
             Store.Load(data);
             Store.ApkVersion = apkVersion;
-            if (midiDir != null)
-            {
-                Midi.Write(midiDir);
-                return 0;
-            }
 
             Start(port, socketPort);
             Console.WriteLine("stand-in server: http://127.0.0.1:" + port + "/ (data " + data + "), classroom 127.0.0.1:" + socketPort + ", apkVersion " + apkVersion);

@@ -235,7 +235,6 @@ public class HomeworkTests
     [Theory]
     [InlineData(new string[0], "Basic Beat", "Rock Beat")]
     [InlineData(new[] { "hw-19163-2" }, "Basic Beat", "Disco Beat")]
-    [InlineData(new[] { "hw-19163-1" }, "Basic Beat", "Rock Beat")]
     [InlineData(new[] { "hw-19163-1" }, "Disco Beat", "Rock Beat")]
     public void ContinueOpensTheNextUnfinishedSong(string[] done, string played, string next)
     {

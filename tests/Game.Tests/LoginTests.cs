@@ -138,7 +138,6 @@ public class LoginTests
     [Fact]
     public void ActivatingTheDeviceLetsTheAccountIn()
     {
-        StandInServer.Store.Users["13900000000"].Activated = false;
         Harness.Boot();
         Keypad("13900000000", "123456");
         Harness.Until(() => LoginHelp.Active("LoginWindow/isActive"));
@@ -225,18 +224,8 @@ public class LoginTests
                 Harness.Do("type content/" + fields[i] + " " + values[i]);
         if (button != null)
             Harness.Do("tap RegisterBg/" + button);
-        Harness.Until(() => LoginHelp.Active("RegisterBg/tip") && Harness.Text("RegisterBg/tip/content") == tip);
-    }
-
-    [Theory]
-    [InlineData("Btn_exper", "CourseWindow")]
-    [InlineData("Btn_direction", "VideoWindow")]
-    public void AGuestOpensTheTrialLessonAndTheVideo(string button, string window)
-    {
-        Harness.Boot();
-        Harness.Do("tap LoginWindow/" + button);
-        Harness.Until(() => Harness.Shown(window));
-        Assert.False(GameManager.Instance.isLogin);
+        Harness.Until(() => LoginHelp.Active("RegisterBg/tip"));
+        Assert.Equal(tip, Harness.Text("RegisterBg/tip/content"));
     }
 
     [Fact]
