@@ -229,6 +229,7 @@ public class AnimalGameWindow : BaseUIWindow
         }
         song.text = string.Empty;
         exitTip.Hide();
+        Singleton<GameManager>.Instance.isOneMore = false;
         CloseUIWindow();
         OpenUIWindow(WindowName.JoinClassRoomWindow.ToString());
         MusicGameNet.GetInstance().EnterOrQuitClassRoom(Singleton<GameManager>.Instance.classRoomInfo.classNumber, 2, GameInterface.GetInstance().QuitClassRoom);
@@ -382,9 +383,6 @@ public class AnimalGameWindow : BaseUIWindow
         // Game_GetScore counts perfect hits and is the score submitted at the song's end.
         AboutMidi.Game_GetScore++;
         PerfectComboCheck();
-        // SongProgressBar runs after the combo update because it may end the song. The final hit
-        // must already be counted when results are submitted.
-        SongProgressBar();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             ImageFadeEffect(List_ComboImage[i]);
@@ -392,6 +390,9 @@ public class AnimalGameWindow : BaseUIWindow
         MacroMethod.SetTextNumber(AboutMidi.GameOve_PerfectCount, perfect, 4);
         //飞金币
         CreateGoldCoinObj(AboutMidi.MidiObj_EndPos[sign].GetComponent<RectTransform>().anchoredPosition.x);
+        // SongProgressBar runs after the combo update because it may end the song. The final hit
+        // must already be counted when results are submitted.
+        SongProgressBar();
         if (MacroPara.isMission)
         {
             MsgDispatcher.SendEvent(this, WindowName.MissionHeadWindow, "ShowPerfect", null);

@@ -455,8 +455,7 @@ public class CertificateWindow : BaseUIWindow
 
 
     /// <summary>
-    /// The type parameter is not read; the layout follows temp.type. engGender is not set here, so
-    /// it keeps the text set when the server data was filled.
+    /// The type parameter is not read; the layout follows temp.type.
     /// </summary>
     void ShowChooseContent(int type, CertificateInfo temp)
     {
@@ -466,6 +465,7 @@ public class CertificateWindow : BaseUIWindow
         gender.text = GameManager.Instance.userInfo.sex;
         engName.text = GameManager.Instance.userInfo.englishName;
         MacroMethod.CheckName(engName, 106, GameManager.Instance.userInfo.englishName);
+        engGender.text = GameManager.Instance.userInfo.englishSex;
 
         timer.text = temp.getDate;
         number.text = temp.certificateNumber;

@@ -205,6 +205,7 @@ public class FruitGameWindow : BaseUIWindow
         }
         song.text = string.Empty;
         exitTip.Hide();
+        Singleton<GameManager>.Instance.isOneMore = false;
         CloseUIWindow();
         OpenUIWindow(WindowName.JoinClassRoomWindow.ToString());
         // The quit request is sent after this window is closed and the classroom window is opened,
@@ -386,8 +387,6 @@ public class FruitGameWindow : BaseUIWindow
         AboutMidi.Game_GetScore += 1;
         //连击数量相关显示
         PerfectComboCheck();
-        //歌曲打击进度条
-        SongProgressBar();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             ImageFadeEffect(List_ComboImage[i]);
@@ -396,6 +395,8 @@ public class FruitGameWindow : BaseUIWindow
         // The coin flies toward the x position of the end point for the hit lane, so sign must be
         // a valid lane index 0 to 8.
         CreateGoldCoinObj(AboutMidi.MidiObj_EndPos[sign].GetComponent<RectTransform>().anchoredPosition.x);
+        //歌曲打击进度条
+        SongProgressBar();
         if (MacroPara.isMission)
         {
             MsgDispatcher.SendEvent(this, WindowName.MissionHeadWindow, "ShowPerfect", null);

@@ -261,6 +261,7 @@ public class HandGameWindow : BaseUIWindow
         }
         song.text = string.Empty;
         exitTip.Hide();
+        GameManager.Instance.isOneMore = false;
         CloseUIWindow();
         OpenUIWindow(WindowName.JoinClassRoomWindow.ToString());
         // The mode argument 2 is passed to EnterOrQuitClassRoom with the QuitClassRoom callback.
@@ -392,7 +393,6 @@ public class HandGameWindow : BaseUIWindow
     {
         AboutMidi.Game_GetScore++;
         PerfectComboCheck();
-        SongProgressBar();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             ImageFadeEffect(List_ComboImage[i]);
@@ -401,6 +401,7 @@ public class HandGameWindow : BaseUIWindow
         // A coin is spawned at the X of the note's end position. The sign argument must be a valid
         // index into MidiObj_EndPos.
         CreateGoldCoinObj(AboutMidi.MidiObj_EndPos[sign].GetComponent<RectTransform>().anchoredPosition.x);
+        SongProgressBar();
     }
 
     public void MissHit()

@@ -233,6 +233,7 @@ public class ProGameWindow : BaseUIWindow
         }
         song.text = string.Empty;
         exitTip.Hide();
+        Singleton<GameManager>.Instance.isOneMore = false;
         // This window is closed before the classroom join window opens, and then the server is
         // told to quit the class room (action 2).
         CloseUIWindow();

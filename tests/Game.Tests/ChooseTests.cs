@@ -112,6 +112,10 @@ public class ChooseTests
         Harness.Login();
         Pay(1);
         Harness.Do("tap MainWindow/Btn/14");
+        // A song picked in the library first (120 bpm) leaves its tempo behind.
+        Harness.Until(() => Rows("MagicLibraryWindow/SongWindow/grid").Contains("March Beat"));
+        Harness.Do("tap grid/March Beat");
+        Harness.Until(() => UnityMidi.MidiPlayer.GetInstance().Tempo == 120);
         Harness.Do("tap MagicLibraryWindow/Btn_Serach");
         Harness.Do("tap SearchWindow/Text");
         foreach (string key in new[] { "R", "O", "X", "BACK", "C" })
@@ -124,6 +128,8 @@ public class ChooseTests
         Harness.Do("tap ModeBtn/hand");
         Harness.Until(() => Harness.Shown("LoadingWindow"));
         Assert.Equal(EGameMode.HandMode, MusicGameManager.Instance.MGMode);
+        Harness.Until(() => AboutMidi.List_MidiData.Count > 0);
+        Assert.Equal(100, AboutMidi.List_MidiData[0].speed);
     }
 
     [Theory]

@@ -144,7 +144,7 @@ public class ClassroomTests : IDisposable
         Join();
         Assert.Contains("received type 2: {\"token\":\"" + GameManager.Instance.userInfo.token + "\",\"classNumber\":\"19163\"", Log());
         Assert.Equal("19163", Harness.Text("ClassRoomWindow/ClassRoomNumber"));
-        Assert.Equal("1380***0000", Harness.Text("李小鼓/phone"));
+        Assert.Equal("138****0000", Harness.Text("李小鼓/phone"));
         Assert.Equal(new[] { "1", "1", "0" }, new[] { "AllStudent", "OnStudent", "ConnectStudent" }.Select(n => Harness.Text("ClassRoomWindow/" + n)));
     }
 
@@ -154,7 +154,7 @@ public class ClassroomTests : IDisposable
         Join();
         Receive(ReceiveMgsEnum.studentClassState, "[" + string.Join(",", new[] { "a:12:1", "b:1234:2", "c:1234567:1", "d:13812345678:3" }.Select(s => s.Split(':'))
             .Select(s => "{\"classNumber\":\"19163\",\"name\":\"" + s[0] + "\",\"account\":\"" + s[1] + "\",\"state\":" + s[2] + ",\"token\":\"x\"}")) + "]");
-        Assert.Equal(new[] { "**", "12**", "1***567", "1381***5678" }, new[] { "a", "b", "c", "d" }.Select(n => Harness.Text("grid/" + n + "/phone")));
+        Assert.Equal(new[] { "**", "12**", "1***567", "138****5678" }, new[] { "a", "b", "c", "d" }.Select(n => Harness.Text("grid/" + n + "/phone")));
         Assert.Equal(new[] { "4", "2", "1" }, new[] { "AllStudent", "OnStudent", "ConnectStudent" }.Select(n => Harness.Text("ClassRoomWindow/" + n)));
     }
 
@@ -277,6 +277,17 @@ public class ClassroomTests : IDisposable
         Harness.Until(() => Log().Contains("type=2&") && Log().Contains(Me + " left"));
         Assert.True(Harness.Shown("JoinClassRoomWindow"));
         Assert.False(GameManager.Instance.isOneMore);
+    }
+
+    [Fact]
+    public void LeavingTheClassFromTheGameStopsTheSong()
+    {
+        Join();
+        Song(4, "AnimalGameWindow");
+        Harness.Do("tap Game_Head/Exit");
+        Harness.Do("tap AnimalGameWindow/sure");
+        Harness.Until(() => Harness.Shown("JoinClassRoomWindow"));
+        Assert.Equal(EMidiState.Stop, AboutMidi.Midi_State);
     }
 
     [Fact]

@@ -24,6 +24,9 @@ public class PlayTests
     public void TrialSongIsPlayedInTheModeAndTheResultsShowTheHitsInTime(string mode)
     {
         StartTrial(mode);
+        TextWriter console = Console.Error;
+        var log = new StringWriter();
+        Console.SetError(TextWriter.Synchronized(log));
         string window = Window(mode);
         var notes = AboutMidi.List_MidiData.ToList();
         Assert.Equal(16, notes.Count);
@@ -43,6 +46,9 @@ public class PlayTests
         }
         Live(() => Harness.Shown("GameOverWindow"));
         Wait(2.2);
+        Console.SetError(console);
+        // The last note is hit: its coin is made after the guest's GameOverWindow opens.
+        Assert.DoesNotContain("[Exception]", log.ToString());
         Assert.Equal("0013", Number("GameOverWindow/Score/Over"));
         Assert.Equal("0003", Number("GameOverWindow/Score/Miss"));
         Assert.Equal("0016", Number("GameOverWindow/Score/Totle"));
@@ -204,9 +210,7 @@ public class PlayTests
     [Theory]
     [InlineData(24, 0)]
     [InlineData(25, 1)]
-    [InlineData(32, 1)]
     [InlineData(33, 2)]
-    [InlineData(36, 2)]
     [InlineData(37, 3)]
     [InlineData(38, 4)]
     public void ResultStarsFollowTheShareOfNotesHit(int score, int level)

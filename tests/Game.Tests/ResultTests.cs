@@ -85,6 +85,7 @@ public class ResultTests
         Assert.False(Run.Active("CertificateWindow/ProveImg"));
         Harness.Do("tap Prove/Btn_Pricatice");
         Assert.Equal(number, Harness.Text("ProveImg/number"));
+        Assert.Equal("Male", Harness.Text("ProveImg/englishGender"));
         Harness.Do("tap CertificateWindow/Btn_Big");
         Harness.Frames(40);
         Assert.True(Run.Active("CertificateWindow/Certificate"));
