@@ -11,8 +11,9 @@ using UnityEngine.UI;
 /// <summary>
 /// The start: does Unity's part and no more. Creates the scene's root object "GameStart", runs frames
 /// on the real clock and turns typed lines into touches, text input and drum hits:
-///   tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | network off|on | wait SECONDS | screen | quit
-/// PATH names an object by the last segments of its path, e.g. LoginWindow/Btn_Sure.
+///   tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | network off|on|data | wait SECONDS | screen | quit
+/// PATH names an object by the last segments of its path, e.g. LoginWindow/Btn_Sure. `--network off|data` starts
+/// the tablet with no network or on carrier data only.
 /// </summary>
 public static class Program
 {
@@ -28,6 +29,7 @@ public static class Program
             File.WriteAllText(ipFile, server + "\n" + server + "download/\n");
         }
         Engine.Init(root, System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"));
+        Engine.Network = Network(Arg(args, "--network", "on"));
         Start();
 
         var lines = new BlockingCollection<string>();
@@ -133,8 +135,7 @@ public static class Program
                     bar.GetComponent<Scrollbar>().value = value;
                 break;
             case "network":
-                // The tablet's Wi-Fi lost (off) or back (on).
-                Engine.Network = part[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                Engine.Network = Network(part[1]);
                 break;
             case "type":
                 InputField input = Find(part[1]).GetComponent<InputField>();
@@ -143,7 +144,7 @@ public static class Program
                 input.onEndEdit.Invoke(input.text);
                 break;
             default:
-                Console.WriteLine("? tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | network off|on | wait SECONDS | screen | quit");
+                Console.WriteLine("? tap PATH | drag PATH DX | slide PATH VALUE | type PATH TEXT | hit NOTE | network off|on|data | wait SECONDS | screen | quit");
                 break;
         }
         return DateTime.MinValue;
@@ -192,7 +193,7 @@ public static class Program
         }
     }
 
-    /// <summary>Prints the active windows, the texts shown in them and what can be tapped.</summary>
+    /// <summary>Prints the active windows, the texts shown in them, what can be tapped, toggles on/off, the pictures the code set and the other shown leaves.</summary>
     private static void Screen()
     {
         foreach (BaseUIWindow window in All().Select(t => Get<BaseUIWindow>(t)))
@@ -200,17 +201,28 @@ public static class Program
             if (window == null || !window.gameObject.activeInHierarchy)
                 continue;
             Console.WriteLine("[" + Name(window.transform) + "]");
+            var bare = new List<string>();
             foreach (Transform t in Below(window.transform))
             {
                 Text text = Get<Text>(t);
                 string digits = Digits(t);
-                if (text != null && !string.IsNullOrEmpty(text.text))
-                    Console.WriteLine("  " + Path(t, window.transform) + ": " + text.text);
-                else if (digits != null)
-                    Console.WriteLine("  " + Path(t, window.transform) + ": " + digits);
-                else if (Get<Selectable>(t) != null || Get<EventTriggerListener>(t) != null)
-                    Console.WriteLine("  " + Path(t, window.transform) + " (tap)");
+                string shown = text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text
+                    : digits != null ? ": " + digits
+                    : Get<Selectable>(t) != null || Get<EventTriggerListener>(t) != null ? " (tap)" : "";
+                if (Get<Toggle>(t) != null)
+                    shown += Get<Toggle>(t).isOn ? " [on]" : " [off]";
+                // A picture the code set: not the placeholder's own blank "sprite", nor a digit's (in its number).
+                Sprite sprite = Digits(t.parent) == null ? Get<Image>(t)?.sprite : null;
+                if (!string.IsNullOrEmpty(sprite?.name) && sprite.name != "sprite")
+                    shown += " [sprite " + sprite.name + "]";
+                if (shown != "")
+                    Console.WriteLine("  " + Path(t, window.transform) + shown);
+                else if (t.childCount == 0)
+                    bare.Add(Path(t, window.transform).Substring(Name(window.transform).Length + 1));
             }
+            // The shown leaves the code put nothing in (a prefab's own picture, a badge, a tip), on one line.
+            if (bare.Count > 0)
+                Console.WriteLine("  also shown: " + string.Join(", ", bare));
         }
         Console.WriteLine(".");
     }
@@ -253,6 +265,13 @@ public static class Program
     private static T Get<T>(Transform t)
     {
         return t.gameObject.GetComponents<T>().FirstOrDefault();
+    }
+
+    /// <summary>The tablet's Wi-Fi lost (off), back (on), or carrier data only (data).</summary>
+    private static NetworkReachability Network(string state)
+    {
+        return state == "off" ? NetworkReachability.NotReachable
+            : state == "data" ? NetworkReachability.ReachableViaCarrierDataNetwork : NetworkReachability.ReachableViaLocalAreaNetwork;
     }
 
     private static string Arg(string[] args, string name, string fallback)

@@ -144,25 +144,26 @@ namespace UnityEngine
             if (System.IO.File.Exists(view))
             {
                 // A line starting with "-" names a child saved inactive; "PATH:ToggleGroup", the toggles
-                // under PATH as one group there that may be all off.
-                List<Transform> groups = new List<Transform>();
+                // under PATH as one group there, as Unity makes it (one kept on), or one that may be all
+                // off with "PATH:ToggleGroup allowSwitchOff (why)".
+                List<UI.ToggleGroup> groups = new List<UI.ToggleGroup>();
                 foreach (string line in System.IO.File.ReadAllLines(view))
                 {
                     string child = line.Trim().TrimStart('-');
-                    if (child.EndsWith(":ToggleGroup"))
+                    int at = child.IndexOf(":ToggleGroup");
+                    if (at >= 0)
                     {
-                        groups.Add(go.transform.Find(child.Substring(0, child.Length - ":ToggleGroup".Length)));
+                        groups.Add(go.transform.Find(child.Substring(0, at)).gameObject.AddComponent<UI.ToggleGroup>());
+                        groups[groups.Count - 1].allowSwitchOff = child.Contains(" allowSwitchOff");
                     }
                     else if (child.Length > 0)
                     {
                         go.transform.Find(child).gameObject.SetActive(!line.Trim().StartsWith("-"));
                     }
                 }
-                foreach (Transform t in groups)
+                foreach (UI.ToggleGroup group in groups)
                 {
-                    UI.ToggleGroup group = t.gameObject.AddComponent<UI.ToggleGroup>();
-                    group.allowSwitchOff = true;
-                    foreach (Transform toggle in t)
+                    foreach (Transform toggle in group.transform)
                     {
                         toggle.GetComponent<UI.Toggle>().group = group;
                     }

@@ -122,6 +122,7 @@ public class HomeworkTests
         Fresh();
         OpenSongs("19164");
         Assert.Equal("guoqi", Sprite("HomeWorkSongWindow/Info/isFinish"));
+        Assert.False(Child("HomeWorkSongWindow", "Tips").activeSelf);
         Harness.Do("tap March Beat/start");
         Assert.True(Child("HomeWorkSongWindow", "Tips").activeSelf);
         Assert.False(Harness.Shown("HomeworkStartWindow"));
@@ -160,6 +161,8 @@ public class HomeworkTests
         OpenSongs("19163");
         Harness.Do("tap Basic Beat/start");
         Assert.Equal("090", Harness.Text("SpeedInfo/Speed/content/cont"));
+        // The steps are one choice: ten first, then the step.
+        Harness.Do("tap SpeedInfo/Number/ten");
         Harness.Do("tap SpeedInfo/Number/" + step);
         for (int i = 0; i < presses; i++)
             Harness.Do("tap SpeedInfo/Speed/" + button);
@@ -177,6 +180,7 @@ public class HomeworkTests
         Harness.Do("tap Basic Beat/start");
         Assert.False(Child("HomeworkStartWindow", "SpeedInfo").activeSelf);
         Assert.True(Child("HomeworkStartWindow", "Tip").activeSelf);
+        Assert.False(Child("HomeworkStartWindow", "Tips").activeSelf);
         Harness.Do("tap HomeworkStartWindow/Cancle");
         Assert.False(Harness.Shown("HomeworkStartWindow"));
         Harness.Do("tap Rock Beat/start");

@@ -72,7 +72,11 @@ public class MainMenuTests
         Harness.Login();
         Harness.Do("tap Title/Btn_Set");
         Harness.Do("tap SetBg/" + panel);
+        // One choice of its group: a second tap keeps it on, the others go off.
         Harness.Do("tap " + option);
+        Harness.Do("tap " + option);
+        Transform picked = Program.Find(option).transform;
+        Assert.All(picked.parent.Cast<Transform>(), t => Assert.Equal(t == picked, t.GetComponent<Toggle>().isOn));
         Harness.Boot(root: Harness.Root);
         Assert.Equal(value, typeof(VoiceSetInfo).GetField(setting).GetValue(GameManager.Instance.voiceSetInfo));
         if (setting == "BGM")
@@ -103,12 +107,17 @@ public class MainMenuTests
         Assert.False(LoginHelp.Active("Btn_Update/Update"));
         Assert.Equal("1", Harness.Text("Btn_Active/Active/num"));
         Harness.Do("tap Btn_Control/Btn_Active");
+        Assert.False(Program.Find("Btn_Control/Btn_Update").GetComponent<Toggle>().isOn);
         Harness.Until(() => LoginHelp.Active("grid/秋季打卡活动") && GameManager.Instance.activeNoticeDic.ContainsKey(2));
         Assert.Equal(GameManager.Instance.activeNoticeDic[2].Keys.Single(), Picture("cont/infoImg").sprite);
         Assert.False(LoginHelp.Active("Btn_Active/Active"));
+        Harness.Do("tap Btn_Control/Btn_Update");
         Harness.Do("tap NoticeWindow/Close");
         Assert.False(Harness.Shown("NoticeWindow"));
         Assert.False(LoginHelp.Active("Btn_Notice/count"));
+        // Closing switched both tabs off, so the next open loads its tab again.
+        Harness.Do("tap Title/Btn_Notice");
+        Harness.Until(() => LoginHelp.Active("cont/info") && Harness.Text("cont/info") == "新增课堂模式\n新增闯关与角色");
     }
 
     [Theory]

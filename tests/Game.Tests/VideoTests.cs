@@ -168,6 +168,7 @@ public class VideoTests : IDisposable
         OpenCourse("11");
         StartVideo("111");
         Assert.True(Active("BtnList"));
+        Assert.False(Active("BtnList/BigTime"));
         Harness.Frames(420);
         Assert.False(Active("BtnList"));
         Harness.Do("tap VideoWindow/VideoPlayer");
