@@ -273,7 +273,7 @@ public class ClassroomTests : IDisposable
         Harness.Do("tap ClassRoomWindow/Back");
         Assert.True(Harness.Shown("OneMoreTipWindow"));
         Assert.Equal("exit", Sprite("OneMoreTipWindow", "bg"));
-        Harness.Do("tap OneMoreTipWindow/sure");
+        Harness.Do("tap OneMoreTipWindow/Btn/sure");
         Harness.Until(() => Log().Contains("type=2&") && Log().Contains(Me + " left"));
         Assert.True(Harness.Shown("JoinClassRoomWindow"));
         Assert.False(GameManager.Instance.isOneMore);
@@ -285,7 +285,7 @@ public class ClassroomTests : IDisposable
         Join();
         Song(4, "AnimalGameWindow");
         Harness.Do("tap Game_Head/Exit");
-        Harness.Do("tap AnimalGameWindow/sure");
+        Harness.Do("tap ExitTip/sure");
         Harness.Until(() => Harness.Shown("JoinClassRoomWindow"));
         Assert.Equal(EMidiState.Stop, AboutMidi.Midi_State);
     }
