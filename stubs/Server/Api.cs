@@ -97,18 +97,27 @@ namespace StandInServer
                 ["englishSex"] = User.Str(u.D, "englishSex"), ["practiceCoin"] = u.Coins, ["gameCoin"] = u.GameCoins,
                 ["avatarURL"] = Store.Url("role/" + u.RoleInUse + ".png"), ["phone"] = User.Str(u.D, "phone"),
                 ["organization"] = User.Str(u.D, "organization"), ["organizationId"] = u.Org, ["city"] = User.Str(u.D, "city"),
-                ["birthday"] = User.Str(u.D, "birthday"), ["vipState"] = u.Vip ? 1 : 0,
-                ["vipTime"] = u.Vip ? u.VipUntil.ToString("yyyy-MM-dd") : "", ["vipResidueTime"] = u.VipDays, ["special"] = 0
+                ["birthday"] = User.Str(u.D, "birthday"), ["vipState"] = u.Vip ? 1 : Int(u.D, "vipState", 0),
+                ["vipTime"] = u.Vip ? u.VipUntil.ToString("yyyy-MM-dd") : User.Str(u.D, "vipTime"), ["vipResidueTime"] = u.VipDays,
+                ["special"] = Int(u.D, "special", 0)
             };
+        }
+
+        // A data set field, or the fallback when it has none (VIP state, special, song state and mode flags).
+        static int Int(JsonObject o, string key, int fallback)
+        {
+            return o[key] == null ? fallback : (int)o[key];
         }
 
         static JsonObject Song(int songId, int upLevelId, User u)
         {
+            JsonObject d = Store.Songs[songId];
             return new JsonObject
             {
                 ["upLevelId"] = upLevelId, ["songId"] = songId, ["songName"] = Store.SongName(songId),
                 ["isPass"] = u.Passed.Contains(Store.PassKey(upLevelId, songId)) ? "true" : "false", ["isCollect"] = u.Collects.Contains(songId) ? "true" : "false",
-                ["videoModeState"] = 1, ["fruitModeState"] = 1, ["professModeState"] = 1, ["animalModeState"] = 1, ["songState"] = 1
+                ["videoModeState"] = Int(d, "videoModeState", 1), ["fruitModeState"] = Int(d, "fruitModeState", 1),
+                ["professModeState"] = Int(d, "professModeState", 1), ["animalModeState"] = Int(d, "animalModeState", 1), ["songState"] = Int(d, "songState", 1)
             };
         }
 
@@ -341,8 +350,8 @@ namespace StandInServer
             {
                 if (f.I("state") == 0 || f.I("state") == 3)
                 {
-                    // state 3: the free experience songs.
-                    int state = f.I("state") == 3 ? 2 : Store.FeeState(u);
+                    // state 3: the free experience songs (level 6); elsewhere it pays as any start.
+                    int state = f.I("state") == 3 && f.I("upLevelId") == 6 ? 2 : Store.FeeState(u);
                     string id = "";
                     if (state != 0)
                     {
@@ -396,7 +405,7 @@ namespace StandInServer
                 return Ok(r);
             };
             user["androidCertificate/getUserCertificateInfo"] = (f, s, u) =>
-                Ok(new JsonObject { ["userCertificateInfo"] = new JsonArray(u.Certificates.Select(c => c.DeepClone()).ToArray()) });
+                Ok(new JsonObject { ["userCertificateInfo"] = new JsonArray(Certificates(u).Select(c => c.DeepClone()).ToArray()) });
             user["androidReportCard/getReportCard"] = (f, s, u) => Ok(new JsonObject { ["reportCardInfo"] = ReportCard(u) });
 
             // ---- notices ----
@@ -512,13 +521,21 @@ namespace StandInServer
                 c = new JsonObject
                 {
                     ["certificateId"] = id, ["getTime"] = Time(now), ["getDate"] = now.ToString("yyyy-MM-dd"),
-                    ["certificateName"] = (string)grade[side]["certificateName"],
+                    ["certificateName"] = (string)grade["certificateName"],
                     ["certificateNumber"] = "LB" + now.ToString("yyyy") + u.Account.Substring(Math.Max(0, u.Account.Length - 4)) + id.PadLeft(3, '0'),
                     ["certificateType"] = side == "base" ? 1 : 2, ["type"] = (int)grade["layout"]
                 };
                 u.Certificates.Add(c);
             }
             return c;
+        }
+
+        // The certificates of the exam levels done (the data set's passes too), grade by grade, each grade's
+        // two as a pair under one name, technique first: the client makes a row of each pair.
+        static List<JsonObject> Certificates(User u)
+        {
+            return Store.Data["exams"].AsObject().SelectMany(c => c.Value.AsArray()).SelectMany(g => new[] { "base", "song" }
+                .Where(side => LevelDone(u, (int)g[side]["examLevelId"])).Select(side => Certificate(u, g.AsObject(), side))).ToList();
         }
 
         static JsonObject ReportCard(User u)
@@ -540,7 +557,7 @@ namespace StandInServer
                 ["studyTime"] = (int)Math.Ceiling(plays.Sum(p => (p.End - p.Start).TotalMinutes)), ["practiceCount"] = plays.Count,
                 ["advanceCount"] = advance(u), ["pkCount"] = pk(u),
                 ["fullMarkSong"] = plays.Where(p => p.Total > 0 && p.Score >= p.Total).Select(p => p.SongId).Distinct().Count(),
-                ["integral"] = u.GameCoins, ["ipaCount"] = u.Certificates.Count
+                ["integral"] = u.GameCoins, ["ipaCount"] = Certificates(u).Count
             };
             Rank(Students().Where(x => x.Org == u.Org), u, practice, r, "organizationRank", "organizationPercent");
             Rank(Students(), u, practice, r, "countryRank", "countryPercent");

@@ -37,6 +37,7 @@ namespace StandInServer
             public TcpClient Tcp;
             public Stream S;
             public string Token = "", Name = "", Account = "", ClassNumber = "";
+            public bool Refused;
         }
 
         // DES-CBC, key = IV = UTF-8 of the client's FileTool.key, PKCS7, uppercase hex.
@@ -164,6 +165,10 @@ namespace StandInServer
                 c.ClassNumber = (string)p["classNumber"] ?? "";
                 Session s;
                 c.Account = Store.Sessions.TryGetValue(c.Token, out s) ? s.Account : c.Token;
+                if (Refuse(c))
+                {
+                    return;
+                }
                 if (current == null || current.ClassNumber != c.ClassNumber)
                 {
                     current = new ClassSession { ClassNumber = c.ClassNumber, Start = DateTime.Now };
@@ -187,6 +192,21 @@ namespace StandInServer
             }
         }
 
+        // Billing: an account that fails the HTTP endpoints' fee rule (Store.FeeState) is refused when it joins
+        // and when a round's song is sent: kickOutClass with payload 2 (TipStyle.noCoin).
+        static bool Refuse(Client c)
+        {
+            User u;
+            if (Store.Users.TryGetValue(c.Account, out u) && Store.FeeState(u) != 0)
+            {
+                return false;
+            }
+            Send(c, 8, "2");
+            c.Refused = true;
+            Console.WriteLine("[class] refused " + c.Account + " (no coins, no VIP): kickOutClass 2");
+            return true;
+        }
+
         static void Send(Client c, int type, string payload)
         {
             byte[] body = Encoding.UTF8.GetBytes(new JsonObject { ["type"] = type, ["info"] = Encrypt(payload) }.ToJsonString());
@@ -203,7 +223,7 @@ namespace StandInServer
 
         static IEnumerable<Client> Students()
         {
-            return clients.Where(c => c.Account != "").ToList();
+            return clients.Where(c => c.Account != "" && !c.Refused).ToList();
         }
 
         static void SendAll(int type, Func<Client, string> payload)
@@ -275,6 +295,10 @@ namespace StandInServer
                         ["index"] = ++songIndex, ["songId"] = songId, ["songName"] = round.SongName,
                         ["songSpeed"] = arg(3, (int)Store.Songs[songId]["bpm"]), ["studyType"] = arg(2, 2), ["isProfess"] = arg(4, 1)
                     }.ToJsonString();
+                    foreach (Client c in Students())
+                    {
+                        Refuse(c);
+                    }
                     SendAll(3, c => song);
                     break;
                 case "start":

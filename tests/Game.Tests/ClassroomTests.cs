@@ -27,6 +27,8 @@ public class ClassroomTests : IDisposable
         Console.SetOut(TextWriter.Synchronized(log));
         Harness.Boot();
         Teacher("endclass");
+        // The class server refuses an account that cannot pay (every account starts unpaid).
+        Harness.Credit(Me, 1, 0, 0);
         Harness.Login();
     }
 
@@ -172,6 +174,19 @@ public class ClassroomTests : IDisposable
         MusicGameNet.GetInstance().EnterOrQuitClassRoom("00000", 1, GameInterface.GetInstance().EnterClassRoom);
         Harness.Until(() => Harness.Shown("OneMoreTipWindow"));
         Assert.Equal("end", Sprite("OneMoreTipWindow", "bg"));
+    }
+
+    [Fact]
+    public void AnUnpaidStudentIsRefusedWithTheNoCoinTip()
+    {
+        Harness.Boot();
+        Harness.Login();
+        OpenList();
+        Harness.Do("tap 王老师/join");
+        Harness.Until(() => Harness.Shown("OneMoreTipWindow") && Log().Contains(Me + " left"));
+        Assert.Equal("noCoin", Sprite("OneMoreTipWindow", "bg"));
+        Assert.Contains("refused " + Me, Log());
+        Assert.DoesNotContain("students: ", Log());
     }
 
     [Theory]

@@ -78,7 +78,7 @@ public class ResultTests
         Play("Rock Beat", notes => notes);
         OpenResults("Btn_Certificate");
         string number = (string)Run.User().Certificates[0]["certificateNumber"];
-        Harness.Until(() => Run.Active("grid/一级曲目证书"));
+        Harness.Until(() => Run.Active("grid/一级证书"));
         Assert.Equal(number, Harness.Text("ProveImg/number"));
         Harness.Do("tap Prove/Btn_Skill");
         Assert.True(Run.Active("CertificateWindow/noIpa"));
