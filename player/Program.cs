@@ -54,6 +54,7 @@ public static class Program
             else if (lines.IsCompleted)
                 break;
         }
+        Engine.ApplicationQuit();
         return 0;
     }
 

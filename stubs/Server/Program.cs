@@ -26,7 +26,7 @@ namespace StandInServer
         public static int Main(string[] args)
         {
             int port = 8089, socketPort = 9999;
-            string apkVersion = "1.0.0", data = null;
+            string apkVersion = "1.0.0";
             for (int i = 0; i + 1 < args.Length; i += 2)
             {
                 switch (args[i])
@@ -34,18 +34,12 @@ namespace StandInServer
                     case "--port": port = int.Parse(args[i + 1]); break;
                     case "--socket-port": socketPort = int.Parse(args[i + 1]); break;
                     case "--apk-version": apkVersion = args[i + 1]; break;
-                    case "--data": data = args[i + 1]; break;
                     default:
-                        Console.Error.WriteLine("usage: Server [--port N] [--socket-port N] [--apk-version X] [--data DIR]");
+                        Console.Error.WriteLine("usage: Server [--port N] [--socket-port N] [--apk-version X]");
                         return 2;
                 }
             }
-            data = data ?? FindData();
-            if (data == null)
-            {
-                Console.Error.WriteLine("data.json not found: pass --data <stubs/Server folder>");
-                return 2;
-            }
+            string data = FindData();
             Store.Load(data);
             Store.ApkVersion = apkVersion;
 
@@ -175,26 +169,14 @@ namespace StandInServer
                 {
                     res.ContentType = type;
                     res.ContentLength64 = body.Length;
-                    if (c.Request.HttpMethod != "HEAD")
-                    {
-                        res.OutputStream.Write(body, 0, body.Length);
-                    }
+                    res.OutputStream.Write(body, 0, body.Length);
                 }
             }
             catch (Exception e)
             {
                 Console.WriteLine("[http] " + e.Message);
             }
-            finally
-            {
-                try
-                {
-                    res.Close();
-                }
-                catch (Exception)
-                {
-                }
-            }
+            res.Close();
         }
 
         // TEST-ONLY (see the top of this file).

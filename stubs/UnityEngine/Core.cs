@@ -72,11 +72,6 @@ namespace UnityEngine
             }
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target is Component ? ((Component)target).gameObject : null);
@@ -215,11 +210,6 @@ namespace UnityEngine
         {
             get { return m_Tag; }
             set { m_Tag = value; }
-        }
-
-        public bool CompareTag(string t)
-        {
-            return m_Tag == t;
         }
 
         public void SetActive(bool value)
@@ -459,11 +449,6 @@ namespace UnityEngine
         {
             get { return m_GO.tag; }
             set { m_GO.tag = value; }
-        }
-
-        public bool CompareTag(string t)
-        {
-            return m_GO.CompareTag(t);
         }
 
         public T GetComponent<T>()

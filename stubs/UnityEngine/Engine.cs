@@ -29,12 +29,6 @@ namespace UnityEngine
         // What each scene holds, built when it loads (the player fills it: scene files are not written).
         public static readonly Dictionary<int, Action> Scenes = new Dictionary<int, Action>();
 
-        // Debug.Log* lines go to stderr while this is true.
-        public static bool LogEnabled = true;
-
-        // Raised for every exception caught in a script callback, coroutine or event handler.
-        public static event Action<Exception> ExceptionThrown;
-
         public static void Init(string dataRoot, string streamingAssets)
         {
             string p = Path.Combine(Path.GetFullPath(dataRoot), "Android", "data", "com.lorbetra.drum", "files");
@@ -123,24 +117,14 @@ namespace UnityEngine
             EventSystems.EventSystem.Clear();
         }
 
-        // OnApplicationFocus(focus) / OnApplicationQuit() on every active script, as the OS events do.
-        public static void ApplicationFocus(bool focus)
-        {
-            Broadcast("OnApplicationFocus", focus);
-        }
-
+        // OnApplicationQuit() on every active script, as Unity sends it when the app quits.
         public static void ApplicationQuit()
-        {
-            Broadcast("OnApplicationQuit", null);
-        }
-
-        static void Broadcast(string method, object arg)
         {
             foreach (Behaviour b in s_Behaviours.ToArray())
             {
                 if (b.isActiveAndEnabled && !b.m_Destroyed)
                 {
-                    Send(b, method, arg);
+                    Send(b, "OnApplicationQuit", null);
                 }
             }
         }
@@ -323,17 +307,8 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Report(e);
+                Debug.LogException(e);
                 return null;
-            }
-        }
-
-        internal static void Report(Exception e)
-        {
-            Debug.LogException(e);
-            if (ExceptionThrown != null)
-            {
-                ExceptionThrown(e);
             }
         }
 
@@ -891,7 +866,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Engine.Report(e);
+                    Debug.LogException(e);
                     more = false;
                 }
                 if (!more)
@@ -989,7 +964,7 @@ namespace UnityEngine
                 }
                 catch (Exception e)
                 {
-                    Engine.Report(e);
+                    Debug.LogException(e);
                 }
             }
         }

@@ -24,15 +24,6 @@ namespace UnityEngine.Events
                 m_Listeners.Add(d);
             }
         }
-
-        internal void Remove(Delegate d)
-        {
-            int i = m_Listeners.LastIndexOf(d);
-            if (i >= 0)
-            {
-                m_Listeners.RemoveAt(i);
-            }
-        }
     }
 
     [Serializable]
@@ -41,11 +32,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction call)
-        {
-            Remove(call);
         }
 
         public void Invoke()
@@ -63,11 +49,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            Remove(call);
         }
 
         public void Invoke(T0 arg0)

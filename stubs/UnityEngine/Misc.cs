@@ -54,11 +54,8 @@ namespace UnityEngine
     {
         static void Write(string kind, object message)
         {
-            if (Engine.LogEnabled)
-            {
-                string s = message == null ? "Null" : message.ToString();
-                Console.Error.WriteLine(kind + s.Replace("\r", "").Replace("\n", " | "));
-            }
+            string s = message == null ? "Null" : message.ToString();
+            Console.Error.WriteLine(kind + s.Replace("\r", "").Replace("\n", " | "));
         }
 
         public static void Log(object message)
@@ -289,10 +286,6 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y)
-        {
-            return x >= 0 && y >= 0 && x < width && y < height ? m_Pixels[y * width + x] : Color.clear;
-        }
 
         public void Apply()
         {

@@ -28,7 +28,6 @@ namespace UnityEngine.Video
 
         public bool sendFrameReadyEvents { get; set; }
 
-        public bool isLooping { get; set; }
 
         public bool isPrepared { get; private set; }
 
@@ -149,16 +148,8 @@ namespace UnityEngine.Video
             double now = startPos + Time.unscaledTime - startStamp;
             if (now >= length)
             {
-                if (isLooping)
-                {
-                    startPos = now % length;
-                    startStamp = Time.unscaledTime;
-                }
-                else
-                {
-                    startPos = length;
-                    playing = false;
-                }
+                startPos = length;
+                playing = false;
                 loopPointReached?.Invoke(this);
                 return;
             }

@@ -37,7 +37,7 @@ public class ChooseTests
         Harness.Login();
         Pay(coins);
         Harness.Do("tap MainWindow/Btn/102");
-        Harness.Until(() => Has("content/10211"));
+        Harness.Until(() => Harness.Active("content/10211"));
         Assert.True(Program.Find("LessonWindow/MagBg").activeSelf);
         Harness.Do("tap content/10211");
         Harness.Until(() => Rows("CourseWindow/window/grid").Length == 2);
@@ -56,7 +56,7 @@ public class ChooseTests
         Harness.Boot();
         Harness.Login();
         Harness.Do("tap MainWindow/Btn/103");
-        Harness.Until(() => Has("content/10312"));
+        Harness.Until(() => Harness.Active("content/10312"));
         Assert.True(Program.Find("LessonWindow/FunBg").activeSelf);
         Harness.Do("tap content/10312");
         Assert.True(Harness.Shown("LessonTipWindow"));
@@ -79,7 +79,7 @@ public class ChooseTests
             Harness.Login();
         foreach (string tap in taps.Split(' '))
         {
-            Harness.Until(() => Has(tap));
+            Harness.Until(() => Harness.Active(tap));
             Harness.Do("tap " + tap);
         }
         Harness.Until(() => Harness.Shown("CourseWindow"));
@@ -163,7 +163,7 @@ public class ChooseTests
         Harness.Boot();
         Harness.Login();
         Harness.Do("tap MainWindow/Btn/14");
-        Harness.Until(() => Has("grid/March Beat"));
+        Harness.Until(() => Harness.Active("grid/March Beat"));
         Harness.Do("tap grid/March Beat/collect");
         Harness.Until(() => Harness.Shown("CollectTipWindow"));
         Assert.Contains(204, Store.Users[Account].Collects);
@@ -244,18 +244,6 @@ public class ChooseTests
         Sprite[] digits = MusicGameManager.Instance.GameOverNumber;
         return string.Concat(new[] { "hundres", "decade", "theunit" }.Select(d =>
             Array.IndexOf(digits, Program.Find("speed/num/" + d).GetComponent<Image>().sprite)));
-    }
-
-    private static bool Has(string path)
-    {
-        try
-        {
-            return Program.Find(path) != null;
-        }
-        catch (ArgumentException)
-        {
-            return false;
-        }
     }
 
     /// <summary>Credits the account (unpaid after a fresh boot) with the given coins.</summary>

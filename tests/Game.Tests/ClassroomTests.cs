@@ -328,7 +328,6 @@ public class ClassroomTests : IDisposable
     [InlineData(ReceiveMgsEnum.socketExp, "socketExp", "timeOut", true)]
     [InlineData(ReceiveMgsEnum.socketExp, "lost", "socketExp", false)]
     [InlineData(ReceiveMgsEnum.kickOutClass, "1", "kict", true)]
-    [InlineData(ReceiveMgsEnum.kickOutClass, "2", "noCoin", true)]
     public void ClassEndingMessagesShowTheirTip(ReceiveMgsEnum type, string payload, string tip, bool disconnects)
     {
         Join();

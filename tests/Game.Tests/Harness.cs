@@ -59,6 +59,19 @@ public static class Harness
         Until(() => Shown("LoginWindow") || Shown("StartWindow") && apkVersion != "1.0.0");
     }
 
+    /// <summary>Whether the object at PATH exists and is shown.</summary>
+    public static bool Active(string path)
+    {
+        try
+        {
+            return Program.Find(path) != null;
+        }
+        catch (ArgumentException)
+        {
+            return false;
+        }
+    }
+
     /// <summary>Logs in with the keypad as a player would and waits for the main menu.</summary>
     public static void Login(string account = "13800000000", string password = "123456")
     {

@@ -41,18 +41,6 @@ public static class LoginHelp
         Harness.Frames(15);
     }
 
-    /// <summary>The stand-in's login reply for this tablet, with the VIP state the stand-in does not produce.</summary>
-    public static void LoginWithVip(string account, int vipState, int days)
-    {
-        JsonData reply = Post("android/login", "userAccount", account, "passWord", "123456",
-            "deviceUniqueIdentifier", MusicGameNet.GetInstance(null).deviceUniqueIdentifier);
-        reply["userInfo"]["vipState"] = vipState;
-        reply["userInfo"]["vipResidueTime"] = days;
-        Reply("LoginServer", reply);
-        Harness.Until(() => Harness.Shown("MainWindow"));
-        Harness.Frames(30);
-    }
-
     /// <summary>The picture of the tip on screen (TipsWindow), or null.</summary>
     public static string Tip()
     {
@@ -71,18 +59,6 @@ public static class LoginHelp
         {
             Harness.Frames(1);
             System.Threading.Thread.Sleep(5);
-        }
-    }
-
-    public static bool Active(string path)
-    {
-        try
-        {
-            return Program.Find(path) != null;
-        }
-        catch (ArgumentException)
-        {
-            return false;
         }
     }
 }
@@ -140,11 +116,11 @@ public class LoginTests
     {
         Harness.Boot();
         Keypad("13900000000", "123456");
-        Harness.Until(() => LoginHelp.Active("LoginWindow/isActive"));
+        Harness.Until(() => Harness.Active("LoginWindow/isActive"));
         Assert.Equal("王小棒", Harness.Text("isActive/name"));
         Harness.Do("tap isActive/sure");
         Harness.Until(() => LoginHelp.Tip() == "success");
-        Assert.False(LoginHelp.Active("LoginWindow/isActive"));
+        Assert.False(Harness.Active("LoginWindow/isActive"));
         Harness.Do("tap LoginWindow/Btn_Sure");
         Harness.Until(() => Harness.Shown("MainWindow"));
     }
@@ -168,7 +144,7 @@ public class LoginTests
         Harness.Login();
         Harness.Boot(root: Harness.Root);
         Harness.Do("tap AutomaticLogin/SwitchAccount");
-        Assert.False(LoginHelp.Active("LoginWindow/AutomaticLogin"));
+        Assert.False(Harness.Active("LoginWindow/AutomaticLogin"));
         Harness.Type(other);
         Harness.Do("tap LoginBg/Password");
         Harness.Type("123456");
@@ -184,22 +160,22 @@ public class LoginTests
         string phone = "137" + new System.Random().Next(10000000, 99999999);
         Harness.Boot();
         Harness.Do("tap LoginWindow/Btn_Register");
-        Harness.Until(() => LoginHelp.Active("LoginWindow/RegisterBg"));
+        Harness.Until(() => Harness.Active("LoginWindow/RegisterBg"));
         Harness.Do("type content/name 小明");
         Harness.Do("type content/phone " + phone);
         Harness.Do("type content/password 1234");
         Harness.Do("type content/surePassword 1234");
         Harness.Do("tap RegisterBg/btn_getCode");
-        Harness.Until(() => StandInServer.Store.SmsCodes.ContainsKey(phone) && LoginHelp.Active("againGet/time"));
+        Harness.Until(() => StandInServer.Store.SmsCodes.ContainsKey(phone) && Harness.Active("againGet/time"));
         Assert.Equal("60", Harness.Text("againGet/time"));
         Harness.Do("type content/code " + StandInServer.Store.SmsCodes[phone]);
         Harness.Do("tap RegisterBg/btn_sure");
-        Harness.Until(() => StandInServer.Store.Users.ContainsKey(phone) && LoginHelp.Active("LoginWindow/Tip/sure"));
+        Harness.Until(() => StandInServer.Store.Users.ContainsKey(phone) && Harness.Active("LoginWindow/Tip/sure"));
         Harness.Do("tap Tip/sure");
-        Assert.True(LoginHelp.Active("LoginWindow/LoginBg"));
-        Assert.False(LoginHelp.Active("LoginWindow/RegisterBg"));
+        Assert.True(Harness.Active("LoginWindow/LoginBg"));
+        Assert.False(Harness.Active("LoginWindow/RegisterBg"));
         Harness.Frames(62, 1f);
-        Assert.False(LoginHelp.Active("RegisterBg/againGet"));
+        Assert.False(Harness.Active("RegisterBg/againGet"));
     }
 
     [Theory]
@@ -216,7 +192,7 @@ public class LoginTests
     {
         Harness.Boot();
         Harness.Do("tap LoginWindow/Btn_Register");
-        Harness.Until(() => LoginHelp.Active("LoginWindow/RegisterBg"));
+        Harness.Until(() => Harness.Active("LoginWindow/RegisterBg"));
         string[] fields = { "name", "phone", "password", "surePassword", "code" };
         string[] values = { name, phone, password, confirm, code };
         for (int i = 0; i < fields.Length; i++)
@@ -224,7 +200,7 @@ public class LoginTests
                 Harness.Do("type content/" + fields[i] + " " + values[i]);
         if (button != null)
             Harness.Do("tap RegisterBg/" + button);
-        Harness.Until(() => LoginHelp.Active("RegisterBg/tip"));
+        Harness.Until(() => Harness.Active("RegisterBg/tip"));
         Assert.Equal(tip, Harness.Text("RegisterBg/tip/content"));
     }
 

@@ -24,7 +24,7 @@ public class MainMenuTests
         Assert.Equal("新同学", Harness.Text("Title/Frame/Name"));
         Assert.Equal("5", Harness.Text("Title/GoldFrame/Gold"));
         Assert.Equal("3", Harness.Text("Title/CoinFrame/Coin"));
-        Assert.Equal(vip, vip == null ? (LoginHelp.Active("MainWindow/Title/Vip") ? "shown" : null) : Harness.Text("Title/Vip/UserTime"));
+        Assert.Equal(vip, vip == null ? (Harness.Active("MainWindow/Title/Vip") ? "shown" : null) : Harness.Text("Title/Vip/UserTime"));
     }
 
     [Fact]
@@ -35,13 +35,13 @@ public class MainMenuTests
         Harness.Login(user, "123456");
         Harness.Until(() => Harness.Shown("NoticeWindow"));
         Assert.Equal("2", Harness.Text("Title/Btn_Notice/count/num"));
-        Harness.Until(() => !LoginHelp.Active("Btn/Homework/new"));
+        Harness.Until(() => !Harness.Active("Btn/Homework/new"));
 
         Harness.Boot();
         Harness.Login();
         LoginHelp.Settle();
         int homework = (int)LoginHelp.Post("androidHomework/unComplete", "token", GameManager.Instance.userInfo.token)["unCompletedCount"];
-        Assert.Equal(homework > 0, LoginHelp.Active("Btn/Homework/new"));
+        Assert.Equal(homework > 0, Harness.Active("Btn/Homework/new"));
     }
 
     [Fact]
@@ -49,14 +49,14 @@ public class MainMenuTests
     {
         Harness.Boot();
         Harness.Login();
-        Assert.False(LoginHelp.Active("Btn/102/lock"));
-        Assert.True(LoginHelp.Active("Btn/104/lock"));
-        Assert.True(LoginHelp.Active("Btn/105/lock"));
+        Assert.False(Harness.Active("Btn/102/lock"));
+        Assert.True(Harness.Active("Btn/104/lock"));
+        Assert.True(Harness.Active("Btn/105/lock"));
         Harness.Do("tap Btn/104");
         Assert.Equal("funk", Picture("Bounced/Tip/tips").sprite.name);
         Harness.Do("tap Bounced/Tip/sure");
         Harness.Do("tap Btn/105");
-        Assert.False(LoginHelp.Active("Title/Bounced"));
+        Assert.False(Harness.Active("Title/Bounced"));
         Harness.Do("tap Btn/102");
         Harness.Until(() => Harness.Shown("LessonWindow"));
     }
@@ -92,8 +92,8 @@ public class MainMenuTests
         Harness.Do("tap Title/Btn_Set");
         Harness.Do("tap SetBg/Exit");
         Harness.Until(() => Harness.Shown("LoginWindow"));
-        Assert.True(LoginHelp.Active("LoginWindow/Btn_Login"));
-        Assert.False(LoginHelp.Active("LoginWindow/AutomaticLogin"));
+        Assert.True(Harness.Active("LoginWindow/Btn_Login"));
+        Assert.False(Harness.Active("LoginWindow/AutomaticLogin"));
         Harness.Until(() => (string)LoginHelp.Post("androidHeartBeat/heartBeat", "token", token)["serverInfo"]["state"] == "4");
     }
 
@@ -103,38 +103,41 @@ public class MainMenuTests
         Harness.Boot();
         string user = LoginHelp.NewUser();
         Harness.Login(user, "123456");
-        Harness.Until(() => LoginHelp.Active("cont/info") && Harness.Text("cont/info") == "新增课堂模式\n新增闯关与角色");
-        Assert.False(LoginHelp.Active("Btn_Update/Update"));
+        Harness.Until(() => Harness.Active("cont/info") && Harness.Text("cont/info") == "新增课堂模式\n新增闯关与角色");
+        Assert.False(Harness.Active("Btn_Update/Update"));
         Assert.Equal("1", Harness.Text("Btn_Active/Active/num"));
         Harness.Do("tap Btn_Control/Btn_Active");
         Assert.False(Program.Find("Btn_Control/Btn_Update").GetComponent<Toggle>().isOn);
-        Harness.Until(() => LoginHelp.Active("grid/秋季打卡活动") && GameManager.Instance.activeNoticeDic.ContainsKey(2));
+        Harness.Until(() => Harness.Active("grid/秋季打卡活动") && GameManager.Instance.activeNoticeDic.ContainsKey(2));
         Assert.Equal(GameManager.Instance.activeNoticeDic[2].Keys.Single(), Picture("cont/infoImg").sprite);
-        Assert.False(LoginHelp.Active("Btn_Active/Active"));
+        Assert.False(Harness.Active("Btn_Active/Active"));
         Harness.Do("tap Btn_Control/Btn_Update");
         Harness.Do("tap NoticeWindow/Close");
         Assert.False(Harness.Shown("NoticeWindow"));
-        Assert.False(LoginHelp.Active("Btn_Notice/count"));
+        Assert.False(Harness.Active("Btn_Notice/count"));
         // Closing switched both tabs off, so the next open loads its tab again.
         Harness.Do("tap Title/Btn_Notice");
-        Harness.Until(() => LoginHelp.Active("cont/info") && Harness.Text("cont/info") == "新增课堂模式\n新增闯关与角色");
+        Harness.Until(() => Harness.Active("cont/info") && Harness.Text("cont/info") == "新增课堂模式\n新增闯关与角色");
     }
 
+    // The data set's VIP states: 李小鼓 not opened (2), credited (1); 王小棒 expired (4).
     [Theory]
-    [InlineData(1, "UserTime")]
-    [InlineData(2, "NotOpen")]
-    [InlineData(4, "TimeOut")]
-    public void ThePersonalWindowFollowsTheVipState(int vipState, string panel)
+    [InlineData("13800000000", "李小鼓", 30, "UserTime")]
+    [InlineData("13800000000", "李小鼓", 0, "NotOpen")]
+    [InlineData("13900000000", "王小棒", 0, "TimeOut")]
+    public void ThePersonalWindowFollowsTheVipState(string account, string name, int vipDays, string panel)
     {
         Harness.Boot();
-        LoginHelp.LoginWithVip("13800000000", vipState, 30);
+        StandInServer.Store.Users[account].Activated = true;
+        Harness.Credit(account, 0, 0, vipDays);
+        Harness.Login(account);
         Harness.Do("tap Title/Frame");
         Harness.Until(() => Harness.Shown("PersonalWindow"));
-        Assert.Equal("李小鼓", Harness.Text("PersonalWindow/BG/Name"));
+        Assert.Equal(name, Harness.Text("PersonalWindow/BG/Name"));
         foreach (string p in new[] { "UserTime", "NotOpen", "TimeOut" })
-            Assert.Equal(p == panel, LoginHelp.Active("PersonalWindow/" + p));
+            Assert.Equal(p == panel, Harness.Active("PersonalWindow/" + p));
         Harness.Do("tap " + panel + "/Btn");
-        Assert.True(LoginHelp.Active("buy/buytip"));
+        Assert.True(Harness.Active("buy/buytip"));
     }
 
     [Fact]
@@ -145,27 +148,31 @@ public class MainMenuTests
         Harness.Credit(user, 0, 0, 30);
         Harness.Login(user, "123456");
         Harness.Do("tap Title/Vip/VipPic");
-        Assert.True(LoginHelp.Active("buy/buytip"));
-        Assert.False(LoginHelp.Active("buy/notTips"));
+        Assert.True(Harness.Active("buy/buytip"));
+        Assert.False(Harness.Active("buy/notTips"));
         Harness.Do("tap buy/iknow");
         Assert.False(Harness.Shown("VipTipsWindow"));
     }
 
+    // A new account credited 7 VIP days (state 1), and 赵小镲's unusable VIP (state 3).
     [Theory]
-    [InlineData(1, 7, "remaintip")]
-    [InlineData(3, 30, "limittip")]
-    public void AVipReminderStaysAwayOnceDismissed(int vipState, int days, string tip)
+    [InlineData(null, 7, "remaintip")]
+    [InlineData("13500000000", 0, "limittip")]
+    public void AVipReminderStaysAwayOnceDismissed(string account, int vipDays, string tip)
     {
         Harness.Boot();
-        string user = LoginHelp.NewUser();
-        LoginHelp.LoginWithVip(user, vipState, days);
-        Assert.True(LoginHelp.Active("buy/" + tip));
+        string user = account ?? LoginHelp.NewUser();
+        Harness.Credit(user, 0, 0, vipDays);
+        Harness.Login(user);
+        Harness.Frames(30);
+        Assert.True(Harness.Active("buy/" + tip));
         Harness.Do("tap buy/notTips");
         Assert.False(Harness.Shown("VipTipsWindow"));
         Harness.Do("tap Title/Btn_Set");
         Harness.Do("tap SetBg/Exit");
         Harness.Until(() => Harness.Shown("LoginWindow"));
-        LoginHelp.LoginWithVip(user, vipState, days);
+        Harness.Login(user);
+        Harness.Frames(30);
         Assert.False(Harness.Shown("VipTipsWindow"));
     }
 }

@@ -38,18 +38,6 @@ public static class Run
         return global::Program.Find(grid).transform.Cast<Transform>().Count(t => t.gameObject.activeSelf);
     }
 
-    public static bool Active(string path)
-    {
-        try
-        {
-            return global::Program.Find(path) != null;
-        }
-        catch (ArgumentException)
-        {
-            return false;
-        }
-    }
-
     public static string RowText(string grid, int row, string child)
     {
         return global::Program.Find(grid).transform.GetChild(row).Find(child).GetComponent<Text>().text;
@@ -92,7 +80,7 @@ public class MissionTests
     {
         StartMission();
         Run.EndSong(notes => notes);
-        Harness.Until(() => Run.Active("ConfirmEndWindow/Next"));
+        Harness.Until(() => Harness.Active("ConfirmEndWindow/Next"));
     }
 
     [Fact]
@@ -104,7 +92,7 @@ public class MissionTests
         OpenHub();
         Harness.Until(() => Run.Rows("ConfirmWindow/Window/grid") == 10);
         Assert.Equal("李小鼓", Harness.Text("ConfirmWindow/MyInfos/name"));
-        Assert.True(Run.Active("ConfirmWindow/MyInfos/NoRank"));
+        Assert.True(Harness.Active("ConfirmWindow/MyInfos/NoRank"));
         Assert.Equal("王小棒", Run.RowText("ConfirmWindow/Window/grid", 0, "name"));
         Run.DragToBottom("ConfirmWindow/Window", "ConfirmWindow/Scrollbar");
         Harness.Until(() => Run.Rows("ConfirmWindow/Window/grid") == 12);
@@ -134,7 +122,7 @@ public class MissionTests
         // The role in use is switched on once the last role's picture is in.
         Harness.Until(() => System.IO.File.Exists(AliYunDownload.Instance.RolePicPath + "3w.png"));
         Harness.Frames(10);
-        Assert.True(Run.Active("grid/小鼓手/use"));
+        Assert.True(Harness.Active("grid/小鼓手/use"));
         Assert.Equal(3, Run.Rows("ConfirmRoleWindow/Window/grid"));
         Harness.Do("tap grid/孙悟空/exchange");
         Assert.Equal("dui", global::Program.Find("Bunced/bg/content").GetComponent<Image>().sprite.name);
@@ -143,7 +131,7 @@ public class MissionTests
         Assert.Contains(2, Run.User().Roles);
         Harness.Do("tap grid/孙悟空");
         Harness.Until(() => Run.User().RoleInUse == 2);
-        Assert.False(Run.Active("grid/小鼓手/use"));
+        Assert.False(Harness.Active("grid/小鼓手/use"));
     }
 
     [Theory]
@@ -154,13 +142,13 @@ public class MissionTests
         Run.Start();
         OpenHub();
         Harness.Do("tap ConfirmWindow/role");
-        Harness.Until(() => Run.Active("grid/" + role + "/exchange"));
+        Harness.Until(() => Harness.Active("grid/" + role + "/exchange"));
         Harness.Do("tap grid/" + role + "/exchange");
         Assert.Equal(tip, global::Program.Find("Bunced/bg/content").GetComponent<Image>().sprite.name);
         Harness.Do("tap Bunced/btn_sure");
         Harness.Frames(30);
-        Assert.False(Run.Active("ConfirmRoleWindow/Bunced"));
-        Assert.True(Run.Active("grid/" + role + "/exchange"));
+        Assert.False(Harness.Active("ConfirmRoleWindow/Bunced"));
+        Assert.True(Harness.Active("grid/" + role + "/exchange"));
         Assert.Single(Run.User().Roles);
     }
 
@@ -191,7 +179,7 @@ public class MissionTests
         Harness.Until(() => Harness.Shown("MissionHeadWindow"));
         Harness.Do("tap MissionHeadWindow/End");
         Harness.Until(() => Harness.Shown("PauseWindow"));
-        Assert.False(Run.Active("PauseWindow/Continue"));
+        Assert.False(Harness.Active("PauseWindow/Continue"));
         Assert.True(Store.Plays.Single(p => p.Account == Run.Me && p.Kind == "mission").Ended);
         Harness.Do("tap PauseWindow/Exit");
         Harness.Until(() => Harness.Text("ConfirmConditionWindow/bg/Num") == "1");
@@ -203,16 +191,16 @@ public class MissionTests
     {
         Run.Start(coins: 10);
         WinMission();
-        Assert.True(Run.Active("ConfirmEndWindow/Win"));
+        Assert.True(Harness.Active("ConfirmEndWindow/Win"));
         Assert.Equal(Harness.Text("ConfirmEndWindow/Over/TotleScore"), Harness.Text("ConfirmEndWindow/Over/Score"));
         Assert.Equal("1", Harness.Text("ConfirmEndWindow/Win/self"));
-        Harness.Until(() => Run.Active("ConfirmEndWindow/GiftGetWindow"));
+        Harness.Until(() => Harness.Active("ConfirmEndWindow/GiftGetWindow"));
         Assert.Equal(10, GameManager.Instance.userInfo.gameCoin);
         Harness.Do("tap GiftGetWindow/Get");
-        Harness.Until(() => Run.Active("ConfirmEndWindow/GiftWindow"));
+        Harness.Until(() => Harness.Active("ConfirmEndWindow/GiftWindow"));
         Assert.Equal("10 金币", Harness.Text("GiftWindow/grid/giftEle/Text"));
         Harness.Do("tap GiftWindow/OK");
-        Harness.Until(() => !Run.Active("ConfirmEndWindow/GiftWindow"));
+        Harness.Until(() => !Harness.Active("ConfirmEndWindow/GiftWindow"));
         Harness.Do("tap ConfirmEndWindow/Next");
         Harness.Until(() => Harness.Text("ConfirmConditionWindow/bg/Num") == "2");
         Assert.Equal("鼓棒一副", Harness.Text("bg/Prize/Prize_Text"));
@@ -224,9 +212,9 @@ public class MissionTests
         Run.Start(coins: 10);
         StartMission();
         Run.EndSong(notes => 0);
-        Harness.Until(() => Run.Active("ConfirmEndWindow/Again"));
-        Assert.True(Run.Active("ConfirmEndWindow/Lose"));
-        Assert.False(Run.Active("ConfirmEndWindow/Next") || Run.Active("ConfirmEndWindow/Share"));
+        Harness.Until(() => Harness.Active("ConfirmEndWindow/Again"));
+        Assert.True(Harness.Active("ConfirmEndWindow/Lose"));
+        Assert.False(Harness.Active("ConfirmEndWindow/Next") || Harness.Active("ConfirmEndWindow/Share"));
         Harness.Do("tap ConfirmEndWindow/Again");
         Harness.Until(() => Harness.Shown("MissionHeadWindow"));
         Assert.Equal(2, Store.Plays.Count(p => p.Account == Run.Me && p.Kind == "mission"));
@@ -242,7 +230,7 @@ public class MissionTests
         Harness.Until(() => Harness.Text("ConfirmConditionWindow/bg/Num") == "2");
         Harness.Do("tap ConfirmConditionWindow/bg/start");
         Run.EndSong(notes => notes);
-        Harness.Until(() => Run.Active("ConfirmEndWindow/Next"));
+        Harness.Until(() => Harness.Active("ConfirmEndWindow/Next"));
         Assert.Equal("鼓棒一副", Harness.Text("ConfirmEndWindow/Win/prize"));
         Harness.Do("tap ConfirmEndWindow/Back");
         Harness.Until(() => Harness.Shown("ConfirmWindow"));
@@ -253,6 +241,6 @@ public class MissionTests
         Harness.Do("tap ConfirmWindow/record");
         Harness.Until(() => Run.Rows("ConfirmRecordWindow/Window/grid") == 2);
         Assert.Equal("Basic Beat", Harness.Text("RecordData/name"));
-        Assert.True(Run.Active("RecordData/pass"));
+        Assert.True(Harness.Active("RecordData/pass"));
     }
 }

@@ -61,7 +61,7 @@ public class PlayTests
     {
         Harness.Boot();
         Harness.Do("tap LoginWindow/Btn_exper");
-        Harness.Until(() => Has("grid/Rock Beat"));
+        Harness.Until(() => Harness.Active("grid/Rock Beat"));
         Harness.Do("tap grid/Rock Beat");
         string chart = Harness.Root + "ValdeDorMoFang/Midi/202.mid";
         File.Delete(chart);
@@ -180,10 +180,10 @@ public class PlayTests
         Assert.Equal(play.Score.ToString(), Harness.Text("Rank/Self/All/Score"));
         Assert.Equal("1", Harness.Text("Rank/Self/All/Rank"));
         Assert.Equal("李小鼓", Harness.Text("Rank/Self/Organization/Name"));
-        Assert.False(Has("GameOverWindow/noRank"));
+        Assert.False(Harness.Active("GameOverWindow/noRank"));
         Act("tap GameOverWindow/back");
         Assert.True(Harness.Shown("CourseWindow"));
-        Assert.True(Has("grid/Basic Beat"));
+        Assert.True(Harness.Active("grid/Basic Beat"));
     }
 
     // Notes 0-6 struck at these offsets (ms; + late): 50 ms early and about 500 ms late are the edges.
@@ -228,7 +228,7 @@ public class PlayTests
     {
         Harness.Boot();
         Harness.Do("tap LoginWindow/Btn_exper");
-        Harness.Until(() => Has("grid/Basic Beat"));
+        Harness.Until(() => Harness.Active("grid/Basic Beat"));
         Harness.Do("tap grid/Basic Beat");
         Harness.Do("tap ModeBtn/" + mode);
         Live(() => AboutMidi.Midi_State == EMidiState.Play);
@@ -240,9 +240,9 @@ public class PlayTests
         Harness.Login(Account);
         Harness.Credit(Account, 5, 0, 0);
         Harness.Do("tap MainWindow/Btn/102");
-        Harness.Until(() => Has("content/10211"));
+        Harness.Until(() => Harness.Active("content/10211"));
         Harness.Do("tap content/10211");
-        Harness.Until(() => Has("grid/Basic Beat"));
+        Harness.Until(() => Harness.Active("grid/Basic Beat"));
         Harness.Do("tap grid/Basic Beat");
         Harness.Do("tap ModeBtn/" + mode);
         Live(() => AboutMidi.Midi_State == EMidiState.Play);
@@ -297,17 +297,5 @@ public class PlayTests
     private static string Number(string path)
     {
         return string.Concat(Program.Find(path).transform.Cast<Transform>().Select(d => d.GetComponent<Image>().sprite.name.Last()));
-    }
-
-    private static bool Has(string path)
-    {
-        try
-        {
-            return Program.Find(path) != null;
-        }
-        catch (ArgumentException)
-        {
-            return false;
-        }
     }
 }

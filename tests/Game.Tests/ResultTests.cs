@@ -9,7 +9,7 @@ public class ResultTests
     private static void OpenGradeTest()
     {
         Harness.Do("tap Btn/102");
-        Harness.Until(() => Run.Active("content/10212"));
+        Harness.Until(() => Harness.Active("content/10212"));
         Harness.Do("tap content/10212");
         Harness.Until(() => Run.Rows("GradeTestWindow/window/grid") == 1);
     }
@@ -48,7 +48,7 @@ public class ResultTests
         Run.Start();
         OpenGradeTest();
         Assert.Equal("Basic Beat", Run.RowText("GradeTestWindow/window/grid", 0, "nameMask/name"));
-        Assert.False(Run.Active("grade/grid/0/win") || Run.Active("grade/grid/1/win"));
+        Assert.False(Harness.Active("grade/grid/0/win") || Harness.Active("grade/grid/1/win"));
         Songs(1, 0, "Disco Beat");
         Songs(1, 1, "March Beat");
         Songs(0, 1, "Rock Beat");
@@ -60,13 +60,13 @@ public class ResultTests
         Run.Start(coins: 10);
         OpenGradeTest();
         Play("Basic Beat", notes => notes);
-        Assert.True(Run.Active("window/grid/Basic Beat/pass"));
-        Assert.False(Run.Active("grade/grid/0/win"));
+        Assert.True(Harness.Active("window/grid/Basic Beat/pass"));
+        Assert.False(Harness.Active("grade/grid/0/win"));
         Songs(0, 1, "Rock Beat");
         Play("Rock Beat", notes => notes);
-        Assert.True(Run.Active("window/grid/Rock Beat/pass"));
-        Assert.True(Run.Active("grade/grid/0/win"));
-        Assert.False(Run.Active("grade/grid/1/win"));
+        Assert.True(Harness.Active("window/grid/Rock Beat/pass"));
+        Assert.True(Harness.Active("grade/grid/0/win"));
+        Assert.False(Harness.Active("grade/grid/1/win"));
     }
 
     [Fact]
@@ -78,17 +78,17 @@ public class ResultTests
         Play("Rock Beat", notes => notes);
         OpenResults("Btn_Certificate");
         string number = (string)Run.User().Certificates[0]["certificateNumber"];
-        Harness.Until(() => Run.Active("grid/一级证书"));
+        Harness.Until(() => Harness.Active("grid/一级证书"));
         Assert.Equal(number, Harness.Text("ProveImg/number"));
         Harness.Do("tap Prove/Btn_Skill");
-        Assert.True(Run.Active("CertificateWindow/noIpa"));
-        Assert.False(Run.Active("CertificateWindow/ProveImg"));
+        Assert.True(Harness.Active("CertificateWindow/noIpa"));
+        Assert.False(Harness.Active("CertificateWindow/ProveImg"));
         Harness.Do("tap Prove/Btn_Pricatice");
         Assert.Equal(number, Harness.Text("ProveImg/number"));
         Assert.Equal("Male", Harness.Text("ProveImg/englishGender"));
         Harness.Do("tap CertificateWindow/Btn_Big");
         Harness.Frames(40);
-        Assert.True(Run.Active("CertificateWindow/Certificate"));
+        Assert.True(Harness.Active("CertificateWindow/Certificate"));
         Assert.Equal(1.7f, global::Program.Find("CertificateWindow/ProveImg").transform.localScale.x, 3);
         Harness.Do("tap CertificateWindow/Certificate");
         Harness.Frames(40);
@@ -133,6 +133,6 @@ public class ResultTests
         Run.DragToBottom("StudyRecordWindow/Window", "StudyRecordWindow/Scrollbar");
         Harness.Frames(30);
         Assert.Equal(21, Run.Rows("StudyRecordWindow/Window/0"));
-        Assert.False(Run.Active("StudyRecordWindow/NoRecord"));
+        Assert.False(Harness.Active("StudyRecordWindow/NoRecord"));
     }
 }

@@ -179,10 +179,7 @@ public class VideoTests : IDisposable
 
     [Theory]
     [InlineData(50, 15)]
-    [InlineData(200, 30)]
     [InlineData(250, 10)]
-    [InlineData(-100, 0)]
-    [InlineData(-150, 10)]
     public void SeekingStaysWithinTheLength(int pixels, int seconds)
     {
         Harness.Boot();

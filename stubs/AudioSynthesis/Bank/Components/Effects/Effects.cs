@@ -8,18 +8,11 @@ namespace AudioSynthesis.Bank.Components.Effects
         void Reset();
     }
 
-    /// <summary>Keeps its settings only; the stand-in synthesizer applies no effects.</summary>
+    /// <summary>The stand-in synthesizer applies no effects.</summary>
     public class Flanger
     {
-        public int SampleRate;
-        public double MinDelay;
-        public double MaxDelay;
-
         public Flanger(int sampleRate, double minDelay, double maxDelay)
         {
-            SampleRate = sampleRate;
-            MinDelay = minDelay;
-            MaxDelay = maxDelay;
         }
     }
 }
