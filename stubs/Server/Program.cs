@@ -118,6 +118,8 @@ namespace StandInServer
         static void Serve(HttpListenerContext c)
         {
             HttpListenerResponse res = c.Response;
+            // One request a connection, so that no client reuses a connection the listener has dropped.
+            res.KeepAlive = false;
             try
             {
                 string path = c.Request.Url.AbsolutePath;

@@ -97,10 +97,9 @@ public class PlayTests
         }
         else if (choice == "New")
         {
-            Live(() => AboutMidi.Midi_State == EMidiState.Play);
+            Live(() => AboutMidi.Midi_State == EMidiState.Play && AboutMidi.List_MidiData.Count == 16);
             Assert.True(Harness.Shown("FruitGameWindow"));
             Assert.InRange(Now, 0, 500);
-            Assert.Equal(16, AboutMidi.List_MidiData.Count);
         }
         else
         {
