@@ -91,6 +91,7 @@ public class HomeWorkSongWindow : BaseUIWindow
         // Stopping the tip coroutine by name only works because it was started by the same string
         // name.
         StopCoroutine("ShowTip");
+        tip.Hide();
     }
     
     /// <summary>

@@ -128,6 +128,12 @@ public class HomeworkTests
         Assert.False(Harness.Shown("HomeworkStartWindow"));
         Harness.Frames(110);
         Assert.False(Child("HomeWorkSongWindow", "Tips").activeSelf);
+        // Leaving before the tip's two seconds takes it away too.
+        Harness.Do("tap March Beat/start");
+        Harness.Do("tap HomeWorkSongWindow/Back");
+        Harness.Do("tap 19163/complete");
+        Harness.Until(() => Harness.Shown("HomeWorkSongWindow"));
+        Assert.False(Child("HomeWorkSongWindow", "Tips").activeSelf);
     }
 
     [Fact]
