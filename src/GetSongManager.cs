@@ -299,7 +299,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     manager.chooseSongInfo.songSpeed = speed;
                     if (!GameManager.Instance.isLogin)
                     {
-                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), manager.chooseSongInfo.songSpeed, (EGameMode)manager.chooseSongInfo.studyType);
+                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), speed, (EGameMode)manager.chooseSongInfo.studyType);
                     }
                     else
                     {
@@ -318,7 +318,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     manager.chooseSongInfo.songSpeed = speed;
                     if (!GameManager.Instance.isLogin)
                     {
-                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), manager.chooseSongInfo.songSpeed, (EGameMode)manager.chooseSongInfo.studyType);
+                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), speed, (EGameMode)manager.chooseSongInfo.studyType);
                     }
                     else
                     {
@@ -337,7 +337,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     manager.chooseSongInfo.songSpeed = speed;
                     if (!GameManager.Instance.isLogin)
                     {
-                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), manager.chooseSongInfo.songSpeed, (EGameMode)manager.chooseSongInfo.studyType);
+                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), speed, (EGameMode)manager.chooseSongInfo.studyType);
                     }
                     else
                     {
@@ -356,7 +356,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     manager.chooseSongInfo.songSpeed = speed;
                     if (!GameManager.Instance.isLogin)
                     {
-                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), manager.chooseSongInfo.songSpeed, (EGameMode)manager.chooseSongInfo.studyType);
+                        GameInterface.GetInstance().LoadGameFile(manager.chooseSongInfo.songName, manager.chooseSongInfo.songId.ToString(), speed, (EGameMode)manager.chooseSongInfo.studyType);
                     }
                     else
                     {

@@ -97,16 +97,10 @@ namespace StandInServer
                 ["englishSex"] = User.Str(u.D, "englishSex"), ["practiceCoin"] = u.Coins, ["gameCoin"] = u.GameCoins,
                 ["avatarURL"] = Store.Url("role/" + u.RoleInUse + ".png"), ["phone"] = User.Str(u.D, "phone"),
                 ["organization"] = User.Str(u.D, "organization"), ["organizationId"] = u.Org, ["city"] = User.Str(u.D, "city"),
-                ["birthday"] = User.Str(u.D, "birthday"), ["vipState"] = u.Vip ? 1 : Int(u.D, "vipState", 0),
+                ["birthday"] = User.Str(u.D, "birthday"), ["vipState"] = u.Vip ? 1 : User.Int(u.D, "vipState", 0),
                 ["vipTime"] = u.Vip ? u.VipUntil.ToString("yyyy-MM-dd") : User.Str(u.D, "vipTime"), ["vipResidueTime"] = u.VipDays,
-                ["special"] = Int(u.D, "special", 0)
+                ["special"] = User.Int(u.D, "special", 0)
             };
-        }
-
-        // A data set field, or the fallback when it has none (VIP state, special, song state and mode flags).
-        static int Int(JsonObject o, string key, int fallback)
-        {
-            return o[key] == null ? fallback : (int)o[key];
         }
 
         static JsonObject Song(int songId, int upLevelId, User u)
@@ -116,8 +110,8 @@ namespace StandInServer
             {
                 ["upLevelId"] = upLevelId, ["songId"] = songId, ["songName"] = Store.SongName(songId),
                 ["isPass"] = u.Passed.Contains(Store.PassKey(upLevelId, songId)) ? "true" : "false", ["isCollect"] = u.Collects.Contains(songId) ? "true" : "false",
-                ["videoModeState"] = Int(d, "videoModeState", 1), ["fruitModeState"] = Int(d, "fruitModeState", 1),
-                ["professModeState"] = Int(d, "professModeState", 1), ["animalModeState"] = Int(d, "animalModeState", 1), ["songState"] = Int(d, "songState", 1)
+                ["videoModeState"] = User.Int(d, "videoModeState", 1), ["fruitModeState"] = User.Int(d, "fruitModeState", 1),
+                ["professModeState"] = User.Int(d, "professModeState", 1), ["animalModeState"] = User.Int(d, "animalModeState", 1), ["songState"] = User.Int(d, "songState", 1)
             };
         }
 

@@ -31,6 +31,12 @@ namespace StandInServer
         {
             return o[key] == null ? "" : o[key].ToString();
         }
+
+        // A data set field, or the fallback when it has none (VIP state, special, song state and mode flags).
+        public static int Int(JsonObject o, string key, int fallback)
+        {
+            return o[key] == null ? fallback : (int)o[key];
+        }
     }
 
     public class Session

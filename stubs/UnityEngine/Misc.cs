@@ -150,8 +150,9 @@ namespace UnityEngine
                     int at = child.IndexOf(":ToggleGroup");
                     if (at >= 0)
                     {
-                        groups.Add(go.transform.Find(child.Substring(0, at)).gameObject.AddComponent<UI.ToggleGroup>());
-                        groups[groups.Count - 1].allowSwitchOff = child.Contains(" allowSwitchOff");
+                        UI.ToggleGroup group = go.transform.Find(child.Substring(0, at)).gameObject.AddComponent<UI.ToggleGroup>();
+                        group.allowSwitchOff = child.Contains(" allowSwitchOff");
+                        groups.Add(group);
                     }
                     else if (child.Length > 0)
                     {
@@ -285,7 +286,6 @@ namespace UnityEngine
                 m_Pixels[y * width + x] = color;
             }
         }
-
 
         public void Apply()
         {

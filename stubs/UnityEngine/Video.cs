@@ -28,7 +28,6 @@ namespace UnityEngine.Video
 
         public bool sendFrameReadyEvents { get; set; }
 
-
         public bool isPrepared { get; private set; }
 
         public bool isPlaying
