@@ -31,6 +31,12 @@ public static class Harness
     {
         if (!serverUp)
         {
+            // The test runner runs each test, and so the program's frames, on a thread-pool worker, and its
+            // message loop holds another: on two cores that was the pool's whole floor, so a read the engine
+            // queued (the chart at the loading screen's 50 %) waited for the pool to add a thread, past the
+            // scene's start. The floor is raised by those two: the player runs its frames on its own thread.
+            ThreadPool.GetMinThreads(out int workers, out int io);
+            ThreadPool.SetMinThreads(workers + 2, io);
             StandInServer.Program.Start(Port, SocketPort);
             serverUp = true;
         }

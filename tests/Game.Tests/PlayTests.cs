@@ -97,9 +97,10 @@ public class PlayTests
         }
         else if (choice == "New")
         {
-            Live(() => AboutMidi.Midi_State == EMidiState.Play && AboutMidi.List_MidiData.Count == 16);
+            Live(() => AboutMidi.Midi_State == EMidiState.Play);
             Assert.True(Harness.Shown("FruitGameWindow"));
             Assert.InRange(Now, 0, 500);
+            Assert.Equal(16, AboutMidi.List_MidiData.Count);
         }
         else
         {
