@@ -11,6 +11,7 @@ public abstract class ConfirmListWindow : BaseUIWindow
     private GameObject scrollbar;
     private int page;
     private int sumPage;
+    private bool isLoading;
 
     /// <summary>
     /// Asks the server for one page; the reply goes to OnPage.
@@ -28,11 +29,13 @@ public abstract class ConfirmListWindow : BaseUIWindow
         grid = transform.Find("Window/grid").gameObject;
         scrollbar = transform.Find("Scrollbar").gameObject;
         RegisterButtonClick("Back", () => OpenUIWindow(WindowName.ConfirmWindow.ToString()));
-        // Dragging the list to its bottom loads the next page while pages remain.
+        // Dragging the list to its bottom loads the next page while pages remain, once the reply
+        // for the page asked for last is in.
         EventTriggerListener.Get(transform.Find("Window").gameObject).SetScaleChange(false).my_DragEnd = go =>
         {
-            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page <= sumPage)
+            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page <= sumPage && !isLoading)
             {
+                isLoading = true;
                 Request(page);
             }
         };
@@ -53,11 +56,13 @@ public abstract class ConfirmListWindow : BaseUIWindow
         page = 1;
         sumPage = 1;
         scrollbar.GetComponent<Scrollbar>().value = 1;
+        isLoading = true;
         Request(page);
     }
 
     protected void OnPage(JsonData data)
     {
+        isLoading = false;
         if (data["code"].ToString() == "200" && data["message"].ToString() == "success")
         {
             sumPage = int.Parse(data["sumPage"].ToString());
