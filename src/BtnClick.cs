@@ -54,8 +54,9 @@ public class BtnClick : MonoBehaviour{
         UIManager.GetInstance().CloseAllWindow();
         UnityEngine.SceneManagement.SceneManager.LoadScene(3);
 
-        // The 0.1 s delay lets the LoadScene request run before the MIDI file is loaded.
-        Invoke("Testmidi1", 0.1f);
+        // The 0.1 s delay lets the LoadScene request run before the MIDI file is loaded; GameInterface
+        // outlives the scene load that destroys this button.
+        GameInterface.GetInstance().DelayDo(Testmidi1, 0.1f);
     }
 
     void Update()

@@ -162,7 +162,10 @@ public class DrumSignalSource : MonoBehaviour
                 }
             }
             List<IntPtr> lst = new List<IntPtr>();
-            drumSignalList.Clear();
+            lock (drumSignalList)
+            {
+                drumSignalList.Clear();
+            }
             for (int i = 0; i < midiDevice.Count; i++)
             {
                 // A successful restart is the liveness test; the stop and start around the checks
@@ -234,8 +237,8 @@ public class DrumSignalSource : MonoBehaviour
                 if (wMsg == 0x3C3)
                 {
                     // Short message layout: the low byte is status and channel, the next byte is
-                    // the note number.
-                    dwParam1 &= 0xFFFF;
+                    // the note number, the third the velocity.
+                    dwParam1 &= 0xFFFFFF;
 
                     uint lwA = 0;
                     uint lwB = 0;
@@ -244,6 +247,7 @@ public class DrumSignalSource : MonoBehaviour
                     lwB = (dwParam1 >> 8) & 0xff;
 
                     uint ChannelNumber = (dwParam1) & 0xf;
+                    uint velocity = (dwParam1 >> 16) & 0xff;
                     DrumSignal ds = DrumSignalGet.FromSignal((int)lwB);
                     if (DrumSignalSource.isPlayPk)
                     {
@@ -256,9 +260,9 @@ public class DrumSignalSource : MonoBehaviour
                             ds = DrumSignalGet.FromSignal((int)lwB);
                         }
                     }
-                    // Low nibble 9 is MIDI channel 10, the percussion channel; only mapped drum
-                    // notes go further.
-                    if (ds != DrumSignal.None && ChannelNumber == 9)
+                    // Low nibble 9 is MIDI channel 10, the percussion channel; only note-ons (high
+                    // nibble 9) of mapped drum notes with a velocity above 0 go further.
+                    if (ds != DrumSignal.None && ChannelNumber == 9 && (lwA & 0xf0) == 0x90 && velocity > 0)
                     {
                         // While setting up, the first device to send a drum hit becomes the user
                         // device and all other open devices become other devices.
@@ -386,14 +390,20 @@ public class DrumSignalSource : MonoBehaviour
 
     public void ClearDeviceMidiInfo()
     {
-        drumSignalList.Clear();
+        lock (drumSignalList)
+        {
+            drumSignalList.Clear();
+        }
     }
 
     protected static void AddDeviceDrumInfo(DrumInfoFromDevice info)
     {
         // Flag tells FixedUpdate not to dequeue while an enqueue is under way.
         isEnqueue = true;
-        drumSignalList.Enqueue(info);
+        lock (drumSignalList)
+        {
+            drumSignalList.Enqueue(info);
+        }
         isEnqueue = false;
     }
 
@@ -446,7 +456,10 @@ public class DrumSignalSource : MonoBehaviour
     {
         if (drumSignalList.Count > 0 && AboutMidi.Midi_State == EMidiState.Play && !isEnqueue)
         {
-            objDrum = drumSignalList.Dequeue();
+            lock (drumSignalList)
+            {
+                objDrum = drumSignalList.Dequeue();
+            }
 
             MusicGameManager.Instance.HitDrumSignal(objDrum.drumSignal);
         }

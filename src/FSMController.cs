@@ -75,7 +75,8 @@ public class FSMController
                     State.onExit();
                 var pNowState = mStateDict[State.stateName];
                 var pTranslation = pNowState.TranslationDict[orderName];
-                pTranslation.onTranslationCallback(param);
+                if (pTranslation.onTranslationCallback != null)
+                    pTranslation.onTranslationCallback(param);
                 State = mStateDict[pTranslation.toState];
                 if (State.onEnter != null)
                     State.onEnter();
@@ -89,6 +90,7 @@ public class FSMController
     public void Clear()
     {
         mStateDict.Clear();
+        State = null;
     }
 
     #endregion

@@ -310,7 +310,7 @@ public class FruitGameWindow : BaseUIWindow
             // Each end point spins two full turns every 6 seconds, looping forever; Exit kills
             // these tweens, otherwise a second enable would stack another loop on the same
             // transform.
-            end_pos.DORotate(new Vector3(0, 0, -720), 6, RotateMode.Fast).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(UpdateType.Fixed);
+            end_pos.DORotate(new Vector3(0, 0, -720), 6, RotateMode.FastBeyond360).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(UpdateType.Fixed);
             end_pos1 = transform.Find("EndPos/0" + i);
             // The shared drum and end-point lists are filled only once; Exit clears them, so each
             // enable after a reset fills them again with this window's nine transforms.

@@ -33,6 +33,7 @@ public class GameOverWindow : BaseUIWindow
 
     private Transform Seal;
     private Transform Seal_Obj;
+    private Vector3 Seal_Scale;
     private Transform Rank_Self;
     private Transform Self_All;
     private Transform Self_Organization;
@@ -121,6 +122,7 @@ public class GameOverWindow : BaseUIWindow
     private void Init()
     {
         Seal_Obj = transform.Find("SealObj/Obj");
+        Seal_Scale = Seal_Obj.localScale;
         Seal = transform.Find("SealObj/Image");
 
         Rank_Self = transform.Find("Rank/Self");
@@ -720,8 +722,10 @@ public class GameOverWindow : BaseUIWindow
         // Pending seal tweens are killed before the position reset so that a running move cannot
         // overwrite it or fire SealObj_MoveOver later.
         Seal_Obj.DOKill(false);
-        // The seal starts 800 units above the centre, the point it drops from in SealAnimation.
+        // The seal starts 800 units above the centre, the point it drops from in SealAnimation,
+        // at the size it shrinks from.
         Seal_Obj.localPosition = new Vector3(0, 800, 0);
+        Seal_Obj.localScale = Seal_Scale;
 
         Book_Cong.gameObject.Hide();
         Book.gameObject.Hide();

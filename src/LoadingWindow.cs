@@ -149,13 +149,15 @@ public class LoadingWindow : BaseUIWindow
                 LoadingPreacher _preacher; //中间缓存值，用于保存委托传过来的东西
                 if (mono_dic.TryGetValue(now, out _preacher))   //如果条件类型符合参数的条件，则取value值
                 {
+                    // Taken out first, so a stalled progress value does not run it again.
+                    mono_dic.Remove(now);
                     _preacher.Funtion(_preacher.Para);
                 }
             }
             catch
             {
                 //避免在加载流程中发生错误卡住
-                now = 150;
+                this.now = 150;
                 tips.Show();
             }
         }

@@ -101,7 +101,7 @@ public class MusicGameManager : Singleton<MusicGameManager>, IMsgReceiver, IMsgS
     private void HitDrum(DrumSignal drum,EGameMode mode)
     {
         int signal = (int)drum;
-        if (signal == 9 && signal == 10)
+        if (signal == 9 || signal == 10)
         {
             signal = 1;
         }

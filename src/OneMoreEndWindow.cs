@@ -98,6 +98,7 @@ public class OneMoreEndWindow : BaseUIWindow
         // Resetting the timer and the flag restarts the roll every time the window is shown again.
         cur_time_numberAnime = 0;
         isScoreAnimeOver = false;
+        CheckCombo();
     }
 
     void Start()
@@ -229,8 +230,8 @@ public class OneMoreEndWindow : BaseUIWindow
         back = transform.Find("Back").gameObject;
         rank = transform.Find("Rank").gameObject;
 
-        // Chooses the combo layout from the counts present at Awake, so a later change to those
-        // counts is not reflected until the window is created again.
+        // Chooses the combo layout from the counts present at Awake; OnEnable chooses it again for
+        // each later result.
         CheckCombo();
     }
 

@@ -463,6 +463,11 @@ public class ProGameWindow : BaseUIWindow
     public void ABDanPerfectHit(int sign)
     {
         AboutMidi.ABDan_Perfect++;
+        ComboNumber++;
+        if (ComboNumber > AboutMidi.Max_Combo)
+        {
+            AboutMidi.Max_Combo = ComboNumber;
+        }
         MacroMethod.SetTextNumber(AboutMidi.ABDan_Perfect, perfect, 4);
         ComboEffects();
     }

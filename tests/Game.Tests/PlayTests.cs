@@ -57,6 +57,16 @@ public class PlayTests
     }
 
     [Fact]
+    public void FruitEndPointsSpinTwoTurnsInSixSeconds()
+    {
+        StartTrial("fruit");
+        Transform end = Program.Find("FruitGameWindow/EndPos/0").transform;
+        float before = end.localEulerAngles.z;
+        Harness.Frames(50);
+        Assert.InRange((before - end.localEulerAngles.z + 360) % 360, 110, 130);
+    }
+
+    [Fact]
     public void LoadingFetchesTheChartWhenItIsMissing()
     {
         Harness.Boot();
@@ -138,6 +148,7 @@ public class PlayTests
             At(section[k].time + (k == 2 ? -300 : 100), "hit " + section[k].noteId);
         Live(() => AboutMidi.ABDan_Miss == 1);
         Assert.Equal(7, AboutMidi.ABDan_Perfect);
+        Assert.Equal(5, AboutMidi.Max_Combo);
         Assert.Equal("0007", Harness.Text("ProGameWindow/Game_Head/Perfect"));
         // 1 s after the section's end it starts again, staff redrawn.
         Live(() => AboutMidi.ABDan_Count == 2);
