@@ -374,7 +374,8 @@ public class CertificateWindow : BaseUIWindow
                     seal.gameObject.SetActive(true);
 
                     //新创建一个对象
-                    if (i % 2 == 0)
+                    // A grade's two certificates come one after the other under one name and share a row.
+                    if (i == 0 || infos[i].certificateName != infos[i - 1].certificateName)
                     {
                         BtnData = (GameObject)Resources.Load("PrefabData/content");
                         GameObject obj = Instantiate(BtnData, grid.transform);

@@ -262,6 +262,10 @@ public class ConfirmRoleWindow : BaseUIWindow
                 {
                     if (isBuy)
                     {
+                        // The bought item and id are kept for its listener, as clickObj and id change
+                        // with the next exchange click.
+                        GameObject bought = clickObj;
+                        int boughtId = id;
                         // The item is shown as owned before the server answers, and it stays that
                         // way even if PurchaseRole fails.
                         clickObj.transform.Find("exchange").gameObject.SetActive(false);
@@ -274,14 +278,14 @@ public class ConfirmRoleWindow : BaseUIWindow
                         {
                             if (value)
                             {
-                                clickObj.transform.Find("light").gameObject.SetActive(true);
-                                clickObj.transform.Find("use").gameObject.SetActive(true);
-                                MusicGameNet.GetInstance(null).RoleUse(id, RoleUseServer);
+                                bought.transform.Find("light").gameObject.SetActive(true);
+                                bought.transform.Find("use").gameObject.SetActive(true);
+                                MusicGameNet.GetInstance(null).RoleUse(boughtId, RoleUseServer);
                             }
                             else
                             {
-                                clickObj.transform.Find("light").gameObject.SetActive(false);
-                                clickObj.transform.Find("use").gameObject.SetActive(false);
+                                bought.transform.Find("light").gameObject.SetActive(false);
+                                bought.transform.Find("use").gameObject.SetActive(false);
                             }
                         });
                     }

@@ -24,6 +24,7 @@ public class ConfirmWindow : BaseUIWindow
 	private ConfirmRoleInfo roleInfo = new ConfirmRoleInfo();
 	private int page;
 	private int sumPage;
+	private bool isLoading;
 	private void Awake()
 	{
 		CurrentUIType.uiWindowShowMode = UIWindowShowMode.HideOther;
@@ -50,11 +51,12 @@ public class ConfirmWindow : BaseUIWindow
 		//记录滑动的值
 		EventTriggerListener.Get(window).SetScaleChange(false).my_DragEnd = (GameObject go) =>
 		{
-			// Loads the next page only when the list is dragged to its bottom (scrollbar value 0)
-			// and pages remain. With sumPage 3, pages 1 to 3 load, and page then stands at 4, so
-			// further drags do nothing.
-			if( scrollbar.GetComponent<Scrollbar>().value==0&&page<=sumPage)
+			// Loads the next page only when the list is dragged to its bottom (scrollbar value 0),
+			// pages remain and no page is on its way. With sumPage 3, pages 1 to 3 load, and page
+			// then stands at 4, so further drags do nothing.
+			if( scrollbar.GetComponent<Scrollbar>().value==0&&page<=sumPage&&!isLoading)
 			{
+				isLoading = true;
 				MusicGameNet.GetInstance().GetCustomRank(page, GetCustomRankServer);
 			}
 		};
@@ -182,6 +184,7 @@ public class ConfirmWindow : BaseUIWindow
 			{
 				// The first rank page is requested only after the player's own avatar has loaded,
 				// so the leaderboard always starts at page 1 here.
+				isLoading = true;
 				MusicGameNet.GetInstance().GetCustomRank(1, GetCustomRankServer);
 			}, obj);
 		}
@@ -192,15 +195,16 @@ public class ConfirmWindow : BaseUIWindow
 	/// <param name="data"></param>
 	private void GetCustomRankServer(JsonData data)
 	{
+		isLoading = false;
 		string code = data["code"].ToString();
 		string msg = data["message"].ToString();
 		if (code == "200" && msg == "success")
 		{
-			// Both lists are cleared on each page, so they hold only the newest page while the
+			// Both lists are made anew on each page, so they hold only the newest page while the
 			// grid keeps earlier rows. The avatar callback below then matches rankObj[i] to
-			// rankInfoList[i] within that page only.
-			rankInfoList.Clear();
-			rankObj.Clear();
+			// rankInfoList[i] within its own page only, even once a later page has come.
+			rankInfoList = new List<ConfirmRankInfo>();
+			rankObj = new List<GameObject>();
 			JsonData CustomInfo = data["customInfo"];
 			sumPage = int.Parse(data["sumPage"].ToString());
 			List<ConfirmRankInfo> confirmRankInfo = JsonMapper.ToObject<List<ConfirmRankInfo>>(CustomInfo.ToJson());
@@ -238,17 +242,19 @@ public class ConfirmWindow : BaseUIWindow
 						data1.transform.Find("rank").GetComponent<Text>().text = confirmRankInfo[i].rank.ToString();
 					}
 				}
+				List<ConfirmRankInfo> pageInfos = rankInfoList;
+				List<GameObject> pageObjs = rankObj;
 				if (rankInfoList.Count > 0)
 					ConfirmRoleDownload.GetInstance().LoadRankRolePic(rankInfoList, () =>
 					{
 						Debug.LogError("rankObj.Count==" + rankObj.Count + "rankInfoList==" + rankInfoList.Count);
-						for (int i = 0; i < rankObj.Count; i++)
+						for (int i = 0; i < pageObjs.Count; i++)
 						{
 							// A rank entry whose token has no downloaded sprite keeps the prefab's
 							// default head image.
-							if (ConfirmRoleDownload.GetInstance().headDic.ContainsKey(rankInfoList[i].token))
+							if (ConfirmRoleDownload.GetInstance().headDic.ContainsKey(pageInfos[i].token))
 							{
-								rankObj[i].transform.Find("head").GetComponent<Image>().sprite = ConfirmRoleDownload.GetInstance().headDic[rankInfoList[i].token];
+								pageObjs[i].transform.Find("head").GetComponent<Image>().sprite = ConfirmRoleDownload.GetInstance().headDic[pageInfos[i].token];
 							}
 						}
 					});

@@ -134,9 +134,9 @@ public class GradeTestWindow : BaseUIWindow
                 proxyExamInfo.songInfo = examInfo[i];
             }
         }
-        // Dictionary.Add throws if this course is already cached, for example when a second
-        // response arrives for it.
-        manager.examInfo.Add(manager.chooseSongInfo.courseId, proxyExamInfo);
+        // A second response for this course (the window enabled again before results arrived, or
+        // after a failed results request) replaces the cached entry.
+        manager.examInfo[manager.chooseSongInfo.courseId] = proxyExamInfo;
         // Results are requested only after exam info is stored, so SetSomthing always sees both.
         MusicGameNet.GetInstance().GetGradeQuery(manager.chooseSongInfo.courseId, GradeInfoServer);
     }
@@ -145,7 +145,7 @@ public class GradeTestWindow : BaseUIWindow
     {
         JsonData data1 = data["userGradeInfo"];
         List<GradeInfo> gradeInfo = JsonMapper.ToObject<List<GradeInfo>>(data1.ToJson());
-        manager.gradeInfo.Add(manager.chooseSongInfo.courseId, gradeInfo);
+        manager.gradeInfo[manager.chooseSongInfo.courseId] = gradeInfo;
         SetSomthing();
 
     }

@@ -81,6 +81,10 @@ public class LoginWindow : BaseUIWindow
     /// </summary>
     private int tempTime = 60;                          //时间
     /// <summary>
+    /// Counts the tips shown, so only the latest one's timer hides the shared tip panel.
+    /// </summary>
+    private int tipCount;
+    /// <summary>
     /// The credentials loaded from the saved file. LoginServer compares against them to decide
     /// whether to rewrite the file.
     /// </summary>
@@ -222,6 +226,7 @@ public class LoginWindow : BaseUIWindow
         btnDirect.Show();
         context.Hide();
         btnExper.Show();
+        btn_context.Show();
         OpenUIWindow(WindowName.BeginAnimationWindow.ToString());
         InitWindow();
         //弹出纵享提示
@@ -729,9 +734,11 @@ public class LoginWindow : BaseUIWindow
 
         if (code == "200" && message == "success")
         {
-            // The countdown starts only once the server confirms the code was sent.
+            // The countdown starts only once the server confirms the code was sent; a countdown
+            // still running is stopped, so one counts the shared seconds.
             tempTime = 60;
-            StartCoroutine(ShowBtnCode());
+            StopCoroutine("ShowBtnCode");
+            StartCoroutine("ShowBtnCode");
         }
     }
 
@@ -920,15 +927,20 @@ public class LoginWindow : BaseUIWindow
     }
 
     /// <summary>
-    /// Each tip stays 2.5 seconds and then clears the shared tip text.
+    /// Each tip stays 2.5 seconds and then clears the shared tip text, unless a later tip has taken
+    /// the panel since.
     /// </summary>
     IEnumerator ShowTip(string con)
     {
+        int shown = ++tipCount;
         tip.Show();
         content.text = con;
         yield return new WaitForSeconds(2.5f);
-        tip.Hide();
-        content.text = string.Empty;
+        if (shown == tipCount)
+        {
+            tip.Hide();
+            content.text = string.Empty;
+        }
     }
 
     //true获取到焦点，false未获取到交点，一般用于文本输入框

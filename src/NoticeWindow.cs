@@ -172,8 +172,8 @@ public class NoticeWindow : BaseUIWindow
                     version.gameObject.SetActive(true);
                 }
                 // temps is set right after the request is sent, so a second click before the reply
-                // arrives is ignored.
-                MusicGameNet.GetInstance().NoticeInfo(type, NoticeInfoServer);
+                // arrives is ignored, and a reply for a tab left since is dropped.
+                MusicGameNet.GetInstance().NoticeInfo(type, data => { if (temps == obj.name) NoticeInfoServer(data); });
                 temps = obj.name;
 
             }
@@ -306,9 +306,9 @@ public class NoticeWindow : BaseUIWindow
                     NoticeCountShow(gameManager.updateCount, updateNotice);
                 }
                 List<NoticeInfoLocal> list = JsonMapper.ToObject<List<NoticeInfoLocal>>(title.ToJson());
-                // Dictionary.Add throws if the id is already cached. The cache check in SongClick
-                // is what keeps a second request for the same id from being made.
-                gameManager.updateNoticeDic.Add(id, list);
+                // A second reply for the same id (reselected before the first arrived) replaces the
+                // cached entry.
+                gameManager.updateNoticeDic[id] = list;
                 UpdateNoticeContent(list);
             }
             else
@@ -391,8 +391,8 @@ public class NoticeWindow : BaseUIWindow
     }
     IEnumerator LoadImage(string url, int noticeId, string qrUrl)
     {
-        // The wait window stays open while the poster downloads and is closed only on success; a
-        // failed download only logs an error.
+        // The wait window stays open while the poster downloads and is closed when it ends; a
+        // failed download also logs an error.
         MusicGameNet.GetInstance().SetIsClose(false);
         GameInterface.GetInstance().OpenWaitWindow();
         GameInterface.GetInstance().ResetWaitWindow();
@@ -411,12 +411,13 @@ public class NoticeWindow : BaseUIWindow
             spriteDic.Add(s, qrImg.sprite);
             // The poster is cached under the notice id only after a successful load, so a failed
             // id is requested again on the next selection.
-            gameManager.activeNoticeDic.Add(noticeId, spriteDic);
+            gameManager.activeNoticeDic[noticeId] = spriteDic;
             UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
         }
         else
         {
             Debug.LogError("NULL");
+            UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
         }
     }
     private void OnDisable()

@@ -170,6 +170,8 @@ public class TipsWindow : BaseUIWindow
             case TipName.specialAccount:
             case TipName.teacherAccount:
                 isClose = true;
+                // A toast shown while the window is already open gets its own 3 seconds.
+                closeTime = 0;
                 toastBg.GetComponent<Image>().sprite = Resources.Load<Sprite>("PopTips/" + name);
                 toastBg.GetComponent<Image>().SetNativeSize();
                 toastBg.gameObject.Show();

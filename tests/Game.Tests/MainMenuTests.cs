@@ -120,6 +120,21 @@ public class MainMenuTests
         Harness.Until(() => Harness.Active("cont/info") && Harness.Text("cont/info") == "新增课堂模式\n新增闯关与角色");
     }
 
+    [Fact]
+    public void AFailedPosterClosesTheWaitWindow()
+    {
+        Harness.Boot();
+        lock (StandInServer.Store.Gate)
+            StandInServer.Store.Data["notices"][1]["poster"] = "img/none.png";
+        string user = LoginHelp.NewUser();
+        Harness.Login(user, "123456");
+        Harness.Until(() => Harness.Active("cont/info") && Harness.Text("cont/info") != "");
+        Harness.Do("tap Btn_Control/Btn_Active");
+        // The notice's content is in (its badge counted down) and its poster's download fails.
+        Harness.Until(() => !Harness.Active("Btn_Active/Active"));
+        Harness.Until(() => !Harness.Shown("LoadDataTipWindow"), 5);
+    }
+
     // The data set's VIP states: 李小鼓 not opened (2), credited (1); 王小棒 expired (4).
     [Theory]
     [InlineData("13800000000", "李小鼓", 30, "UserTime")]

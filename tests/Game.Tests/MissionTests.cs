@@ -83,8 +83,10 @@ public class MissionTests
         Harness.Until(() => Harness.Active("ConfirmEndWindow/Next"));
     }
 
-    [Fact]
-    public void HubShowsTheUserAndPagesTheMissionRank()
+    [Theory]
+    [InlineData(1)]
+    [InlineData(2)]
+    public void HubShowsTheUserAndPagesTheMissionRank(int drags)
     {
         Run.Start();
         for (int i = 0; i < 11; i++)
@@ -94,7 +96,10 @@ public class MissionTests
         Assert.Equal("李小鼓", Harness.Text("ConfirmWindow/MyInfos/name"));
         Assert.True(Harness.Active("ConfirmWindow/MyInfos/NoRank"));
         Assert.Equal("王小棒", Run.RowText("ConfirmWindow/Window/grid", 0, "name"));
-        Run.DragToBottom("ConfirmWindow/Window", "ConfirmWindow/Scrollbar");
+        // The page's reply held back until every drag is made.
+        lock (Store.Gate)
+            for (int i = 0; i < drags; i++)
+                Run.DragToBottom("ConfirmWindow/Window", "ConfirmWindow/Scrollbar");
         Harness.Until(() => Run.Rows("ConfirmWindow/Window/grid") == 12);
         Assert.Equal("12", Run.RowText("ConfirmWindow/Window/grid", 11, "rank"));
         Run.DragToBottom("ConfirmWindow/Window", "ConfirmWindow/Scrollbar");
@@ -113,8 +118,10 @@ public class MissionTests
         Assert.True(Harness.Shown("ConfirmWindow"));
     }
 
-    [Fact]
-    public void BuyingARoleWithGameCoinsThenUsingIt()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void BuyingARoleWithGameCoinsThenUsingIt(bool anotherAskedFirst)
     {
         Run.Start(gameCoins: 30);
         OpenHub();
@@ -129,6 +136,11 @@ public class MissionTests
         Harness.Do("tap Bunced/btn_sure");
         Harness.Until(() => GameManager.Instance.userInfo.gameCoin == 0);
         Assert.Contains(2, Run.User().Roles);
+        if (anotherAskedFirst)
+        {
+            Harness.Do("tap grid/猪八戒/exchange");
+            Harness.Do("tap Bunced/btn_sure");
+        }
         Harness.Do("tap grid/孙悟空");
         Harness.Until(() => Run.User().RoleInUse == 2);
         Assert.False(Harness.Active("grid/小鼓手/use"));

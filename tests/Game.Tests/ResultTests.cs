@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.UI;
@@ -93,6 +94,42 @@ public class ResultTests
         Harness.Do("tap CertificateWindow/Certificate");
         Harness.Frames(40);
         Assert.Equal(1f, global::Program.Find("CertificateWindow/ProveImg").transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void GradeTestFillsWhenOpenedAgainAfterItsResultsFailed()
+    {
+        Run.Start();
+        Harness.Do("tap Btn/102");
+        Harness.Until(() => Harness.Active("content/10212"));
+        // The account shown offline (state 4): the results call fails, the exam levels (an open call) come.
+        lock (Store.Gate)
+            Store.Sessions.Values.Single(s => s.Account == Run.Me).State = "4";
+        Harness.Do("tap content/10212");
+        Harness.Until(() => GameManager.Instance.examInfo.Count == 1);
+        LoginHelp.Settle();
+        lock (Store.Gate)
+            Store.Sessions.Values.Single(s => s.Account == Run.Me).State = "1";
+        Harness.Do("tap GradeTestWindow/back");
+        Harness.Do("tap LessonWindow/Btn_Back");
+        Harness.Do("tap Btn/102");
+        Harness.Until(() => Harness.Active("content/10212"));
+        Harness.Do("tap content/10212");
+        Harness.Until(() => Harness.Active("GradeTestWindow/window/grid") && Run.Rows("GradeTestWindow/window/grid") == 1);
+    }
+
+    [Fact]
+    public void EachGradesCertificateHasARow()
+    {
+        Run.Start();
+        // Only the songs part passed in grades 1 and 2: one certificate each.
+        lock (Store.Gate)
+            foreach (int level in new[] { 9002, 9004 })
+                Run.User().Passed.Add(Store.PassKey(level, Store.Level(level)[0]));
+        Harness.Do("tap Btn/Mark");
+        Harness.Do("tap MyResultWindow/Btn_Certificate");
+        Harness.Until(() => Harness.Active("grid/一级证书"));
+        Assert.True(Harness.Active("grid/二级证书"));
     }
 
     [Fact]
