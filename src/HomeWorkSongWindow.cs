@@ -23,6 +23,7 @@ public class HomeWorkSongWindow : BaseUIWindow
     Image isFinish;
     int page;
     int sumPage;
+    bool isLoading;
     
     void Awake()
     {
@@ -53,6 +54,7 @@ public class HomeWorkSongWindow : BaseUIWindow
         page = 1;
         // Page counting restarts at 1 on every open; PraticeSongInfo advances it only after a
         // successful reply, so a failed request is retried for the same page on the next drag.
+        isLoading = true;
         MusicGameNet.GetInstance().HomeworkDetail(page, Singleton<GameManager>.Instance.homeworkListInfo.classNumber, PraticeSongInfo);
         scrollbar.GetComponent<Scrollbar>().value = 1;
     }
@@ -62,9 +64,11 @@ public class HomeWorkSongWindow : BaseUIWindow
         EventTriggerListener.Get(window).SetScaleChange(false).my_DragEnd = (go) =>
         {
             // A drag that ends with the list scrolled to the bottom (value 0) asks for the next
-            // page; once page passes sumPage no more requests are sent.
-            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page<=sumPage)
+            // page; once page passes sumPage no more requests are sent, and none while a page's
+            // reply is still on its way.
+            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page<=sumPage && !isLoading)
             {
+                isLoading = true;
                 MusicGameNet.GetInstance().HomeworkDetail(page, Singleton<GameManager>.Instance.homeworkListInfo.classNumber, PraticeSongInfo);
                 
             }
@@ -124,6 +128,7 @@ public class HomeWorkSongWindow : BaseUIWindow
     /// </summary>
     void PraticeSongInfo(JsonData data)
     {
+        isLoading = false;
         string code = data["code"].ToString();
         string message = data["message"].ToString();
         if (code == "200" && message == "success")
@@ -138,9 +143,9 @@ public class HomeWorkSongWindow : BaseUIWindow
             {
                 for (int i = 0; i < Singleton<GameManager>.Instance.praticeSongInfo.Count; i++)
                 {
-                    // Copy of the index for the click handlers, so each row keeps its own index
-                    // instead of the loop's final value.
-                    int temp = i;
+                    // The row's own song for the click handlers, so a later page replacing the
+                    // shared list does not change which song a row opens.
+                    PraticeSongInfo praticeSong = Singleton<GameManager>.Instance.praticeSongInfo[i];
                     GameObject song = Resources.Load<GameObject>("PrefabData/homeworkSongData");
                     if (song != null)
                     {
@@ -203,18 +208,14 @@ public class HomeWorkSongWindow : BaseUIWindow
                             }
                             else
                             {
-                                // Indexes the shared list, which a later page load replaces, so
-                                // temp refers to the song list as it is at click time.
-                                Singleton<GameManager>.Instance.praticeSong =
-                                    Singleton<GameManager>.Instance.praticeSongInfo[temp];
+                                Singleton<GameManager>.Instance.praticeSong = praticeSong;
                                 OpenUIWindow(WindowName.HomeworkStartWindow.ToString());
                             }
                         };
                         GameObject detail = s.transform.Find("detail").gameObject;
                         EventTriggerListener.Get(detail).onUp = (go) =>
                         {
-                            Singleton<GameManager>.Instance.praticeSong =
-                                Singleton<GameManager>.Instance.praticeSongInfo[temp];
+                            Singleton<GameManager>.Instance.praticeSong = praticeSong;
                             OpenUIWindow(WindowName.HomeworkDetailWindow.ToString());
                         };
                     }

@@ -16,6 +16,7 @@ public class HomeworkDetailWindow : BaseUIWindow {
 
     private int page;//歌曲详情数据页数
     private int sumPage;//一共多少页
+    private bool isLoading;
 
     private void Awake() {
         //动画
@@ -41,6 +42,7 @@ public class HomeworkDetailWindow : BaseUIWindow {
         page = 1;//第一页
         // Loading always restarts at page 1; HomeworkDetail advances the page after each
         // successful reply.
+        isLoading = true;
         MusicGameNet.GetInstance().HomeworkSongDetail(page, Singleton<GameManager>.Instance.homeworkListInfo.classNumber, HomeworkDetail);//获得服务器的歌曲详情数据
         scrollbar.GetComponent<Scrollbar>().value = 1;//滚动条初始值设为1
     }
@@ -52,8 +54,10 @@ public class HomeworkDetailWindow : BaseUIWindow {
         //滚动窗口
         EventTriggerListener.Get(window).SetScaleChange(false).my_DragEnd = delegate (GameObject go) {
             // A drag that ends with the scrollbar at 0 (the bottom) asks for the next page, but
-            // only while page has not passed sumPage, so no request is made after the last page.
-            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page <= sumPage) {
+            // only while page has not passed sumPage, so no request is made after the last page,
+            // nor while the reply for the page asked for last is still on its way.
+            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page <= sumPage && !isLoading) {
+                isLoading = true;
                 MusicGameNet.GetInstance().HomeworkSongDetail(page, Singleton<GameManager>.Instance.homeworkListInfo.classNumber, HomeworkDetail);//获得服务器的歌曲详情数据
             }
         };
@@ -70,6 +74,7 @@ public class HomeworkDetailWindow : BaseUIWindow {
     }
     //获得作业的歌曲详情数据
     public void HomeworkDetail(JsonData data) {
+        isLoading = false;
 
         string code = data["code"].ToString();
         string message = data["message"].ToString();
@@ -99,7 +104,6 @@ public class HomeworkDetailWindow : BaseUIWindow {
                         // The server index counts from 0, so the row shows it plus one, for
                         // example "4" becomes 5.
                         obj.transform.Find("index").GetComponent<Text>().text = (int.Parse(Singleton<GameManager>.Instance.practiceDetailInfo[i].index) + 1).ToString();
-                        obj.transform.Find("name").GetComponent<Text>().text = Singleton<GameManager>.Instance.practiceDetailInfo[i].studentName;
                         obj.transform.Find("score").GetComponent<Text>().text = Singleton<GameManager>.Instance.practiceDetailInfo[i].socre.ToString();
                         obj.transform.Find("miss").GetComponent<Text>().text = Singleton<GameManager>.Instance.practiceDetailInfo[i].miss.ToString();
                         obj.transform.Find("combo").GetComponent<Text>().text = Singleton<GameManager>.Instance.practiceDetailInfo[i].combo.ToString();

@@ -15,6 +15,7 @@ public class HomeworkWindow : BaseUIWindow
     GameObject noHomework;
     int page;
     int sumPage;
+    bool isLoading;
     
     void Awake()
     {
@@ -44,6 +45,7 @@ public class HomeworkWindow : BaseUIWindow
                     Destroy(grid.transform.GetChild(i).gameObject);
                 }
             }
+            isLoading = true;
             MusicGameNet.GetInstance().HomeworkList(page,HomeworkList);
             scrollbar.GetComponent<Scrollbar>().value = 1;
         }
@@ -67,8 +69,9 @@ public class HomeworkWindow : BaseUIWindow
     {
         EventTriggerListener.Get(window).my_DragEnd = (go) =>
         {
-            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page<=sumPage)
+            if (scrollbar.GetComponent<Scrollbar>().value == 0 && page<=sumPage && !isLoading)
             {
+                isLoading = true;
                 MusicGameNet.GetInstance().HomeworkList(page,HomeworkList);
             }
         };
@@ -83,6 +86,7 @@ public class HomeworkWindow : BaseUIWindow
     
     public void HomeworkList(JsonData data)
     {
+        isLoading = false;
         string code = data["code"].ToString();
         string message = data["message"].ToString();
         if (code == "200" && message == "success")

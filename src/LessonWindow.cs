@@ -133,7 +133,7 @@ public class LessonWindow : BaseUIWindow
                 {
                     // Cache miss: the buttons are built in CourseInfoServer once the reply
                     // arrives.
-                    MusicGameNet.GetInstance().GetCourseInfo(lessonId, CourseInfoServer);
+                    MusicGameNet.GetInstance().GetCourseInfo(lessonId, (data) => CourseInfoServer(data, lessonId));
                 }
             });
             if (index == 1)
@@ -165,7 +165,7 @@ public class LessonWindow : BaseUIWindow
     /// Server reply for a lesson's courses. Only code "200" together with message "success" is
     /// accepted, and an empty list builds nothing.
     /// </summary>
-    public void CourseInfoServer(JsonData data)
+    public void CourseInfoServer(JsonData data, int lessonId)
     {
         string tempCode = data["code"].ToString();
         string tempMsg = data["message"].ToString();
@@ -182,6 +182,14 @@ public class LessonWindow : BaseUIWindow
                     // Add throws on a duplicate courseId in the reply.
                     tempDic.Add(courseInfoList[i].courseId, courseInfoList[i]);
                 }
+                // Cached under the lesson the request was for. If the user switched lessons in the
+                // meantime, the content is left to the lesson chosen now. Add throws if that key
+                // already exists.
+                gameManager.courseInfoDic.Add(lessonId, tempDic);
+                if (lessonId != gameManager.chooseSongInfo.lessonId)
+                {
+                    return;
+                }
                 if (tempDic.Count < 3)
                 {
                     content.GetComponent<RectTransform>().pivot = new Vector2(0.5f, 0.5f);
@@ -192,10 +200,6 @@ public class LessonWindow : BaseUIWindow
                     content.GetComponent<RectTransform>().pivot = new Vector2(0f, 0.5f);
                     content.GetComponent<GridLayoutGroup>().spacing = new Vector2(35, 0);
                 }
-                // Cached under the lesson id current when the reply arrives. If the user switched
-                // lessons in the meantime, the list is stored under the newer lesson. Add throws
-                // if that key already exists.
-                gameManager.courseInfoDic.Add(gameManager.chooseSongInfo.lessonId, tempDic);
                 foreach (CourseInfo temp in tempDic.Values)
                 {
                     CreateCourseBtn(temp, content.transform, delegate (GameObject go)

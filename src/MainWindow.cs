@@ -757,50 +757,45 @@ public class MainWindow : BaseUIWindow
                     else//图片上解锁，能点击
                     {
                         btn.transform.Find("lock").gameObject.SetActive(false);
-                        // Unlocked buttons get a click handler only when they have no
-                        // EventTriggerListener yet. This keeps repeated OnEnable calls from
-                        // stacking handlers. A button that already has a listener keeps its old
-                        // handler, including the locked-popup one set under state 2.
-                        if (btn.GetComponent<EventTriggerListener>() == null)
+                        // Each pass sets the click handler again; onUp is replaced, not added to,
+                        // so repeated OnEnable calls do not stack handlers, and a button unlocked
+                        // since an earlier pass drops the locked-popup one set under state 2.
+                        if (classTypeId == 102 || classTypeId == 103)
+                        {//正常使用
+                            EventTriggerListener.Get(btn).onUp = delegate (GameObject go)
+                            {
+                                // GetCourseServer is handed the requested id as the key for
+                                // the fetched courses and for the btnDic lookup.
+                                gameManager.SetChooseSongInfo(1, classTypeId);
+                                if (!gameManager.courseInfoDic.ContainsKey(classTypeId))
+                                {
+                                    MusicGameNet.GetInstance().GetCourseInfo(classTypeId, (data) => GetCourseServer(data, classTypeId));
+                                }
+                                else
+                                {
+                                    // btnDic only holds 102, 103 and 14. Any other levelId
+                                    // reaching this lookup throws KeyNotFoundException.
+                                    OpenUIWindow(btnDic[gameManager.chooseSongInfo.levelId].ToString());
+                                }
+                            };
+                        }
+                        else if (classTypeId == 14)
                         {
-                            if (classTypeId == 102 || classTypeId == 103)
-                            {//正常使用
-                                EventTriggerListener.Get(btn).onUp = delegate (GameObject go)
-                                {
-                                    // The chosen levelId is set before the request, so
-                                    // GetCourseServer can read it back as the key for the fetched
-                                    // courses and for the btnDic lookup.
-                                    gameManager.SetChooseSongInfo(1, classTypeId);
-                                    if (!gameManager.courseInfoDic.ContainsKey(classTypeId))
-                                    {
-                                        MusicGameNet.GetInstance().GetCourseInfo(classTypeId, GetCourseServer);
-                                    }
-                                    else
-                                    {
-                                        // btnDic only holds 102, 103 and 14. Any other levelId
-                                        // reaching this lookup throws KeyNotFoundException.
-                                        OpenUIWindow(btnDic[gameManager.chooseSongInfo.levelId].ToString());
-                                    }
-                                };
-                            }
-                            else if (classTypeId == 14)
+                            //魔法神曲
+                            EventTriggerListener.Get(btn).onUp = delegate (GameObject go)
                             {
-                                //魔法神曲
-                                EventTriggerListener.Get(btn).onUp = delegate (GameObject go)
-                                {
-                                    gameManager.SetChooseSongInfo(1, classTypeId);
-                                    OpenUIWindow(WindowName.MagicLibraryWindow.ToString());
-                                };
-                            }
-                            else if (classTypeId == 129)
+                                gameManager.SetChooseSongInfo(1, classTypeId);
+                                OpenUIWindow(WindowName.MagicLibraryWindow.ToString());
+                            };
+                        }
+                        else if (classTypeId == 129)
+                        {
+                            //亲子
+                            EventTriggerListener.Get(btn).onUp = delegate (GameObject go)
                             {
-                                //亲子
-                                EventTriggerListener.Get(btn).onUp = delegate (GameObject go)
-                                {
-                                    gameManager.SetChooseSongInfo(1, classTypeId);
-                                    OpenUIWindow(WindowName.CourseWindow.ToString());
-                                };
-                            }
+                                gameManager.SetChooseSongInfo(1, classTypeId);
+                                OpenUIWindow(WindowName.CourseWindow.ToString());
+                            };
                         }
                     }
                 }
@@ -825,7 +820,7 @@ public class MainWindow : BaseUIWindow
     /// 获取到课程回调
     /// </summary>
     /// <param name="data"></param>
-    private void GetCourseServer(JsonData data)
+    private void GetCourseServer(JsonData data, int key)
     {
         string code = data["code"].ToString();
         string message = data["message"].ToString();
@@ -835,24 +830,25 @@ public class MainWindow : BaseUIWindow
             List<CourseInfo> courseList = JsonMapper.ToObject<List<CourseInfo>>(courseInfos.ToJson());
             if (courseList.Count > 0)
             {
-                // The courses are stored under the levelId chosen when the request went out. If
-                // another button changed chooseSongInfo before the reply, they land under that
-                // other id.
-                int key = gameManager.chooseSongInfo.levelId;
+                // The courses are stored under the levelId the request went out for, even if another
+                // button changed chooseSongInfo before the reply.
                 Dictionary<int, CourseInfo> courseDic = new Dictionary<int, CourseInfo>();
                 for (int i = 0; i < courseList.Count; i++)
                 {
                     int courseId = courseList[i].courseId;
-                    // Dictionary.Add throws on a repeated courseId, and line 793 throws if this
-                    // levelId was already stored, for example after two quick clicks that both
-                    // sent a request.
+                    // Dictionary.Add throws on a repeated courseId. A levelId already stored, for
+                    // example after two quick clicks that both sent a request, is replaced.
                     courseDic.Add(courseId, courseList[i]);
                 }
-                gameManager.courseInfoDic.Add(key, courseDic);
+                gameManager.courseInfoDic[key] = courseDic;
             }
             // The window opens even when the course list is empty. In that case nothing is cached,
-            // so the next click fetches again.
-            OpenUIWindow(btnDic[gameManager.chooseSongInfo.levelId].ToString());
+            // so the next click fetches again. It opens only while this level is still the one
+            // chosen.
+            if (key == gameManager.chooseSongInfo.levelId)
+            {
+                OpenUIWindow(btnDic[key].ToString());
+            }
         }
     }
 
@@ -923,11 +919,11 @@ public class MainWindow : BaseUIWindow
                 MsgDispatcher.SendEvent(this, WindowName.NoticeWindow, "RunUpfateOrActive", SystemTool.GetObjectAry(2, 1));
             }
             // The badge shows update plus activity counts, e.g. 2 + 3 shows "5". At 0 the badge is
-            // hidden, but nothing here shows it again once the sum rises, so a hidden badge stays
-            // hidden.
+            // hidden, and it is shown again once the sum rises.
             sum = gameManager.updateCount + gameManager.activeCount;
             if (sum > 0)
             {
+                noticeImg.SetActive(true);
                 noticeNum.text = sum.ToString();
             }
             else
@@ -948,6 +944,7 @@ public class MainWindow : BaseUIWindow
         sum = gameManager.updateCount + gameManager.activeCount;
         if (sum > 0)
         {
+            noticeImg.SetActive(true);
             noticeNum.text = sum.ToString();
         }
         else

@@ -24,6 +24,7 @@ public class SearchWindow : BaseUIWindow
     private Text searchText;
     private Scrollbar bar;
     private string searchtxt;
+    private bool isLoading;
 
     private void Awake()
     {
@@ -188,7 +189,9 @@ public class SearchWindow : BaseUIWindow
                  }
                  else
                  {
-                     MusicGameNet.GetInstance().SearchSong(searchtxt, SearchSongServer);
+                     string keyword = searchtxt;
+                     isLoading = true;
+                     MusicGameNet.GetInstance().SearchSong(keyword, (data) => SearchSongServer(data, keyword));
                  }
                  GameInterface.GetInstance().SearchTex = searchtxt;
              }
@@ -202,10 +205,13 @@ public class SearchWindow : BaseUIWindow
             {
                 ProxySongInfo songRecord = manager.searchInfo[searchtxt];
                 // page is the next page to ask for; it is raised after each non-empty reply, so
-                // loading ends once it passes SumPage.
-                if (songRecord.page <= songRecord.SumPage)
+                // loading ends once it passes SumPage. No page is asked for while a reply is on its
+                // way.
+                if (songRecord.page <= songRecord.SumPage && !isLoading)
                 {
-                    MusicGameNet.GetInstance().SearchSong(searchtxt, SearchSongServer);
+                    string keyword = searchtxt;
+                    isLoading = true;
+                    MusicGameNet.GetInstance().SearchSong(keyword, (data) => SearchSongServer(data, keyword));
                 }
             }
 
@@ -277,8 +283,9 @@ public class SearchWindow : BaseUIWindow
 
     #region 流程
     //搜索
-    private void SearchSongServer(JsonData data)
+    private void SearchSongServer(JsonData data, string keyword)
     {
+        isLoading = false;
         // A fresh ProxySongInfo starts at page 0; it is bumped to 1 and then to 2 below, so the
         // next scroll asks for the second page.
         ProxySongInfo proxy = new ProxySongInfo();
@@ -301,26 +308,29 @@ public class SearchWindow : BaseUIWindow
 
                 // Later pages are appended to the cached list, so a cache hit later redraws every
                 // page loaded so far.
-                if (manager.searchInfo.ContainsKey(searchtxt))
+                if (manager.searchInfo.ContainsKey(keyword))
                 {
-                    manager.searchInfo[searchtxt].songInfoList.AddRange(proxy.songInfoList);
+                    manager.searchInfo[keyword].songInfoList.AddRange(proxy.songInfoList);
                 }
                 else
                 {
-                    manager.searchInfo.Add(searchtxt, proxy);
+                    manager.searchInfo.Add(keyword, proxy);
                 }
-                if (manager.searchInfo[searchtxt].page < 1)
+                if (manager.searchInfo[keyword].page < 1)
                 {
-                    manager.searchInfo[searchtxt].page = 1;
+                    manager.searchInfo[keyword].page = 1;
                 }
-                manager.searchInfo[searchtxt].page += 1;
+                manager.searchInfo[keyword].page += 1;
                 // Only the newly received songs are added as rows, because earlier pages' rows are
-                // already in the grid.
-                CreatPrefab(songs);
+                // already in the grid; none when another keyword was searched since.
+                if (keyword == searchtxt)
+                {
+                    CreatPrefab(songs);
+                }
             }
             else
             {
-                if (!manager.searchInfo.ContainsKey(searchtxt))
+                if (!manager.searchInfo.ContainsKey(keyword) && keyword == searchtxt)
                 {
                     noWindow.Show();
                 }

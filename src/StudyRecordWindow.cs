@@ -12,6 +12,7 @@ public class StudyRecordWindow : BaseUIWindow
     private GameObject grid;
     private GameObject norecord;
     private int page;
+    private bool isLoading;
 
     private void Awake()
     {
@@ -34,6 +35,7 @@ public class StudyRecordWindow : BaseUIWindow
     {
         // Reopening starts again from page 1; earlier rows are only removed by the back button.
         page = 1;
+        isLoading = true;
         MusicGameNet.GetInstance().GetUserStudyInfo(page, StudyRecordServer);
     }
     private void DrupRecord()
@@ -41,9 +43,10 @@ public class StudyRecordWindow : BaseUIWindow
         EventTriggerListener.Get(window.gameObject).my_DragEnd = (GameObject go) =>
         {
             // A scrollbar value of 0 means the list has been dragged to the bottom, which asks for
-            // the next page.
-            if (scrollbar.GetComponent<Scrollbar>().value == 0)
+            // the next page, once the reply for the page asked for last is in.
+            if (scrollbar.GetComponent<Scrollbar>().value == 0 && !isLoading)
             {
+                isLoading = true;
                 MusicGameNet.GetInstance().GetUserStudyInfo(page, StudyRecordServer);
             }
         };
@@ -66,6 +69,7 @@ public class StudyRecordWindow : BaseUIWindow
     }
     public void StudyRecordServer(JsonData data)
     {
+        isLoading = false;
         string code = data["code"].ToString();
         string message = data["message"].ToString();
         if (code == "200" && message == "success")

@@ -37,6 +37,7 @@ public class VideoClassWindow : BaseUIWindow
     private List<GameObject> gameo2 = new List<GameObject>();
     private int Initpage = 1;
     private int videoTypeId = -1; 
+    private bool isLoading;
 
     /// <summary>
     /// Only the back button is shifted on 1080-ratio screens; the other elements keep their prefab
@@ -123,10 +124,13 @@ public class VideoClassWindow : BaseUIWindow
             ProxyVideoClassInfo info = Singleton<GameManager>.Instance.VideoClassInfo[Singleton<GameManager>.Instance.chooseSongInfo.lessonId];
             // A scrollbar value of 0 means the list is at its bottom. currentPage is the next page
             // to ask for, so with sumPage 3 the requests go out for pages 2 and 3 and stop once
-            // currentPage reaches 4.
-            if (ClassScrollbar.GetComponent<Scrollbar>().value == 0 && info.currentPage <= info.sumPage)
+            // currentPage reaches 4. No page is asked for while the reply for the last one is on
+            // its way.
+            if (ClassScrollbar.GetComponent<Scrollbar>().value == 0 && info.currentPage <= info.sumPage && !isLoading)
             {
-                MusicGameNet.GetInstance().GetVideoClass(info.currentPage, Singleton<GameManager>.Instance.chooseSongInfo.lessonId, GetVideoClass);
+                int lessonId = Singleton<GameManager>.Instance.chooseSongInfo.lessonId;
+                isLoading = true;
+                MusicGameNet.GetInstance().GetVideoClass(info.currentPage, lessonId, (data) => GetVideoClass(data, lessonId));
             }
         };
 
@@ -160,8 +164,9 @@ public class VideoClassWindow : BaseUIWindow
     /// Merges one page of courses into the cache for the selected category, advances its page
     /// counter and shows only the newly received items.
     /// </summary>
-    public void GetVideoClass(JsonData data)
+    public void GetVideoClass(JsonData data, int lessonId)
     {
+        isLoading = false;
         string code = data["code"].ToString();
         string message = data["message"].ToString();
         if (code == "200" && message == "success")
@@ -174,26 +179,30 @@ public class VideoClassWindow : BaseUIWindow
             // next drag to the bottom asks for the same page again.
             if (info.videoClassInfo.Count > 0)
             {
-                if (Singleton<GameManager>.Instance.VideoClassInfo.ContainsKey(Singleton<GameManager>.Instance.chooseSongInfo.lessonId))
+                if (Singleton<GameManager>.Instance.VideoClassInfo.ContainsKey(lessonId))
                 {
                     // Pages are appended in arrival order; nothing here drops a page that was
                     // already cached, so overlapping requests can store the same courses twice.
-                    Singleton<GameManager>.Instance.VideoClassInfo[Singleton<GameManager>.Instance.chooseSongInfo.lessonId].videoClassInfo.AddRange(info.videoClassInfo);
+                    Singleton<GameManager>.Instance.VideoClassInfo[lessonId].videoClassInfo.AddRange(info.videoClassInfo);
                 }
                 else
                 {
-                    Singleton<GameManager>.Instance.VideoClassInfo.Add(Singleton<GameManager>.Instance.chooseSongInfo.lessonId, info);
+                    Singleton<GameManager>.Instance.VideoClassInfo.Add(lessonId, info);
                 }
                 // A new entry starts with currentPage below 1, so it is raised to 1 first. After
                 // the increment, the counter reads 2 once page 1 is loaded.
-                if (Singleton<GameManager>.Instance.VideoClassInfo[Singleton<GameManager>.Instance.chooseSongInfo.lessonId].currentPage < 1)
+                if (Singleton<GameManager>.Instance.VideoClassInfo[lessonId].currentPage < 1)
                 {
-                    Singleton<GameManager>.Instance.VideoClassInfo[Singleton<GameManager>.Instance.chooseSongInfo.lessonId].currentPage = 1;
+                    Singleton<GameManager>.Instance.VideoClassInfo[lessonId].currentPage = 1;
                 }
-                Singleton<GameManager>.Instance.VideoClassInfo[Singleton<GameManager>.Instance.chooseSongInfo.lessonId].currentPage++;
+                Singleton<GameManager>.Instance.VideoClassInfo[lessonId].currentPage++;
                 // Only this page's items are instantiated; rows from earlier pages stay in
-                // Classgrid and the new rows are added below them.
-                CreateVideoinfo(info.videoClassInfo);
+                // Classgrid and the new rows are added below them. A page of a category left
+                // before it arrived is only cached.
+                if (lessonId == Singleton<GameManager>.Instance.chooseSongInfo.lessonId)
+                {
+                    CreateVideoinfo(info.videoClassInfo);
+                }
             }
         }
     }
@@ -262,7 +271,9 @@ public class VideoClassWindow : BaseUIWindow
                         {
                             // This request has no cached entry yet, so GetVideoClass creates the
                             // entry and starts its page counter.
-                            MusicGameNet.GetInstance().GetVideoClass(1, int.Parse(obj.name), GetVideoClass);
+                            int lessonId = int.Parse(obj.name);
+                            isLoading = true;
+                            MusicGameNet.GetInstance().GetVideoClass(1, lessonId, (data) => GetVideoClass(data, lessonId));
                         }
                         
                         currentName = obj.name;
@@ -289,8 +300,15 @@ public class VideoClassWindow : BaseUIWindow
             });
         }
         
-        //默认选中第一个
-        TypeGrid.transform.GetChild(0).GetComponent<Toggle>().isOn = true;
+        //默认选中第一个未上锁的分类
+        for (int i = 0; i < TypeGrid.transform.childCount; i++)
+        {
+            if (TypeGrid.transform.GetChild(i).GetComponent<Toggle>().interactable)
+            {
+                TypeGrid.transform.GetChild(i).GetComponent<Toggle>().isOn = true;
+                break;
+            }
+        }
         
     }
     

@@ -36,6 +36,8 @@ public class VideoListWindow : BaseUIWindow
 
     #endregion
 
+    private bool isLoading;
+
 
     private void Awake()
     {
@@ -75,7 +77,9 @@ public class VideoListWindow : BaseUIWindow
         }
         else
         {
-            MusicGameNet.GetInstance().GetVideoInfo(1, Singleton<GameManager>.Instance.chooseSongInfo.courseId, GetVideoList);
+            int courseId = Singleton<GameManager>.Instance.chooseSongInfo.courseId;
+            isLoading = true;
+            MusicGameNet.GetInstance().GetVideoInfo(1, courseId, (data) => GetVideoList(data, courseId));
         }
 
         // A scrollbar value of 1 is the top, so each opening starts at the top of the list.
@@ -104,10 +108,12 @@ public class VideoListWindow : BaseUIWindow
             {
                 ProxyVideoInfo videoInfos = Singleton<GameManager>.Instance.videoInfo[Singleton<GameManager>.Instance.chooseSongInfo.courseId];
                 // currentPage holds the next page to load, so the request stops once it passes
-                // sumPage.
-                if (videoInfos.currentPage <= videoInfos.sumPage)
+                // sumPage; while a page's reply is on its way no other page is asked for.
+                if (videoInfos.currentPage <= videoInfos.sumPage && !isLoading)
                 {
-                    MusicGameNet.GetInstance().GetVideoInfo(videoInfos.currentPage, Singleton<GameManager>.Instance.chooseSongInfo.courseId, GetVideoList);
+                    int courseId = Singleton<GameManager>.Instance.chooseSongInfo.courseId;
+                    isLoading = true;
+                    MusicGameNet.GetInstance().GetVideoInfo(videoInfos.currentPage, courseId, (data) => GetVideoList(data, courseId));
                 }
             }
         };
@@ -135,8 +141,9 @@ public class VideoListWindow : BaseUIWindow
     /// 从服务器获取具体的视频课程数据
     /// </summary>
     /// <param name="data"></param>
-    private void GetVideoList(JsonData data)
+    private void GetVideoList(JsonData data, int courseId)
     {
+        isLoading = false;
         string code = data["code"].ToString();
         string message = data["message"].ToString();
         if (code == "200" && message == "success")
@@ -149,23 +156,28 @@ public class VideoListWindow : BaseUIWindow
             // the next drag to the bottom.
             if (info.videoInfo.Count > 0)
             {
-                if (Singleton<GameManager>.Instance.videoInfo.ContainsKey(Singleton<GameManager>.Instance.chooseSongInfo.courseId))
+                if (Singleton<GameManager>.Instance.videoInfo.ContainsKey(courseId))
                 {
-                    Singleton<GameManager>.Instance.videoInfo[Singleton<GameManager>.Instance.chooseSongInfo.courseId].videoInfo.AddRange(info.videoInfo);
+                    Singleton<GameManager>.Instance.videoInfo[courseId].videoInfo.AddRange(info.videoInfo);
                 }
                 else
                 {
-                    Singleton<GameManager>.Instance.videoInfo.Add(Singleton<GameManager>.Instance.chooseSongInfo.courseId, info);
+                    Singleton<GameManager>.Instance.videoInfo.Add(courseId, info);
                 }
                 // A new entry starts with currentPage below 1, so after page 1 it reads 2.
-                if (Singleton<GameManager>.Instance.videoInfo[Singleton<GameManager>.Instance.chooseSongInfo.courseId].currentPage < 1)
+                if (Singleton<GameManager>.Instance.videoInfo[courseId].currentPage < 1)
                 {
-                    Singleton<GameManager>.Instance.videoInfo[Singleton<GameManager>.Instance.chooseSongInfo.courseId].currentPage = 1;
+                    Singleton<GameManager>.Instance.videoInfo[courseId].currentPage = 1;
                 }
-                Singleton<GameManager>.Instance.videoInfo[Singleton<GameManager>.Instance.chooseSongInfo.courseId].currentPage++;
-                Debug.LogError("page====" + Singleton<GameManager>.Instance.videoInfo[Singleton<GameManager>.Instance.chooseSongInfo.courseId].currentPage);
+                Singleton<GameManager>.Instance.videoInfo[courseId].currentPage++;
+                Debug.LogError("page====" + Singleton<GameManager>.Instance.videoInfo[courseId].currentPage);
                 // Only the new page's rows are instantiated; rows already in the grid are kept.
-                CreatVideoListInfo(info.videoInfo);
+                // The data is cached under the course it was asked for; rows are added only while
+                // this window shows that course.
+                if (courseId == Singleton<GameManager>.Instance.chooseSongInfo.courseId && gameObject.activeSelf)
+                {
+                    CreatVideoListInfo(info.videoInfo);
+                }
             }
         }
     }

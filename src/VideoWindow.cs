@@ -636,8 +636,13 @@ public class VideoWindow : BaseUIWindow
         endpage.Hide();
         continuePlayBtn.Show();
         Logo.Show();
-        // Spinner turns 720 degrees every 1.5 s, loops indefinitely and runs on unscaled time.
-        tempTween = loadPicture.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.Fast).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(true);
+        // Spinner turns 720 degrees every 1.5 s, loops indefinitely and runs on unscaled time. A
+        // reload while the window stays enabled kills the previous spinner first.
+        if (tempTween != null)
+        {
+            tempTween.Kill();
+        }
+        tempTween = loadPicture.transform.DORotate(new Vector3(0, 0, -720), 1.5f, RotateMode.FastBeyond360).SetLoops(-1).SetEase(Ease.Linear).SetUpdate(true);
 
         if (Singleton<GameManager>.Instance.isVideo)
         {

@@ -89,6 +89,23 @@ public class ChooseTests
     }
 
     [Fact]
+    public void ALessonLeftBeforeItsCoursesArriveKeepsThemToItself()
+    {
+        Harness.Boot();
+        Store.Data["courses"]["102"].AsArray().Add(new JsonObject { ["courseId"] = 1022, ["courseState"] = 1, ["courseName"] = "第二册" });
+        Store.Data["courses"]["1022"] = new JsonArray(new JsonObject { ["courseId"] = 10221, ["courseState"] = 1, ["courseName"] = "二级课程" });
+        Harness.Login();
+        Harness.Do("tap MainWindow/Btn/102");
+        // The first lesson's courses are asked for as the window opens; the second is chosen before they arrive.
+        Harness.Until(() => Harness.Active("BtnToggle/1022"));
+        Program.Do("tap BtnToggle/1022");
+        Harness.Until(() => Harness.Active("content/10221"));
+        Settle();
+        Assert.Equal(new[] { "10221" }, Rows("LessonWindow/BtnWindow/content"));
+        Assert.Equal(new[] { 10211, 10212 }, GameManager.Instance.courseInfoDic[1021].Keys.ToArray());
+    }
+
+    [Fact]
     public void LibraryListsHotDifficultyAndStyleSongsInEitherOrder()
     {
         Harness.Boot();
@@ -130,6 +147,25 @@ public class ChooseTests
         Assert.Equal(EGameMode.HandMode, MusicGameManager.Instance.MGMode);
         Harness.Until(() => AboutMidi.List_MidiData.Count > 0);
         Assert.Equal(100, AboutMidi.List_MidiData[0].speed);
+    }
+
+    [Fact]
+    public void ASearchBeforeTheLastOnesReplyShowsOnlyItsOwnSongs()
+    {
+        Harness.Boot();
+        Harness.Login();
+        Harness.Do("tap MainWindow/Btn/14");
+        Harness.Do("tap MagicLibraryWindow/Btn_Serach");
+        Harness.Do("tap SearchWindow/Text");
+        lock (Store.Gate)
+        {
+            foreach (string key in new[] { "R", "O", "C", "SearchWindow/Search", "BACK", "BACK", "BACK", "D", "I", "S", "SearchWindow/Search" })
+                Harness.Do("tap " + (key.Contains('/') ? key : "Num/" + key));
+        }
+        Harness.Until(() => Rows("SearchWindow/Window/grid").Contains("Disco Beat"));
+        Settle();
+        Assert.Equal(new[] { "Disco Beat" }, Rows("SearchWindow/Window/grid"));
+        Assert.Equal("Rock Beat", GameManager.Instance.searchInfo["ROC"].songInfoList.Single().songName);
     }
 
     [Theory]
@@ -224,6 +260,13 @@ public class ChooseTests
         Assert.Equal(midi, GameManager.Instance.isBarLine);
         Harness.Do("tap ModeBtn/pro");
         Assert.Equal(midi, Harness.Shown("LoadingWindow"));
+    }
+
+    /// <summary>Runs frames for a second, for replies still on their way.</summary>
+    private static void Settle()
+    {
+        DateTime end = DateTime.Now.AddSeconds(1);
+        Harness.Until(() => DateTime.Now > end);
     }
 
     private static string[] Rows(string grid)

@@ -101,6 +101,22 @@ public class HomeworkTests
     }
 
     [Fact]
+    public void ARowFromAnEarlierPageStartsItsOwnSong()
+    {
+        Fresh();
+        for (int i = 1; i <= 20; i++)
+        {
+            Store.Songs[900 + i] = new JsonObject { ["songId"] = 900 + i, ["songName"] = "Page Beat " + i, ["difficulty"] = 5, ["level"] = 0 };
+            Store.Data["homework"][0]["songs"].AsArray().Add(new JsonObject { ["songId"] = 900 + i, ["songToken"] = "pg" + i, ["studyMode"] = 2, ["condition"] = 3, ["conditionNumber"] = 60, ["speed"] = 90 });
+        }
+        OpenSongs("19163");
+        DragToBottom("HomeWorkSongWindow");
+        Harness.Until(() => Grid("HomeWorkSongWindow").childCount == 23);
+        Harness.Do("tap Basic Beat/start");
+        Assert.Equal("Basic Beat", Harness.Text("HomeworkStartWindow/Info/songName"));
+    }
+
+    [Fact]
     public void SongListShowsConditionModeAndCompletion()
     {
         Fresh("hw-19163-2");

@@ -61,6 +61,38 @@ public class MainMenuTests
         Harness.Until(() => Harness.Shown("LessonWindow"));
     }
 
+    [Fact]
+    public void ACourseTappedBeforeTheLastOnesReplyOpensWithItsOwnLessons()
+    {
+        Harness.Boot();
+        Harness.Login();
+        lock (StandInServer.Store.Gate)
+        {
+            Harness.Do("tap MainWindow/Btn/102");
+            Harness.Do("tap MainWindow/Btn/103");
+        }
+        Harness.Until(() => Harness.Active("BtnToggle/1031"));
+        Assert.Equal(1021, GameManager.Instance.courseInfoDic[102].Keys.Single());
+    }
+
+    [Fact]
+    public void ACourseUnlockedSinceTheLastLoginOpens()
+    {
+        Harness.Boot();
+        StandInServer.Store.Data["classTypes"][1]["classTypeState"] = 2;
+        Harness.Login();
+        Harness.Do("tap Btn/103");
+        Assert.Equal("funk", Picture("Bounced/Tip/tips").sprite.name);
+        Harness.Do("tap Bounced/Tip/sure");
+        Harness.Do("tap Title/Btn_Set");
+        Harness.Do("tap SetBg/Exit");
+        Harness.Until(() => Harness.Shown("LoginWindow"));
+        StandInServer.Store.Data["classTypes"][1]["classTypeState"] = 1;
+        Harness.Login();
+        Harness.Do("tap Btn/103");
+        Harness.Until(() => Harness.Shown("LessonWindow"));
+    }
+
     [Theory]
     [InlineData("Sound", "Music/close", "BGM", 2)]
     [InlineData("Sound", "Sound/close", "soundEffect", 2)]

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.Json.Nodes;
 using StandInServer;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -91,6 +92,13 @@ public class VideoTests : IDisposable
         Harness.Until(() => Harness.Shown("VideoWindow") && Player.isPlaying && Player.url.EndsWith("video/" + video + ".mp4"));
     }
 
+    /// <summary>Runs frames for a second, for replies still on their way.</summary>
+    static void Settle()
+    {
+        DateTime end = DateTime.Now.AddSeconds(1);
+        Harness.Until(() => DateTime.Now > end);
+    }
+
     static void SeekWithSlider(float seconds)
     {
         Find("BtnList/videoProcess").GetComponent<Slider>().value = seconds;
@@ -122,15 +130,67 @@ public class VideoTests : IDisposable
     }
 
     [Fact]
+    public void TheFirstOpenCategoryIsChosenAndKeepsItsCoursesWhenLeftEarly()
+    {
+        Harness.Boot();
+        Store.Data["videoTypes"].AsArray().Insert(0, new JsonObject { ["videoTypeId"] = 4, ["videoTypeState"] = 2, ["videoTypeName"] = "暂无", ["cover"] = "img/cover.png" });
+        Store.Data["videoTypes"].AsArray().Add(new JsonObject { ["videoTypeId"] = 3, ["videoTypeState"] = 1, ["videoTypeName"] = "乐理", ["cover"] = "img/cover.png" });
+        for (int i = 31; i <= 41; i++)
+            Store.Data["videoClasses"].AsArray().Add(new JsonObject { ["videoClassId"] = i, ["videoTypeId"] = 3, ["videoClassState"] = 1, ["videoClassName"] = "识谱" + i, ["teacher"] = "张老师", ["cover"] = "img/cover.png" });
+        Harness.Login();
+        Program.Do("tap Btn/Video");
+        Harness.Until(() => Harness.Active("TypeWindow/Grid/3"));
+        Assert.True(Find("TypeWindow/Grid/1").GetComponent<Toggle>().isOn);
+        // Another category before the first one's courses arrive; then its list dragged to the bottom twice before the next page.
+        Program.Do("tap TypeWindow/Grid/3");
+        Transform courses = Find("ClassWindow/Grid").transform;
+        Harness.Until(() => courses.childCount >= 10);
+        Find("ClassWindow/Scrollbar").GetComponent<Scrollbar>().value = 0;
+        lock (Store.Gate)
+        {
+            Pointer(Find("VideoClassWindow/ClassWindow"), ExecuteEvents.endDragHandler);
+            Pointer(Find("VideoClassWindow/ClassWindow"), ExecuteEvents.endDragHandler);
+        }
+        Harness.Until(() => courses.childCount >= 11);
+        Settle();
+        Assert.Equal(Enumerable.Range(31, 11).Select(i => "" + i), courses.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(3, GameManager.Instance.VideoClassInfo[1].videoClassInfo.Count);
+    }
+
+    [Fact]
     public void DraggingTheVideoListToTheBottomLoadsTheNextPage()
     {
         OpenCourse("12");
         Transform grid = Find("VideoListWindow/Window/Grid").transform;
         Assert.Equal(10, grid.childCount);
         Find("VideoListWindow/Scrollbar").GetComponent<Scrollbar>().value = 0;
-        Pointer(Find("VideoListWindow/Window"), ExecuteEvents.endDragHandler);
-        Harness.Until(() => grid.childCount == 12);
+        // Twice before the reply: the next page is asked for once.
+        lock (Store.Gate)
+        {
+            Pointer(Find("VideoListWindow/Window"), ExecuteEvents.endDragHandler);
+            Pointer(Find("VideoListWindow/Window"), ExecuteEvents.endDragHandler);
+        }
+        Harness.Until(() => grid.childCount >= 12);
+        Settle();
+        Assert.Equal(12, grid.childCount);
         Assert.Equal("综合练习", Harness.Text("Grid/132/Text_name"));
+    }
+
+    [Fact]
+    public void ACourseLeftBeforeItsVideosArriveKeepsThemToItself()
+    {
+        ShowCourses(100);
+        lock (Store.Gate)
+        {
+            Harness.Do("tap ClassWindow/Grid/11");
+            Harness.Do("tap VideoListWindow/Btn_back");
+            Harness.Do("tap ClassWindow/Grid/12");
+        }
+        Transform grid = Find("VideoListWindow/Window/Grid").transform;
+        Harness.Until(() => grid.childCount >= 10);
+        Settle();
+        Assert.Equal(Enumerable.Range(121, 10).Select(i => "" + i), grid.Cast<Transform>().Select(t => t.name));
+        Assert.Equal(2, GameManager.Instance.videoInfo[11].videoInfo.Count);
     }
 
     [Theory]
