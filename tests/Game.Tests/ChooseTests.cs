@@ -100,7 +100,7 @@ public class ChooseTests
         Harness.Until(() => Harness.Active("BtnToggle/1022"));
         Program.Do("tap BtnToggle/1022");
         Harness.Until(() => Harness.Active("content/10221"));
-        Settle();
+        LoginHelp.Settle();
         Assert.Equal(new[] { "10221" }, Rows("LessonWindow/BtnWindow/content"));
         Assert.Equal(new[] { 10211, 10212 }, GameManager.Instance.courseInfoDic[1021].Keys.ToArray());
     }
@@ -163,7 +163,7 @@ public class ChooseTests
                 Harness.Do("tap " + (key.Contains('/') ? key : "Num/" + key));
         }
         Harness.Until(() => Rows("SearchWindow/Window/grid").Contains("Disco Beat"));
-        Settle();
+        LoginHelp.Settle();
         Assert.Equal(new[] { "Disco Beat" }, Rows("SearchWindow/Window/grid"));
         Assert.Equal("Rock Beat", GameManager.Instance.searchInfo["ROC"].songInfoList.Single().songName);
     }
@@ -260,13 +260,6 @@ public class ChooseTests
         Assert.Equal(midi, GameManager.Instance.isBarLine);
         Harness.Do("tap ModeBtn/pro");
         Assert.Equal(midi, Harness.Shown("LoadingWindow"));
-    }
-
-    /// <summary>Runs frames for a second, for replies still on their way.</summary>
-    private static void Settle()
-    {
-        DateTime end = DateTime.Now.AddSeconds(1);
-        Harness.Until(() => DateTime.Now > end);
     }
 
     private static string[] Rows(string grid)

@@ -92,13 +92,6 @@ public class VideoTests : IDisposable
         Harness.Until(() => Harness.Shown("VideoWindow") && Player.isPlaying && Player.url.EndsWith("video/" + video + ".mp4"));
     }
 
-    /// <summary>Runs frames for a second, for replies still on their way.</summary>
-    static void Settle()
-    {
-        DateTime end = DateTime.Now.AddSeconds(1);
-        Harness.Until(() => DateTime.Now > end);
-    }
-
     static void SeekWithSlider(float seconds)
     {
         Find("BtnList/videoProcess").GetComponent<Slider>().value = seconds;
@@ -152,7 +145,7 @@ public class VideoTests : IDisposable
             Pointer(Find("VideoClassWindow/ClassWindow"), ExecuteEvents.endDragHandler);
         }
         Harness.Until(() => courses.childCount >= 11);
-        Settle();
+        LoginHelp.Settle();
         Assert.Equal(Enumerable.Range(31, 11).Select(i => "" + i), courses.Cast<Transform>().Select(t => t.name));
         Assert.Equal(3, GameManager.Instance.VideoClassInfo[1].videoClassInfo.Count);
     }
@@ -171,7 +164,7 @@ public class VideoTests : IDisposable
             Pointer(Find("VideoListWindow/Window"), ExecuteEvents.endDragHandler);
         }
         Harness.Until(() => grid.childCount >= 12);
-        Settle();
+        LoginHelp.Settle();
         Assert.Equal(12, grid.childCount);
         Assert.Equal("综合练习", Harness.Text("Grid/132/Text_name"));
     }
@@ -188,7 +181,7 @@ public class VideoTests : IDisposable
         }
         Transform grid = Find("VideoListWindow/Window/Grid").transform;
         Harness.Until(() => grid.childCount >= 10);
-        Settle();
+        LoginHelp.Settle();
         Assert.Equal(Enumerable.Range(121, 10).Select(i => "" + i), grid.Cast<Transform>().Select(t => t.name));
         Assert.Equal(2, GameManager.Instance.videoInfo[11].videoInfo.Count);
     }
