@@ -134,10 +134,10 @@ public class ClassRoomDetailInfo
     public string score;
     // 总成绩
     public string totalScore;
-    public System.Collections.Generic.List<StudentInfo> studentInfo;
+    public System.Collections.Generic.List<StudentInfo> studentInfo = new System.Collections.Generic.List<StudentInfo>();
 
     /// <summary>
-    /// studyInfo is never allocated here, so Init throws until the list has been set.
+    /// Empties the texts and the student list.
     /// </summary>
     public void Init()
     {
@@ -917,9 +917,9 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
     /// </summary>
     private System.Collections.IEnumerator LoadRankPic(System.Collections.Generic.List<VideoTypeInfo> rankInfoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> tempDic, System.Collections.Generic.List<UnityEngine.GameObject> obj = null, System.Action action = null, int beginPos = 0)
     {
-        // Skips entries already cached. An empty list throws on index 0, because the check reads
-        // the element before any bounds test.
-        while (tempDic.ContainsKey(rankInfoList[beginPos].videoTypeId))
+        // Skips entries already cached. An empty list skips the loop and runs action in the outer
+        // else branch.
+        while (beginPos < rankInfoList.Count && tempDic.ContainsKey(rankInfoList[beginPos].videoTypeId))
         {
             beginPos++;
             // When every entry is already cached, the loading tip closes here and action runs in
@@ -976,12 +976,19 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
             else
             {
                 UnityEngine.Debug.LogError("NULL");
-                // A failed download retries the same index with no limit, so a cover that never
-                // loads keeps the chain going forever.
+                // A failed download is skipped, so a cover that never loads does not stop the
+                // chain; it stays out of tempDic.
+                beginPos++;
                 if (beginPos < rankInfoList.Count)
                 {
                     StartCoroutine(LoadRankPic(rankInfoList, tempDic, obj, action, beginPos));
                     www.Dispose();
+                }
+
+                if (action != null && beginPos == rankInfoList.Count)
+                {
+                    action();
+                    UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
                 }
             }
         }
@@ -996,14 +1003,14 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
 
     private System.Collections.IEnumerator LoadRankPic2(System.Collections.Generic.List<VideoClassInfo> rankInfoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> tempDic, System.Collections.Generic.List<UnityEngine.GameObject> obj = null, System.Action action = null, int beginPos = 0)
     {
-        // Unlike the type loader, every restart of this coroutine (one per entry or retry) reopens
+        // Unlike the type loader, every restart of this coroutine (one per entry) reopens
         // and resets the wait window.
         MusicGameNet.GetInstance().SetIsClose(false);
         GameInterface.GetInstance().OpenWaitWindow();
         GameInterface.GetInstance().ResetWaitWindow();
 
 
-        while (tempDic.ContainsKey(rankInfoList[beginPos].videoClassId))
+        while (beginPos < rankInfoList.Count && tempDic.ContainsKey(rankInfoList[beginPos].videoClassId))
         {
             beginPos++;
             if (beginPos == rankInfoList.Count)
@@ -1051,15 +1058,24 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
             else
             {
                 UnityEngine.Debug.LogError("NULL");
+                beginPos++;
                 if (beginPos < rankInfoList.Count)
                 {
                     StartCoroutine(LoadRankPic2(rankInfoList, tempDic, obj, action, beginPos));
                     www.Dispose();
                 }
+
+                if (action != null && beginPos == rankInfoList.Count)
+                {
+                    action();
+                    UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
+                }
             }
         }
         else
         {
+            // An empty list closes the wait window opened above, as the all-cached loop does.
+            UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
             if (action != null && beginPos == rankInfoList.Count)
             {
                 action();

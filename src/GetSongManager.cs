@@ -232,14 +232,15 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                         levelID = difficulty;
                     }
 
-                    // The indexer throws if this key was never cached, for example when the first
-                    // request returned no songs.
-                    ProxySongInfo proxy = manager.songInfo[levelID];
+                    // A key never cached in the mode's list (for example when the first request
+                    // returned no songs) loads nothing.
+                    ProxySongInfo proxy;
+                    manager.songInfo.TryGetValue(levelID, out proxy);
                     if (GameManager.Instance.defaultMode == 2)
                     {
-                        proxy = manager.newSongInfo[levelID];
+                        manager.newSongInfo.TryGetValue(levelID, out proxy);
                     }
-                    if (proxy.page <= proxy.SumPage)
+                    if (proxy != null && proxy.page <= proxy.SumPage)
                     {
                         if (difficulty == 0)
                         {

@@ -409,7 +409,7 @@ public class MusicGameNet : MonoBehaviour
     public void GetClassTypeInfo(int instrumentId, ProcessingDataOne action)
     {
         WWWForm form = new WWWForm();
-        form.AddField("instrumentId", 7);
+        form.AddField("instrumentId", instrumentId);
         form.AddField("token", gameManager.userInfo.token);
         StartCoroutine(GetInfo(getClassTypePath, form, action));
     }
@@ -680,10 +680,10 @@ public class MusicGameNet : MonoBehaviour
             GameInterface.GetInstance().ResetWaitWindow();
         }
         UnityWebRequest www = UnityWebRequest.Post(url, form);
-        www.timeout = 6000;
+        www.timeout = 6;
         yield return www.SendWebRequest();
 
-        if (www.isNetworkError)
+        if (www.isNetworkError || www.isHttpError)
         {
             Debug.LogError(www.error);
             string data;

@@ -118,12 +118,17 @@ public partial class ResourceLoadManager : MonoBehaviour {
         yield return assetObj;
         AssetBundle obj = assetObj.assetBundle;
         AssetBundleName objName = resourceBundle[beginPos].assetName;
-        dicAssetbundle.Add(objName, obj);
-        string[] nameList = obj.GetAllAssetNames();
-        
-        if (resourceBundle[beginPos].assetType == AssetType.Animation)
+        // A missing or corrupt file gives no bundle: it is skipped and the chain goes on.
+        if (obj != null)
         {
-            StartCoroutine(LoadSpriteAsync(obj, objName));
+            dicAssetbundle.Add(objName, obj);
+            string[] nameList = obj.GetAllAssetNames();
+
+            // Waited for, so that action runs only once every sprite list is filled.
+            if (resourceBundle[beginPos].assetType == AssetType.Animation)
+            {
+                yield return StartCoroutine(LoadSpriteAsync(obj, objName));
+            }
         }
 
         beginPos++;

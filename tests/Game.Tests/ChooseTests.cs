@@ -194,6 +194,28 @@ public class ChooseTests
     }
 
     [Fact]
+    public void TheCollectionInTheNewStyleLoadsItsNextPage()
+    {
+        Harness.Boot();
+        for (int i = 1; i <= 11; i++)
+        {
+            Store.Songs[900 + i] = new JsonObject { ["songId"] = 900 + i, ["songName"] = "Page Beat " + i, ["difficulty"] = 5, ["level"] = 0 };
+            Store.Users[Account].Collects.Add(900 + i);
+        }
+        Harness.Login();
+        Harness.Do("tap MainWindow/Btn/14");
+        Harness.Until(() => Rows("MagicLibraryWindow/SongWindow/grid").Length == 2);
+        Harness.Do("tap BtnStyleChange/Btn_new");
+        Harness.Until(() => GameManager.Instance.newSongInfo.Count > 0);
+        Harness.Do("tap MagicLibraryWindow/Btn_Back");
+        Harness.Do("tap MainWindow/Btn/129");
+        Harness.Until(() => Rows("CourseWindow/window/grid").Length == 10);
+        Program.Find("CourseWindow/window/bar").GetComponent<Scrollbar>().value = 0;
+        ExecuteEvents.Execute(Program.Find("CourseWindow/window"), new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+        Harness.Until(() => Rows("CourseWindow/window/grid").Length == Store.Users[Account].Collects.Count);
+    }
+
+    [Fact]
     public void HeartCollectsASongAndUncollectingDropsItFromTheCollection()
     {
         Harness.Boot();

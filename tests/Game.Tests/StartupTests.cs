@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -54,6 +57,24 @@ public class StartupTests
         Assert.True(File.Exists(midi));
         Assert.Equal(before.Where(f => f.Key != midi), after.Where(f => f.Key != midi));
         Assert.Contains("name=\"midi/202.mid\" version=\"1\"", File.ReadAllText(local));
+    }
+
+    [Theory]
+    [InlineData("gone/", "700")]
+    [InlineData(null, "200")]
+    public void AServerErrorOrStallReachesTheVersionRequestsErrorCallback(string path, string code)
+    {
+        Harness.Boot();
+        var stalled = new TcpListener(IPAddress.Loopback, 0);
+        stalled.Start();
+        string server = path == null ? "http://127.0.0.1:" + ((IPEndPoint)stalled.LocalEndpoint).Port + "/" : "http://127.0.0.1:" + Harness.Port + "/" + path;
+        typeof(MusicGameNet).GetField("serverAddress", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, server);
+        MusicGameNet.GetInstance().InitAddress();
+        string got = null;
+        MusicGameNet.GetInstance().GetAPKVersionInfo(data => got = "reply", data => got = data["code"].ToString());
+        Harness.Until(() => got != null, 15);
+        stalled.Stop();
+        Assert.Equal(code, got);
     }
 
     [Fact]

@@ -151,6 +151,23 @@ public class VideoTests : IDisposable
     }
 
     [Fact]
+    public void ACoverThatFailsToLoadIsSkippedAndTheOthersShow()
+    {
+        Harness.Boot();
+        Store.Data["videoTypes"][1]["cover"] = "img/none.png";
+        Store.Data["videoClasses"][1]["cover"] = "img/none.png";
+        Harness.Login();
+        Harness.Do("tap Btn/Video");
+        Harness.Until(() => Harness.Shown("VideoClassWindow") && Find("ClassWindow/Grid").transform.childCount == 3);
+        Transform types = Find("TypeWindow/Grid").transform, courses = Find("ClassWindow/Grid").transform;
+        VideoClassDownload covers = VideoClassDownload.GetInstance();
+        Harness.Until(() => covers.classDic.ContainsKey(13) && courses.Find("13/Image").GetComponent<Image>().sprite == covers.classDic[13]
+            && covers.typeDic.ContainsKey(1) && types.Find("1").GetComponent<Image>().sprite == covers.typeDic[1]);
+        Assert.False(covers.classDic.ContainsKey(12));
+        Assert.False(Harness.Shown("LoadDataTipWindow"));
+    }
+
+    [Fact]
     public void DraggingTheVideoListToTheBottomLoadsTheNextPage()
     {
         OpenCourse("12");
