@@ -39,22 +39,28 @@ public class EventTriggerListener : EventTrigger
     public EventTriggerListener SetSize(float x)
     {
         size = x;
-        return lister;
+        return this;
     }
 
     public EventTriggerListener SetScaleChange(bool change)
     {
         isChange = change;
-        return lister;
+        return this;
     }
    
     //click
     private void m_Delegate()
     {
         // The handler runs before input is re-enabled, so anything it triggers on this same object
-        // is still blocked.
-        onClick(gameObject);
-        isCanClick = true;
+        // is still blocked; input comes back even when the handler throws or was cleared.
+        try
+        {
+            onClick(gameObject);
+        }
+        finally
+        {
+            isCanClick = true;
+        }
     }
     public override void OnPointerClick(PointerEventData eventData)
     {
