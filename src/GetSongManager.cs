@@ -34,6 +34,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
     private GameObject btn_pro;
     private GameObject noWindow;//空白窗口
     private GameObject btn_hand;//手框
+    private bool isLoading;
     private Image num_hundres;
     private Image num_decade;
     private Image num_theunit;
@@ -214,7 +215,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
         if (window.GetComponent<EventTriggerListener>() == null)
         {
             // Paging is triggered when a drag ends with the scrollbar at 0, the bottom of the
-            // list, while more pages remain (page <= SumPage).
+            // list, while more pages remain (page <= SumPage) and no page's reply is on its way.
             EventTriggerListener.Get(window.gameObject).my_DragEnd = obj =>
             {
                 //bar的值为0时，拿数据
@@ -240,8 +241,9 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     {
                         manager.newSongInfo.TryGetValue(levelID, out proxy);
                     }
-                    if (proxy != null && proxy.page <= proxy.SumPage)
+                    if (proxy != null && proxy.page <= proxy.SumPage && !isLoading)
                     {
+                        isLoading = true;
                         if (difficulty == 0)
                         {
                             MusicGameNet.GetInstance().GetSongInfo(GetSongServer);
@@ -483,6 +485,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
     /// <param name="data"></param>返回服务器数据
     private void GetSongServer(JsonData data)
     {
+        isLoading = false;
         // The response must have code "200" and message "success". Any other reply is ignored
         // silently and leaves the list unchanged.
         ProxySongInfo proxy = new ProxySongInfo();
@@ -547,6 +550,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
     /// <param name="data"></param>返回服务器数据 
     void GetDifficultySongServer(JsonData data)
     {
+        isLoading = false;
         ProxySongInfo proxy = new ProxySongInfo();
         string code = data["code"].ToString();
         string message = data["message"].ToString();

@@ -186,10 +186,14 @@ public class ChooseTests
         foreach (int count in rows)
         {
             Harness.Until(() => Rows(window + "/grid").Length == count);
-            Harness.Frames(20);
+            LoginHelp.Settle();
             Assert.Equal(count, Rows(window + "/grid").Distinct().Count());
+            Assert.Equal(count, Rows(window + "/grid").Length);
             Program.Find(window + "/bar").GetComponent<Scrollbar>().value = 0;
-            ExecuteEvents.Execute(Program.Find(window), new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
+            // Two drags before the reply: the page is asked for once.
+            lock (Store.Gate)
+                for (int k = 0; k < 2; k++)
+                    ExecuteEvents.Execute(Program.Find(window), new PointerEventData(EventSystem.current), ExecuteEvents.endDragHandler);
         }
     }
 
