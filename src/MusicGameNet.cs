@@ -21,7 +21,7 @@ public class MusicGameNet : MonoBehaviour
     /// <summary>
     /// APK版本信息
     /// </summary>
-    static string serverAddress = "http://address.lorbetra.example:8089/";
+    static string serverAddress = "https://address.lorbetra.example:8089/";
     string getApkVersionPath;
     /// <summary>
     /// 登录
