@@ -100,8 +100,9 @@ public class AudioManager : MonoBehaviour
     IEnumerator PlayShort() {
         yield return new WaitForSeconds(_BGM.clip.length);
 
-        // StopBGM clears the clip, so a stop during the wait cancels the switch.
-        if (_BGM.clip != null)
+        // StopBGM clears the clip and another track changes the path, so a stop or another track
+        // during the wait cancels the switch.
+        if (_BGM.clip != null && lastAudioPath == "Audio/BGM-Long")
         {
             PlayBGM("Audio/BGM-Short");
         }

@@ -544,9 +544,13 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
         {
             countNote = 1;
         }
-        else if (minNoteType == NoteType.BigTriplet)
+        else if (minNoteType == NoteType.BigTriplet || minNoteType == NoteType.EighthNote)
         {
             countNote = 4;
+            if (UnitPat == 8)
+            {
+                countNote = 6;
+            }
             minNoteTime = minNoteTime / 2;
         }
         else if (minNoteType == NoteType.EighthNoteDot)

@@ -244,9 +244,9 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
                     oneBeatInfo.Pos.x = onerow.disPlayBarX + tempBasicBeatPos * onerow.lineRatio;
                     oneBeatInfo.Pos.y = onerow.lineY;
                     oneBeatInfo.Pos.z = 0;
-                    // Only rows with at least two after them update the row duration; the last two
-                    // rows reuse the previous value.
-                    if (i < obj.Count - 2)
+                    // Only rows with a row after them update the row duration; the last row reuses
+                    // the previous value.
+                    if (i < obj.Count - 1)
                     {
                         oneLineBarLineTime = obj[i + 1].beginTime - onerow.beginTime;
                     }
@@ -264,6 +264,10 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
 
         }
         //添加最后一行最后小节线的时间
+        if (obj.Count == 0)
+        {
+            return obj;
+        }
         SortLine lastInfo;
         if (obj.Count > 1)
         {
@@ -271,7 +275,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
         }
         else
         {
-            // Throws when obj is empty, and also when the last bar holds no beats.
+            // Throws when the last bar holds no beats.
             lastInfo = obj[0];
         }
         Vector3 barEndPos = new Vector3(lastInfo.lineXEndPos - 20, lastInfo.lineY, 0);

@@ -69,12 +69,13 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
         if (midiExistTime >= wholeTime)
         {
             ////先把四分休止以上单位计算剔除
-            var relaRatios = 0;
+            var relaRatios = (int)(midiExistTime / wholeTime);
 
             for (int m = 1; m < 10; m++)
             {
                 // Longer than a quarter: find m within 20% of m quarters; 1000 ms at 120 bpm gives
-                // m = 2, note = 4 / 2 = 2. No match in 1 to 9 leaves note 0 and exsitTime 0.
+                // m = 2, note = 4 / 2 = 2. No match in 1 to 9 keeps the whole quarters it holds, so
+                // a dotted quarter (750 ms) gives m = 1, a quarter note.
                 if (Mathf.Abs((float)(1 - wholeTime * m / midiExistTime)) < reTiocs)
                 {
                     relaRatios = m;
@@ -85,7 +86,8 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
 
             if (relaRatios != 0)
             {
-                note = unitPat / relaRatios;
+                // Three quarters (a dotted half) is a half note; 4 / 3 would make it a whole note.
+                note = unitPat / (relaRatios == 3 ? 2 : relaRatios);
             }
         }
         else if ((midiExistTime / wholeTime < 0.85f) && (0.66f < midiExistTime / wholeTime))

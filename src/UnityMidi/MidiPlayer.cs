@@ -265,6 +265,7 @@ namespace UnityMidi {
             WWW www = new WWW(source.streamingAssetPath);
             yield return www;
             source.content = www.bytes;
+            www.Dispose();
             // Runs only after content holds the downloaded bytes, which the MidiFile and PatchBank
             // constructors read.
             action();

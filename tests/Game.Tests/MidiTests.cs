@@ -124,10 +124,29 @@ public class MidiTests
     [InlineData(new[] { 0, 38, Q, 2 * Q, 38, Q, 4 * Q, 38, Q }, 0, "|QuarterRest||QuarterRest")]
     [InlineData(new[] { 0, 38, Q / 2, Q, 38, Q, 2 * Q, 38, Q, 3 * Q, 38, Q, 4 * Q, 38, Q }, 0, "EighthRest|||")]
     [InlineData(new[] { 0, 38, 4 * Q, 8 * Q, 38, Q }, 1, "WholeRest|||")]
+    // A dotted half is a half note, and a dotted quarter a quarter note, before their rests.
+    [InlineData(new[] { 0, 38, 3 * Q, 3 * Q, 38, Q, 4 * Q, 38, Q }, 0, "||QuarterRest|")]
+    [InlineData(new[] { 0, 38, 3 * Q / 2, 3 * Q / 2, 38, Q / 2, 2 * Q, 38, 2 * Q, 4 * Q, 38, Q }, 0, "|EighthRest||")]
     public void TheGapsOfABarBecomeItsRests(int[] notes, int bar, string rests)
     {
         List<BarMidiInfo> bars = Bars(notes);
         Assert.Equal(rests, string.Join("|", bars[bar].infoList.Select(b => string.Join(",", b.upRestInfoList.Select(r => r.restType)))));
+    }
+
+    [Fact]
+    public void EachRowsMarksCarryThatRowsLength()
+    {
+        // Three bars of quarters fill the first row, four empty bars the second, bar 8 the third.
+        Bars(Enumerable.Range(0, 12).Select(i => i * Q).Append(28 * Q).SelectMany(t => new[] { t, 38, Q }).ToArray());
+        var marks = Singleton<MusicScoreAnalysis>.Instance.markInfo;
+        Assert.Equal(new[] { 6000.0, 8000 }, new[] { 1, 2 }.Select(row => marks.Where(m => m.lineIndex == row).Select(m => m.exsistTime).Distinct().Single()));
+    }
+
+    [Fact]
+    public void AFileWithoutDrumNotesGivesAnEmptyScore()
+    {
+        Assert.Empty(Bars(new[] { 0, 10, Q }));
+        Assert.Empty(Singleton<MusicScoreAnalysis>.Instance.markInfo);
     }
 
     [Theory]

@@ -27,6 +27,16 @@ public class StartupTests
     }
 
     [Fact]
+    public void ATrackStartedWhileTheLongTrackPlaysIsNotReplacedByTheShortOne()
+    {
+        Harness.Boot();
+        AudioManager.GetInstance().PlayLongBGM();
+        AudioManager.GetInstance().PlayBGM("Audio/Mission/MissionBGM");
+        Harness.Frames(5);
+        Assert.Equal("MissionBGM", AudioManager.GetInstance()._BGM.clip.name);
+    }
+
+    [Fact]
     public void ASecondStartDownloadsNothingAndReachesLogin()
     {
         Harness.Boot();

@@ -58,7 +58,9 @@ namespace AudioSynthesis.Bank.Components.Effects
             int length = buffer1.Length - 1;
             while (index < source.Length)
             {
-                if (source.Length - index >= length)
+                // The cycle is finished only when the samples left reach its last slot; else they
+                // all fit before it.
+                if (source.Length - index > length - position1)
                 {
                     while (position1 < length)
                     {
@@ -92,7 +94,7 @@ namespace AudioSynthesis.Bank.Components.Effects
             int length = buffer1.Length - 1;
             while (index < source1.Length)
             {
-                if (source1.Length - index >= length)
+                if (source1.Length - index > length - position1)
                 {
                     while (position1 < length)
                     {
@@ -118,7 +120,7 @@ namespace AudioSynthesis.Bank.Components.Effects
             length = buffer2.Length - 1;
             while (index < source2.Length)
             {
-                if (source2.Length - index >= length)
+                if (source2.Length - index > length - position2)
                 {
                     while (position2 < length)
                     {
