@@ -487,8 +487,8 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
                 }
                 MacroPara.isGetSeal = true;
             }
-            // A "level" record also marks the song passed. When isPass is true it marks the
-            // matching grade and stores the certificate details.
+            // A "level" record also marks the song passed and stores the certificate details, that
+            // passed level's own. When isPass is true it also marks the matching grade.
             if (type == "level")
             {
                 int upLevelId = int.Parse(structData["upLevelId"].ToString());
