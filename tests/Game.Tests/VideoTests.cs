@@ -92,6 +92,17 @@ public class VideoTests : IDisposable
         Harness.Until(() => Harness.Shown("VideoWindow") && Player.isPlaying && Player.url.EndsWith("video/" + video + ".mp4"));
     }
 
+    /// <summary>Drags a list to its bottom twice while the server holds its reply back.</summary>
+    static void DragToBottomTwice(string list, string scrollbar)
+    {
+        Find(scrollbar).GetComponent<Scrollbar>().value = 0;
+        lock (Store.Gate)
+        {
+            Pointer(Find(list), ExecuteEvents.endDragHandler);
+            Pointer(Find(list), ExecuteEvents.endDragHandler);
+        }
+    }
+
     static void SeekWithSlider(float seconds)
     {
         Find("BtnList/videoProcess").GetComponent<Slider>().value = seconds;
@@ -138,12 +149,7 @@ public class VideoTests : IDisposable
         Program.Do("tap TypeWindow/Grid/3");
         Transform courses = Find("ClassWindow/Grid").transform;
         Harness.Until(() => courses.childCount >= 10);
-        Find("ClassWindow/Scrollbar").GetComponent<Scrollbar>().value = 0;
-        lock (Store.Gate)
-        {
-            Pointer(Find("VideoClassWindow/ClassWindow"), ExecuteEvents.endDragHandler);
-            Pointer(Find("VideoClassWindow/ClassWindow"), ExecuteEvents.endDragHandler);
-        }
+        DragToBottomTwice("VideoClassWindow/ClassWindow", "ClassWindow/Scrollbar");
         Harness.Until(() => courses.childCount >= 11);
         LoginHelp.Settle();
         Assert.Equal(Enumerable.Range(31, 11).Select(i => "" + i), courses.Cast<Transform>().Select(t => t.name));
@@ -173,13 +179,8 @@ public class VideoTests : IDisposable
         OpenCourse("12");
         Transform grid = Find("VideoListWindow/Window/Grid").transform;
         Assert.Equal(10, grid.childCount);
-        Find("VideoListWindow/Scrollbar").GetComponent<Scrollbar>().value = 0;
         // Twice before the reply: the next page is asked for once.
-        lock (Store.Gate)
-        {
-            Pointer(Find("VideoListWindow/Window"), ExecuteEvents.endDragHandler);
-            Pointer(Find("VideoListWindow/Window"), ExecuteEvents.endDragHandler);
-        }
+        DragToBottomTwice("VideoListWindow/Window", "VideoListWindow/Scrollbar");
         Harness.Until(() => grid.childCount >= 12);
         LoginHelp.Settle();
         Assert.Equal(12, grid.childCount);
