@@ -18,7 +18,7 @@ public class EventTriggerListener : EventTrigger
     public VoidDelegate my_Drag;
     private bool isChange=true;//点击按钮是否要放大缩小动画
     private float size=0.85f;//放大缩小动画的倍数，小于1代表缩小，大于1代表放大
-    static EventTriggerListener lister;
+    static EventTriggerListener listener;
     private bool isCanClick = true;//防止回调的过程中一次点击触发多次，制造触发频率过高bug,加一个防抖功能
 
     /// <summary>
@@ -27,13 +27,13 @@ public class EventTriggerListener : EventTrigger
     /// </summary>
     public static EventTriggerListener Get(GameObject go)
     {
-        lister = go.GetComponent<EventTriggerListener>();
-        if (lister == null)
+        listener = go.GetComponent<EventTriggerListener>();
+        if (listener == null)
         {
-            lister = go.AddComponent<EventTriggerListener>();
+            listener = go.AddComponent<EventTriggerListener>();
         }
 
-        return lister;
+        return listener;
     }
 
     public EventTriggerListener SetSize(float x)
