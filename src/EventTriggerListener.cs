@@ -49,7 +49,7 @@ public class EventTriggerListener : EventTrigger
     }
    
     //click
-    private void m_Delegate()
+    private void OnClick()
     {
         // The handler runs before input is re-enabled, so anything it triggers on this same object
         // is still blocked; input comes back even when the handler throws or was cleared.
@@ -79,7 +79,7 @@ public class EventTriggerListener : EventTrigger
                     // its starting scale. SetUpdate(true) runs on unscaled time, so the bounce and
                     // callback still happen while Time.timeScale is 0.
                     transform.DOScale(size, 0.1f).SetEase(Ease.Linear).SetLoops(2, LoopType.Yoyo).SetUpdate(true)
-                        .OnComplete(m_Delegate);
+                        .OnComplete(OnClick);
                 }
                 else
                 {
