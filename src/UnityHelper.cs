@@ -6,21 +6,21 @@ public class UnityHelper : MonoBehaviour {
     /// 查找子节点
     /// </summary>
     /// <param name="obj"></param>
-    /// <param name="chiildName"></param>
+    /// <param name="childName"></param>
     /// <returns></returns>
-    public static Transform FindChildNode(GameObject obj,string chiildName)
+    public static Transform FindChildNode(GameObject obj,string childName)
     {
         // Depth-first search: a direct child wins, otherwise each child's subtree is searched in
         // order and the first match is returned; null when nothing matches.
         Transform ctf = null;
-        ctf = obj.transform.Find(chiildName);
+        ctf = obj.transform.Find(childName);
         if (ctf == null)
         {
             foreach (Transform child in obj.transform)
             {
                 // The recursion also checks the child's own direct children, so deeper levels are
                 // found before later siblings' subtrees.
-                ctf = FindChildNode(child.gameObject, chiildName);
+                ctf = FindChildNode(child.gameObject, childName);
                 if (ctf != null)
                     return ctf;
             }
