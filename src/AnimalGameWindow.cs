@@ -185,7 +185,7 @@ public class AnimalGameWindow : BaseUIWindow
     }
     /// <summary>
     /// A null payload counts as 0. A value of 1 always hides the background. Any other value
-    /// follows GameManager.startOrPaus and pauses the MIDI when it is pause.
+    /// follows GameManager.startOrPause and pauses the MIDI when it is pause.
     /// </summary>
     public void ShowPuaseBg(object[] obj)
     {
@@ -200,12 +200,12 @@ public class AnimalGameWindow : BaseUIWindow
         }
         else
         {
-            if (Singleton<GameManager>.Instance.startOrPaus == StartOrPause.pause)
+            if (Singleton<GameManager>.Instance.startOrPause == StartOrPause.pause)
             {
                 pauseBg.Show();
                 GameInterface.GetInstance().PauseMidi();
             }
-            else if (Singleton<GameManager>.Instance.startOrPaus == StartOrPause.start)
+            else if (Singleton<GameManager>.Instance.startOrPause == StartOrPause.start)
             {
                 pauseBg.Hide();
             }

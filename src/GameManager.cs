@@ -107,7 +107,7 @@ public class GameManager : Singleton<GameManager>
 
     public List<BarInfo> barLineInfo = new List<BarInfo>();
 
-    public StartOrPause startOrPaus = StartOrPause.start;
+    public StartOrPause startOrPause = StartOrPause.start;
 
     public bool isChange = true;
 

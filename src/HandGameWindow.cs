@@ -234,12 +234,12 @@ public class HandGameWindow : BaseUIWindow
         }
         else
         {
-            if (GameManager.Instance.startOrPaus == StartOrPause.pause)
+            if (GameManager.Instance.startOrPause == StartOrPause.pause)
             {
                 pauseBg.Show();
                 GameInterface.GetInstance().PauseMidi();
             }
-            else if (GameManager.Instance.startOrPaus == StartOrPause.start)
+            else if (GameManager.Instance.startOrPause == StartOrPause.start)
             {
                 pauseBg.Hide();
             }

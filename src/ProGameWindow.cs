@@ -204,12 +204,12 @@ public class ProGameWindow : BaseUIWindow
         }
         else
         {
-            if (Singleton<GameManager>.Instance.startOrPaus == StartOrPause.pause)
+            if (Singleton<GameManager>.Instance.startOrPause == StartOrPause.pause)
             {
                 pauseBg.Show();
                 GameInterface.GetInstance().PauseMidi();
             }
-            else if (Singleton<GameManager>.Instance.startOrPaus == StartOrPause.start)
+            else if (Singleton<GameManager>.Instance.startOrPause == StartOrPause.start)
             {
                 pauseBg.Hide();
             }

@@ -215,7 +215,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         break;
                     //暂停游戏
                     case ReceiveMgsEnum.pauseGame:
-                        Singleton<GameManager>.Instance.startOrPaus = StartOrPause.pause;
+                        Singleton<GameManager>.Instance.startOrPause = StartOrPause.pause;
                         switch (Singleton<GameManager>.Instance.mode)
                         {
                             case ChooseMode.one:
@@ -231,7 +231,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         break;
                     //继续游戏
                     case ReceiveMgsEnum.continueGame:
-                        Singleton<GameManager>.Instance.startOrPaus = StartOrPause.start;
+                        Singleton<GameManager>.Instance.startOrPause = StartOrPause.start;
                         Singleton<GameManager>.Instance.operationGameInfo = JsonMapper.ToObject<OperationGameInfo>(temp);
                         // Seconds to rewind on resume: the current MIDI time minus the server
                         // time, both in ms. Example: 12500 ms now and a server time of 10000 gives
@@ -242,7 +242,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         {
                             case ChooseMode.one:
                                 // Resume sends the same "ShowPuaseBg" event as pause. The window
-                                // has to tell the two apart through startOrPaus.
+                                // has to tell the two apart through startOrPause.
                                 MsgDispatcher.SendEvent(this, WindowName.FruitGameWindow, "ShowPuaseBg");
                                 break;
                             case ChooseMode.two:
