@@ -11,37 +11,31 @@ public static class SystemTool
     /// </summary>
     public static object[] GetObjectAry(object obj)
     {
-        object[] ret = new[] { obj };
-        return ret;
+        return new[] { obj };
     }
 
     public static object[] GetObjectAry(object obj, object obj1)
     {
-        object[] ret = new[] { obj, obj1 };
-        return ret;
+        return new[] { obj, obj1 };
     }
 
     public static object[] GetObjectAry(object obj, object obj1, object obj2)
     {
-        object[] ret = new[] { obj, obj1, obj2 };
-        return ret;
+        return new[] { obj, obj1, obj2 };
     }
 
     public static object[] GetObjectAry(object obj, object obj1, object obj2, object obj3)
     {
-        object[] ret = new[] { obj, obj1, obj2, obj3 };
-        return ret;
+        return new[] { obj, obj1, obj2, obj3 };
     }
 
     public static object[] GetObjectAry(object obj, object obj1, object obj2, object obj3, object obj4)
     {
-        object[] ret = new[] { obj, obj1, obj2, obj3, obj4 };
-        return ret;
+        return new[] { obj, obj1, obj2, obj3, obj4 };
     }
 
     public static object[] GetObjectAry(object obj, object obj1, object obj2, object obj3, object obj4, object obj5)
     {
-        object[] ret = new[] { obj, obj1, obj2, obj3, obj4, obj5 };
-        return ret;
+        return new[] { obj, obj1, obj2, obj3, obj4, obj5 };
     }
 }
