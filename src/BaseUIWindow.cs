@@ -113,7 +113,7 @@ public class BaseUIWindow : MonoBehaviour, IMsgReceiver, IMsgSender
     /// </summary>
     /// <param name="buttonName"></param>
     /// <param name="action"></param>
-    protected void RegisterButtonClick(string buttonName, System.Action action,bool isTrue=true)
+    protected void RegisterButtonClick(string buttonName, System.Action action,bool isChange=true)
     {
         GameObject goButton = UnityHelper.FindChildNode(gameObject, buttonName).gameObject;
         if (goButton != null)
@@ -122,8 +122,8 @@ public class BaseUIWindow : MonoBehaviour, IMsgReceiver, IMsgSender
 
             button.onClick.AddListener(() =>
             {
-                // With isTrue false the action runs at once, with no bounce.
-                if (isTrue)
+                // With isChange false the action runs at once, with no bounce.
+                if (isChange)
                 {
                     // Shrinks to 0.85 over 0.1s, then Yoyo returns it, so the action runs about
                     // 0.2s after the click. SetUpdate(true) keeps this running when Time.timeScale
@@ -144,7 +144,7 @@ public class BaseUIWindow : MonoBehaviour, IMsgReceiver, IMsgSender
     /// </summary>
     /// <param name="goButton"></param>
     /// <param name="action"></param>
-    protected void RegisterButtonClick(GameObject goButton, System.Action action,bool isTrue=true)
+    protected void RegisterButtonClick(GameObject goButton, System.Action action,bool isChange=true)
     {
         if (goButton != null)
         {
@@ -152,7 +152,7 @@ public class BaseUIWindow : MonoBehaviour, IMsgReceiver, IMsgSender
 
             button.onClick.AddListener(() =>
             {
-                if (isTrue)
+                if (isChange)
                 {
                     // Same bounce as the by-name overload: 0.2s, then the action, even while time
                     // is scaled to 0.
