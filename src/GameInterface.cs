@@ -81,8 +81,8 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
     /// <summary>
     /// 弹出消息窗口
     /// </summary>
-    /// <param name="obj"></param>
-    public void OpenTips(TipName obj, string param1 = null, string param2 = null, string param3 = null)
+    /// <param name="tipName"></param>
+    public void OpenTips(TipName tipName, string param1 = null, string param2 = null, string param3 = null)
     {
         UIManager.GetInstance().ShowUIWindow(WindowName.TipsWindow.ToString());
         // A non-null param1 decides the payload shape. With it, the tip name and all three params
@@ -90,12 +90,12 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         // dropped even when set.
         if (param1 != null)
         {
-            object[] obj1 = SystemTool.GetObjectAry(obj, param1, param2, param3);
-            MsgDispatcher.SendEvent(this, WindowName.TipsWindow, "OpenTip", obj1);
+            object[] tipArgs = SystemTool.GetObjectAry(tipName, param1, param2, param3);
+            MsgDispatcher.SendEvent(this, WindowName.TipsWindow, "OpenTip", tipArgs);
         }
         else
         {
-            MsgDispatcher.SendEvent(this, WindowName.TipsWindow, "OpenTip", obj);
+            MsgDispatcher.SendEvent(this, WindowName.TipsWindow, "OpenTip", tipName);
         }
 
     }
