@@ -241,7 +241,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
     /// <summary>
     /// 加载游戏主要资源（音频、曲谱）（异步）
     /// </summary>
-    private Dictionary<int, LoadingPreacher> Loading_Game(string midi_path, int midi_temop, string audio_path, EGameMode game_mode)
+    private Dictionary<int, LoadingPreacher> Loading_Game(string midi_path, int midi_tempo, string audio_path, EGameMode game_mode)
     {
         // The keys appear to act as progress points for the loading window. Audio gets a random
         // key from 10 to 19 (Random.Range's int upper bound is exclusive) and MIDI gets 50. The
@@ -249,14 +249,13 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         Dictionary<int, LoadingPreacher> all_action = new Dictionary<int, LoadingPreacher>();
 
         //1.加载音频
-        LoadingPreacher loadMidi = new LoadingPreacher(audio_path, new PreacherFuntion(Loading_Audio));
-        // The variable names are swapped: loadMidi holds the audio step.
-        all_action.Add(UnityEngine.Random.Range(10, 20), loadMidi);
+        LoadingPreacher loadAudio = new LoadingPreacher(audio_path, new PreacherFuntion(Loading_Audio));
+        all_action.Add(UnityEngine.Random.Range(10, 20), loadAudio);
 
         //2.加载Midi
-        object[] mudic_obj = new object[] { midi_path, midi_temop, audio_path, game_mode };
-        LoadingPreacher loadAudio = new LoadingPreacher(mudic_obj, new PreacherFuntion(Loading_Midi));
-        all_action.Add(50, loadAudio);
+        object[] midi_obj = new object[] { midi_path, midi_tempo, audio_path, game_mode };
+        LoadingPreacher loadMidi = new LoadingPreacher(midi_obj, new PreacherFuntion(Loading_Midi));
+        all_action.Add(50, loadMidi);
 
         return all_action;
     }
@@ -286,7 +285,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         string audio_path = AliYunDownload.Instance.oggFilePathLocal + songId + ".ogg";
         MacroPara.songName = songName;
         EGameMode game_mode = studyType;
-        int midi_temop = 0;
+        int midi_tempo = 0;
         try
         {
             // If the .ogg file exists, tempo -1 makes the MIDI keep its own tempo so it stays in
@@ -294,15 +293,15 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
             // the caller's speed drives the MIDI.
             if (AliYunDownload.Instance.isExistOGG(songId + ".ogg"))
             {
-                midi_temop = -1;
+                midi_tempo = -1;
             }
             else
             {
                 AboutMidi.isReady_Audio = true;
-                midi_temop = songSpeed;
+                midi_tempo = songSpeed;
             }
             Singleton<GameManager>.Instance.isReset = false;
-            var all_action = Loading_Game(midi_path, midi_temop, audio_path, game_mode);
+            var all_action = Loading_Game(midi_path, midi_tempo, audio_path, game_mode);
             MusicGameManager.Instance.MGMode = game_mode;
             Debug.LogError(MusicGameManager.Instance.MGMode);
             UIManager.GetInstance().ShowUIWindow(WindowName.LoadingWindow.ToString());
