@@ -557,10 +557,10 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         if (code == "200" && message == "success")
         {
             var structData = data["songRankInfo"];
-            List<SongRankInfo> __allRankList = JsonMapper.ToObject<List<SongRankInfo>>(structData.ToJson());
+            List<SongRankInfo> rankList = JsonMapper.ToObject<List<SongRankInfo>>(structData.ToJson());
             // Dictionary.Add throws if the key already exists. ClearRankInfo must run before each
             // new chain.
-            Singleton<GameManager>.Instance.songRankDic.Add(1, __allRankList);
+            Singleton<GameManager>.Instance.songRankDic.Add(1, rankList);
             MusicGameNet.GetInstance().GetSongRank(2, OrgSongRank);
         }
     }
@@ -572,8 +572,8 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         if (code == "200" && message == "success")
         {
             var structData = data["songRankInfo"];
-            List<SongRankInfo> __allRankList = JsonMapper.ToObject<List<SongRankInfo>>(structData.ToJson());
-            Singleton<GameManager>.Instance.songRankDic.Add(2, __allRankList);
+            List<SongRankInfo> rankList = JsonMapper.ToObject<List<SongRankInfo>>(structData.ToJson());
+            Singleton<GameManager>.Instance.songRankDic.Add(2, rankList);
             MusicGameNet.GetInstance().GetUserSongRank(1, AllUserSongRank);
         }
     }
@@ -953,33 +953,33 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
     public void SetSomething()
     {
         Singleton<GameManager>.Instance.isAB = true;
-        double __tempABStart = 0;
-        double __tempABEnd = 0;
+        double abStartTime = 0;
+        double abEndTime = 0;
         // The section runs from the start bar to the bar after ABEnd. Both times are the bar begin
         // times minus 5, and the start is floored at 0. If no bar matches, the time stays 0.
         for (int i = 0; i < Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList.Count; i++)
         {
             if (Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList[i].index == ResPath.ABStart)
             {
-                __tempABStart = Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList[i].beginTime - 5;
-                if (__tempABStart <= 0)
+                abStartTime = Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList[i].beginTime - 5;
+                if (abStartTime <= 0)
                 {
-                    __tempABStart = 0;
+                    abStartTime = 0;
                 }
             }
             if (Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList[i].index == ResPath.ABEnd + 1)
             {
-                __tempABEnd = Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList[i].beginTime - 5;
+                abEndTime = Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList[i].beginTime - 5;
             }
         }
         // If ABEnd is the last bar, there is no following bar, so the section ends at the song's
         // total time. This read throws if barMidiInfoList is empty.
         if (Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList[Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList.Count - 1].index == ResPath.ABEnd)
         {
-            __tempABEnd = MidiPlayer.GetInstance().TotalTime;
+            abEndTime = MidiPlayer.GetInstance().TotalTime;
         }
-        ResPath.ABStartTime = __tempABStart;
-        ResPath.ABEndTime = __tempABEnd;
+        ResPath.ABStartTime = abStartTime;
+        ResPath.ABEndTime = abEndTime;
 
 
         // Animal mode does not count repeat runs.
@@ -1060,9 +1060,9 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
 
         // The restart point is the section start minus the lead-in, in ms, and never below 0.
         // Example: a start of 12000 with 4.5 s gives 7500. A start of 3000 gives 0.
-        if (__tempABStart > delayTime * 1000)
+        if (abStartTime > delayTime * 1000)
         {
-            ResPath.lastTime = (int)(__tempABStart - delayTime * 1000);
+            ResPath.lastTime = (int)(abStartTime - delayTime * 1000);
         }
         else  //延迟后（MIDI暂停时间）开始之前一小节
         {
@@ -1090,10 +1090,10 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
                 GameModeManager.gameModeManager.CreateObj(AboutMidi.List_MidiData[i], AboutMidi.List_ABDanMidiObj, i);
             }
         }
-        List<BarMidiInfo> tempTestList = Singleton<MusicScoreAnalysis>.Instance.GetBarInfo(ResPath.ABStart, ResPath.ABEnd);
+        List<BarMidiInfo> abBarList = Singleton<MusicScoreAnalysis>.Instance.GetBarInfo(ResPath.ABStart, ResPath.ABEnd);
         // Bar-line positions are worked out for the section's bars before the bar lines are
         // created from barLineInfoList.
-        Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(tempTestList, MidiPos.YPostionAni, MidiPos.XStartPositionAni, MidiPos.XEndPostionPAni);
+        Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(abBarList, MidiPos.YPostionAni, MidiPos.XStartPositionAni, MidiPos.XEndPostionPAni);
         //生成重复段需要的小节线
         if (Singleton<GameManager>.Instance.isBarLine)
         {
