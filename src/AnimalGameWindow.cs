@@ -521,7 +521,7 @@ public class AnimalGameWindow : BaseUIWindow
             }
             else if (Singleton<GameManager>.Instance.isHomework)
             {              
-                GameInterface.GetInstance().GetHomewprkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
+                GameInterface.GetInstance().GetHomeworkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
             }
             else
             {

@@ -585,7 +585,7 @@ public class FruitGameWindow : BaseUIWindow
             }
             else if (Singleton<GameManager>.Instance.isHomework)
             {
-                GameInterface.GetInstance().GetHomewprkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
+                GameInterface.GetInstance().GetHomeworkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
             }
             else
             {

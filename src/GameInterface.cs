@@ -851,7 +851,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         }
     }
 
-    public void GetHomewprkScores(int totleScore, int songScore, int miss, int combo)
+    public void GetHomeworkScores(int totleScore, int songScore, int miss, int combo)
     {
         Singleton<GameManager>.Instance.songScoreInfo.totleScore = totleScore;
         Singleton<GameManager>.Instance.songScoreInfo.songScore = songScore;

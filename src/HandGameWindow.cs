@@ -495,7 +495,7 @@ public class HandGameWindow : BaseUIWindow
             if (MacroPara.isMission)
             { GameInterface.GetInstance().GetConfirmScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo); }
             else if (GameManager.Instance.isHomework)
-            { GameInterface.GetInstance().GetHomewprkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo); }
+            { GameInterface.GetInstance().GetHomeworkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo); }
             else if (GameManager.Instance.isLogin)
             {
                 GameInterface.openPauseWindow = () => {

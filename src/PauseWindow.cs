@@ -49,7 +49,7 @@ public class PauseWindow : BaseUIWindow
                         UIManager.GetInstance().CloseAllWindow();
                         MusicGameNet.GetInstance().SavePratice(1, Singleton<GameManager>.Instance.homeworkListInfo.classNumber, GameInterface.GetInstance().StartSaveHomework);
                     };
-                    GameInterface.GetInstance().GetHomewprkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
+                    GameInterface.GetInstance().GetHomeworkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
                 }
                 else if (Singleton<GameManager>.Instance.isLogin)
                 {
@@ -103,7 +103,7 @@ public class PauseWindow : BaseUIWindow
                         UIManager.GetInstance().CloseAllWindow();
                         OpenUIWindow(WindowName.HomeWorkSongWindow.ToString());
                     };
-                    GameInterface.GetInstance().GetHomewprkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
+                    GameInterface.GetInstance().GetHomeworkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
                 }
                 else if (Singleton<GameManager>.Instance.isAB)
                 {

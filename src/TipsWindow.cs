@@ -221,7 +221,7 @@ public class TipsWindow : BaseUIWindow
                         }
                         else if (GameManager.Instance.isHomework)
                         {
-                            GameInterface.GetInstance().GetHomewprkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
+                            GameInterface.GetInstance().GetHomeworkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
                         }
                         else
                         {

@@ -77,7 +77,7 @@ public class HomeworkTests
         AboutMidi.Game_GetScore = AboutMidi.GameOve_PerfectCount = score;
         AboutMidi.GameOve_MissCount = AboutMidi.List_MidiData.Count - score;
         AboutMidi.Max_Combo = combo;
-        GameInterface.GetInstance().GetHomewprkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
+        GameInterface.GetInstance().GetHomeworkScores(AboutMidi.List_MidiData.Count, AboutMidi.Game_GetScore, AboutMidi.GameOve_MissCount, AboutMidi.Max_Combo);
         Harness.Until(() => Harness.Shown("HomeworkEndWindow"));
     }
 
