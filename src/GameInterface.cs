@@ -695,7 +695,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
             }
             // isGetPrize is true whenever isExistence is non-empty, separate from the server's
             // isGetPrize value stored in isGetGift.
-            Singleton<GameManager>.Instance.confirmSongInfo.isGetPrize = Singleton<GameManager>.Instance.confirmSongInfo.isExistence.Length > 0 ? true : false;
+            Singleton<GameManager>.Instance.confirmSongInfo.isGetPrize = Singleton<GameManager>.Instance.confirmSongInfo.isExistence.Length > 0;
             Singleton<GameManager>.Instance.userInfo.gameCoin = int.Parse(structData["gameCoin"].ToString());
             int sum = int.Parse(structData["sum"].ToString());
             if (sum < 0)
