@@ -1188,7 +1188,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
             Singleton<GameManager>.Instance.socketClassInfo.token = Singleton<GameManager>.Instance.userInfo.token;
             Singleton<GameManager>.Instance.socketClassInfo.name = Singleton<GameManager>.Instance.userInfo.name;
 
-            SocketUnity.GetInstance().ScoketConnect(() =>
+            SocketUnity.GetInstance().SocketConnect(() =>
             {
                 SocketUnity.GetInstance().SendMsg(SendMgsEnum.socketClassInfo, Singleton<GameManager>.Instance.socketClassInfo);
             });

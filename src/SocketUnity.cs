@@ -23,18 +23,18 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
     private Dictionary<string, SendMsgInfo> sendMsgInfoList;
     private Dictionary<string, string> replyInfo;
     private DateTime recTime;
-    private  float sengTime=2f;
+    private  float sendTime=2f;
     private float heartTime=4;
     public float continueTime;
     /// <summary>
     /// Index of the last class song applied. -1 means none yet, so the first classSongInfo message
     /// is always applied.
     /// </summary>
-    private int tempIndex=-1;
+    private int classSongIndex=-1;
     /// <summary>
     /// Reused for every upload and reset with Init before each one.
     /// </summary>
-    private UploadClassScore socketClassInfo = new UploadClassScore();
+    private UploadClassScore classScore = new UploadClassScore();
 
     #region  开启 创建服务器
 
@@ -112,10 +112,10 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         ClassSongInfo classSongInfo = JsonMapper.ToObject<ClassSongInfo>(temp);
                         // The server may resend the same song. Only a new index resets isClassSong
                         // and updates the song, so a repeat does not restart the state.
-                        if (tempIndex != classSongInfo.index)
+                        if (classSongIndex != classSongInfo.index)
                         {
                             isClassSong = false;
-                            tempIndex = classSongInfo.index;
+                            classSongIndex = classSongInfo.index;
                             Singleton<GameManager>.Instance.classSongInfo.songId = classSongInfo.songId;
                             Debug.LogError("id"+classSongInfo.songId);
                             Singleton<GameManager>.Instance.classSongInfo.songName = classSongInfo.songName;
@@ -129,7 +129,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                     case ReceiveMgsEnum.startGame:
                         // Restarts the 2-second upload countdown, so the first score goes out 2
                         // seconds after the start.
-                        sengTime = 2f;
+                        sendTime = 2f;
                         // The game window is started only on the first startGame. A repeated start
                         // while a song is running is ignored.
                         if (!isClassSong)
@@ -284,17 +284,17 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
         // Scores are uploaded only while a class song runs and the MIDI has not finished.
         if (isClassSong&&!AboutMidi.isOver_Midi)
         {
-            sengTime -= Time.deltaTime;
-            if (sengTime < 0)
+            sendTime -= Time.deltaTime;
+            if (sendTime < 0)
             {
-                socketClassInfo.Init();
-                socketClassInfo.token = Singleton<GameManager>.Instance.userInfo.token;
-                socketClassInfo.classNumber = Singleton<GameManager>.Instance.classRoomInfo.classNumber;
-                socketClassInfo.name = Singleton<GameManager>.Instance.userInfo.name;
-                socketClassInfo.account = Singleton<GameManager>.Instance.userInfo.account;
-                socketClassInfo.score = AboutMidi.Game_GetScore;
-                SendMsg(SendMgsEnum.uploadClassScore, socketClassInfo);
-                sengTime = 2f;
+                classScore.Init();
+                classScore.token = Singleton<GameManager>.Instance.userInfo.token;
+                classScore.classNumber = Singleton<GameManager>.Instance.classRoomInfo.classNumber;
+                classScore.name = Singleton<GameManager>.Instance.userInfo.name;
+                classScore.account = Singleton<GameManager>.Instance.userInfo.account;
+                classScore.score = AboutMidi.Game_GetScore;
+                SendMsg(SendMgsEnum.uploadClassScore, classScore);
+                sendTime = 2f;
             }
         }
     }
@@ -305,11 +305,11 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
     /// </summary>
     void InitData()
     {
-        tempIndex = -1;
+        classSongIndex = -1;
         replyInfo.Clear();
         sendMsgInfoList.Clear();
         heartTime = 4;
-        sengTime = 2f;
+        sendTime = 2f;
     }
 
 
@@ -317,7 +317,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
     /// 连接服务器
     /// </summary>
     /// <param name="action">连接成功回调</param>
-    public void ScoketConnect(Action action=null)
+    public void SocketConnect(Action action=null)
     {
         // State is reset before any earlier connection is dropped and a new one is made.
         InitData();
