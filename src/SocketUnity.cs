@@ -88,9 +88,9 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                 ReceiveMgsEnum type = (ReceiveMgsEnum)socketInfo.type;
                 // Every payload arrives encrypted. Each case parses the decrypted text, never the
                 // raw info.
-                string temp = FileTool.DecryptString(socketInfo.info);
+                string decrypted = FileTool.DecryptString(socketInfo.info);
                 if(type!=ReceiveMgsEnum.heartBeat)
-                    Debug.LogError("收到服务器的消息=" + info+"  解密信息 = "+temp);
+                    Debug.LogError("收到服务器的消息=" + info+"  解密信息 = "+decrypted);
                   switch (type)
                 {
                     //回复信息
@@ -101,7 +101,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         break;
                     //处理收到服务器学生状态
                     case ReceiveMgsEnum.studentClassState:
-                        Singleton<GameManager>.Instance.studentClassState = JsonMapper.ToObject<List<StudentClassState>>(temp);
+                        Singleton<GameManager>.Instance.studentClassState = JsonMapper.ToObject<List<StudentClassState>>(decrypted);
                         MsgDispatcher.SendEvent(this, WindowName.ClassRoomWindow, "ShowStudent");
                         break;
                     //处理收到服务器学生分数
@@ -109,7 +109,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         break;
                     //处理收到服务器课堂歌曲信息
                     case ReceiveMgsEnum.classSongInfo:
-                        ClassSongInfo classSongInfo = JsonMapper.ToObject<ClassSongInfo>(temp);
+                        ClassSongInfo classSongInfo = JsonMapper.ToObject<ClassSongInfo>(decrypted);
                         // The server may resend the same song. Only a new index resets isClassSong
                         // and updates the song, so a repeat does not restart the state.
                         if (classSongIndex != classSongInfo.index)
@@ -157,8 +157,8 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                             Singleton<GameManager>.Instance.studentClassScore.Clear();
                         }
                         // The raw decrypted payload is handed on before it is parsed.
-                        ConnectCAndUnity.GetInstance(null).DisPlay(temp);
-                        Singleton<GameManager>.Instance.studentClassScore = JsonMapper.ToObject<List<StudentClassScore>>(temp);
+                        ConnectCAndUnity.GetInstance(null).DisPlay(decrypted);
+                        Singleton<GameManager>.Instance.studentClassScore = JsonMapper.ToObject<List<StudentClassScore>>(decrypted);
                         // The end window is opened once. A second endGame only replaces the stored
                         // scores.
                         if (!UIManager.GetInstance().WindowIsShow(WindowName.OneMoreEndWindow.ToString()))
@@ -191,7 +191,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         int outStyle=0;
                          // A payload that is not a number leaves outStyle at 0, so tipStyle
                          // becomes whatever TipStyle value 0 is.
-                         int.TryParse(temp,out outStyle);
+                         int.TryParse(decrypted,out outStyle);
                         Singleton<GameManager>.Instance.tipStyle = (TipStyle)outStyle;
                         UIManager.GetInstance().ShowUIWindow(WindowName.OneMoreTipWindow.ToString());
                         break;
@@ -200,7 +200,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                         // The exact payload "socketExp" means a timeout and closes the connection
                         // here. Any other payload keeps the connection open but still returns to
                         // the join screen.
-                        if(temp=="socketExp")
+                        if(decrypted=="socketExp")
                         {
                             Disconnect();
                             Singleton<GameManager>.Instance.tipStyle = TipStyle.connectTimeOut;
@@ -232,7 +232,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
                     //继续游戏
                     case ReceiveMgsEnum.continueGame:
                         Singleton<GameManager>.Instance.startOrPause = StartOrPause.start;
-                        Singleton<GameManager>.Instance.operationGameInfo = JsonMapper.ToObject<OperationGameInfo>(temp);
+                        Singleton<GameManager>.Instance.operationGameInfo = JsonMapper.ToObject<OperationGameInfo>(decrypted);
                         // Seconds to rewind on resume: the current MIDI time minus the server
                         // time, both in ms. Example: 12500 ms now and a server time of 10000 gives
                         // 2.5.
@@ -256,7 +256,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
 
                     //课堂AB歌曲信息
                     case ReceiveMgsEnum.abSongInfo:
-                        Singleton<GameManager>.Instance.abSongInfo = JsonMapper.ToObject<ABSongInfo>(temp);
+                        Singleton<GameManager>.Instance.abSongInfo = JsonMapper.ToObject<ABSongInfo>(decrypted);
                         // ResPath holds the bar range that the AB windows read.
                         ResPath.ABStart = Singleton<GameManager>.Instance.abSongInfo.startNumber; 
                         ResPath.ABEnd = Singleton<GameManager>.Instance.abSongInfo.endNumber;
