@@ -350,8 +350,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
             info = FileTool.EncryptString(JsonMapper.ToJson(info))
         };
         // The message is a JSON wrapper with a numeric type and an encrypted JSON info field.
-        string temp = string.Empty  + JsonMapper.ToJson(msgInfo);
-        gameNet.SendMsg(temp);
+        gameNet.SendMsg(JsonMapper.ToJson(msgInfo));
         if(type==SendMgsEnum.socketClassInfo)
         {
             // Sending class info counts as activity, in the same way a received heartbeat does.
