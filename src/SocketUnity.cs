@@ -326,7 +326,7 @@ public class SocketUnity : MonoBehaviour,IMsgReceiver,IMsgSender
             Disconnect();
         }
         // The port is fixed. Only the address comes from the class room info.
-        gameNet.ConnectServer(Singleton<GameManager>.Instance.classRoomInfo.ipAdd, 9999);
+        gameNet.ConnectServer(Singleton<GameManager>.Instance.classRoomInfo.ipAdd, ServerConfig.port);
         if (action != null)
         {
             // Runs right after ConnectServer returns. Whether the connection is actually up by
