@@ -52,7 +52,7 @@ public class AndroidInterface : MonoBehaviour
             Debug.LogError("安装报错：" + e);
         }
     }
-    public bool InstallApk1(string path)
+    public bool InstallApkByIntent(string path)
     {
         try {
             AndroidJavaClass intentClass = new AndroidJavaClass("android.content.Intent");
