@@ -121,7 +121,6 @@ public class AndroidInterface : MonoBehaviour
             {
                 noteQueue.Clear();
             }
-            DrumSignal dSignal = DrumSignalGet.FromSignal(midiDeviceInfo.note);
             noteQueue.Enqueue(midiDeviceInfo.note);
         }
     }
