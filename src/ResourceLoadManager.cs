@@ -21,9 +21,9 @@ public partial class ResourceLoadManager : MonoBehaviour {
     {
         get
         {
-            if (tempObj != null && !tempObj.isDone)
+            if (bundleRequest != null && !bundleRequest.isDone)
             {
-                loadProcess = (currentIndex + tempObj.progress) / (float)resourceBundle.Count;
+                loadProcess = (currentIndex + bundleRequest.progress) / (float)resourceBundle.Count;
             }
 
             return loadProcess;
@@ -32,7 +32,7 @@ public partial class ResourceLoadManager : MonoBehaviour {
 
     private int currentIndex;
 
-    private AssetBundleCreateRequest tempObj;
+    private AssetBundleCreateRequest bundleRequest;
 
     public List<AssetInfo> resourceBundle = new List<AssetInfo>() ;
 
@@ -104,17 +104,17 @@ public partial class ResourceLoadManager : MonoBehaviour {
     public void LoadAssetBundleFile(Action action)
     {
         loadProcess = 0;
-        tempObj = null;
+        bundleRequest = null;
         currentIndex = 0;
-        StartCoroutine(LoadResourse(0, resourceBundle.Count, action));
+        StartCoroutine(LoadAssetBundle(0, resourceBundle.Count, action));
     }
 
-    IEnumerator LoadResourse(int beginPos ,int endPos,Action action)
+    IEnumerator LoadAssetBundle(int beginPos ,int endPos,Action action)
     {
         currentIndex = beginPos;
         string filePath = Singleton<AliYunDownload>.Instance.effectFilePathLocal + resourceBundle[beginPos].assetName.ToString() ;
         AssetBundleCreateRequest assetObj = AssetBundle.LoadFromFileAsync(filePath);
-        tempObj = assetObj;
+        bundleRequest = assetObj;
         yield return assetObj;
         AssetBundle obj = assetObj.assetBundle;
         AssetBundleName objName = resourceBundle[beginPos].assetName;
@@ -134,7 +134,7 @@ public partial class ResourceLoadManager : MonoBehaviour {
         beginPos++;
         if (beginPos < endPos)
         {
-            StartCoroutine(LoadResourse(beginPos,endPos,action));
+            StartCoroutine(LoadAssetBundle(beginPos,endPos,action));
         }
         else
         {
@@ -144,9 +144,9 @@ public partial class ResourceLoadManager : MonoBehaviour {
 
     IEnumerator LoadSpriteAsync(AssetBundle obj,AssetBundleName objName)
     {
-        AssetBundleRequest wwwObj = obj.LoadAllAssetsAsync<Sprite>();
-        yield return wwwObj ;
-        object[] objSprite = wwwObj.allAssets;
+        AssetBundleRequest spriteRequest = obj.LoadAllAssetsAsync<Sprite>();
+        yield return spriteRequest ;
+        object[] objSprite = spriteRequest.allAssets;
         List<Sprite> addSprite = new List<Sprite>();
         for(int i=0;i<objSprite.Length;i++)
         {
