@@ -23,7 +23,7 @@ public partial class ResourceLoadManager : MonoBehaviour {
         {
             if (bundleRequest != null && !bundleRequest.isDone)
             {
-                loadProcess = (currentIndex + bundleRequest.progress) / (float)resourceBundle.Count;
+                loadProcess = (currentIndex + bundleRequest.progress) / resourceBundle.Count;
             }
 
             return loadProcess;
@@ -122,7 +122,6 @@ public partial class ResourceLoadManager : MonoBehaviour {
         if (obj != null)
         {
             dicAssetbundle.Add(objName, obj);
-            string[] nameList = obj.GetAllAssetNames();
 
             // Waited for, so that action runs only once every sprite list is filled.
             if (resourceBundle[beginPos].assetType == AssetType.Animation)
