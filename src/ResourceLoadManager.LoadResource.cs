@@ -3,16 +3,16 @@ using UnityEngine;
 public partial class ResourceLoadManager
 {
     /// <summary>
-    /// Resources.Load, cached under path when isCatch.
+    /// Resources.Load, cached under path when isCache.
     /// </summary>
-    public T LoadResource<T>(string path, bool isCatch) where T : UnityEngine.Object
+    public T LoadResource<T>(string path, bool isCache) where T : UnityEngine.Object
     {
         if (ht.ContainsKey(path))
         {
             return ht[path] as T;
         }
         T resource = Resources.Load<T>(path);
-        CatchAndTips(path, resource, isCatch);
+        CacheAndTips(path, resource, isCache);
         return resource;
     }
 
@@ -20,7 +20,7 @@ public partial class ResourceLoadManager
     /// An asset of a loaded bundle, cached under "bundle/name" (androiddan and androidipa both use
     /// numbers as names).
     /// </summary>
-    public T LoadResource<T>(string name, AssetBundle ab, bool isCatch) where T : UnityEngine.Object
+    public T LoadResource<T>(string name, AssetBundle ab, bool isCache) where T : UnityEngine.Object
     {
         string key = ab.name + "/" + name;
         if (ht.ContainsKey(key))
@@ -28,7 +28,7 @@ public partial class ResourceLoadManager
             return ht[key] as T;
         }
         T resource = ab.LoadAsset<T>(name);
-        CatchAndTips(key, resource, isCatch);
+        CacheAndTips(key, resource, isCache);
         return resource;
     }
 }

@@ -158,17 +158,17 @@ public partial class ResourceLoadManager : MonoBehaviour {
     /// 资源为空时提示，否则按需缓存
     /// </summary>
     /// <param name="path"></param>
-    /// <param name="TResource"></param>
-    /// <param name="isCatch"></param>
-    void CatchAndTips<T>(string path, T TResource, bool isCatch) where T : UnityEngine.Object
+    /// <param name="resource"></param>
+    /// <param name="isCache"></param>
+    void CacheAndTips<T>(string path, T resource, bool isCache) where T : UnityEngine.Object
     {
-        if (TResource == null)
+        if (resource == null)
         {
             Debug.LogError(GetType() + "/GetInstance()/TResource 提取的资源找不到，请检查。 path=" + path);
         }
-        else if (isCatch)
+        else if (isCache)
         {
-            ht.Add(path, TResource);
+            ht.Add(path, resource);
         }
     }
 
@@ -176,11 +176,11 @@ public partial class ResourceLoadManager : MonoBehaviour {
     /// 加载资源并克隆
     /// </summary>
     /// <param name="path"></param>
-    /// <param name="isCatch"></param>
+    /// <param name="isCache"></param>
     /// <returns></returns>
-    public GameObject LoadAssetOfResource(string path, bool isCatch = false)
+    public GameObject LoadAssetOfResource(string path, bool isCache = false)
     {
-        GameObject prefab = LoadResource<GameObject>(path, isCatch);
+        GameObject prefab = LoadResource<GameObject>(path, isCache);
         GameObject obj = null;
         if (prefab == null)
         {
@@ -193,13 +193,13 @@ public partial class ResourceLoadManager : MonoBehaviour {
         return obj;
     }
 
-    public GameObject LoadGameObjectOfBundle(AssetBundleName assetPackage, string fileName, bool isCatch = false)
+    public GameObject LoadGameObjectOfBundle(AssetBundleName assetPackage, string fileName, bool isCache = false)
     {
         GameObject prefab = null;
 
         if (dicAssetbundle.ContainsKey(assetPackage))
         {
-            prefab = LoadResource<GameObject>(fileName, dicAssetbundle[assetPackage], isCatch);
+            prefab = LoadResource<GameObject>(fileName, dicAssetbundle[assetPackage], isCache);
         }
 
         GameObject obj = null;
@@ -220,15 +220,15 @@ public partial class ResourceLoadManager : MonoBehaviour {
     /// </summary>
     /// <param name="assetPackage"></param>
     /// <param name="fileName"></param>
-    /// <param name="isCatch"></param>
+    /// <param name="isCache"></param>
     /// <returns></returns>
-    public Sprite LoadSpriteOfBundle(AssetBundleName assetPackage, string fileName, bool isCatch = false)
+    public Sprite LoadSpriteOfBundle(AssetBundleName assetPackage, string fileName, bool isCache = false)
     {
         Sprite sprite = null;
 
         if (dicAssetbundle.ContainsKey(assetPackage))
         {
-            sprite = LoadResource<Sprite>(fileName, dicAssetbundle[assetPackage], isCatch);
+            sprite = LoadResource<Sprite>(fileName, dicAssetbundle[assetPackage], isCache);
         }
 
         if (sprite == null)
