@@ -28,7 +28,7 @@ public class ReturnSongInfo
 /// 获得新的证书 需要的数据
 /// </summary>
 [System.Serializable]
-public class RetrunCertificateInfo : CertificateInfo
+public class ReturnCertificateInfo : CertificateInfo
 {
     public int upLevelId;
     public int songId;
@@ -372,7 +372,7 @@ public class HomeworkListInfo
 /// <summary>
 /// 课堂  学生端 练习详情
 /// </summary>
-public class PracticeDetailnfo
+public class PracticeDetailInfo
 {
     // 编号
     public string index;

@@ -119,7 +119,7 @@ public class GameManager : Singleton<GameManager>
 
     public PraticeSongInfo praticeSong;
 
-    public List<PracticeDetailnfo> practiceDetailInfo = new List<PracticeDetailnfo>();
+    public List<PracticeDetailInfo> practiceDetailInfo = new List<PracticeDetailInfo>();
 
     public SongScoreInfo songScoreInfo = new SongScoreInfo();
 

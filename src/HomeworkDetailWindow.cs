@@ -87,7 +87,7 @@ public class HomeworkDetailWindow : BaseUIWindow {
             JsonData d = data["practiceInfo"];
             // Each reply replaces the shared list with that page only, so rows on screen from
             // earlier pages are not in it.
-            Singleton<GameManager>.Instance.practiceDetailInfo = JsonMapper.ToObject<List<PracticeDetailnfo>>(d.ToJson());
+            Singleton<GameManager>.Instance.practiceDetailInfo = JsonMapper.ToObject<List<PracticeDetailInfo>>(d.ToJson());
 
             if (Singleton<GameManager>.Instance.practiceDetailInfo.Count > 0) {
                 //如果有歌曲详情
