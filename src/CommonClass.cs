@@ -889,25 +889,25 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
     /// <summary>
     /// 获取视频类型图片信息
     /// </summary>
-    /// <param name="rankInfoList"></param>
+    /// <param name="infoList"></param>
     /// <param name="temp"></param>
     /// <param name="action"></param>
     /// <param name="obj"></param>
-    public void LoadRankRolePic1(System.Collections.Generic.List<VideoTypeInfo> rankInfoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> temp, System.Action action = null, System.Collections.Generic.List<UnityEngine.GameObject> obj = null)
+    public void LoadVideoTypePic(System.Collections.Generic.List<VideoTypeInfo> infoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> temp, System.Action action = null, System.Collections.Generic.List<UnityEngine.GameObject> obj = null)
     {
-        StartCoroutine(LoadRankPic(rankInfoList, temp, obj, action, 0));
+        StartCoroutine(LoadTypePic(infoList, temp, obj, action, 0));
     }
 
     /// <summary>
     /// 获取视频分类图片信息
     /// </summary>
-    /// <param name="rankInfoList"></param>
+    /// <param name="infoList"></param>
     /// <param name="temp"></param>
     /// <param name="action"></param>
     /// <param name="obj"></param>
-    public void LoadRankRolePic2(System.Collections.Generic.List<VideoClassInfo> rankInfoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> temp, System.Action action = null, System.Collections.Generic.List<UnityEngine.GameObject> obj = null)
+    public void LoadVideoClassPic(System.Collections.Generic.List<VideoClassInfo> infoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> temp, System.Action action = null, System.Collections.Generic.List<UnityEngine.GameObject> obj = null)
     {
-        StartCoroutine(LoadRankPic2(rankInfoList, temp, obj, action, 0));
+        StartCoroutine(LoadClassPic(infoList, temp, obj, action, 0));
     }
 
 
@@ -915,59 +915,59 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
     /// Loads the covers one at a time from beginPos. Each finished download starts a fresh
     /// coroutine for the next index, so the chain runs over several frames.
     /// </summary>
-    private System.Collections.IEnumerator LoadRankPic(System.Collections.Generic.List<VideoTypeInfo> rankInfoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> tempDic, System.Collections.Generic.List<UnityEngine.GameObject> obj = null, System.Action action = null, int beginPos = 0)
+    private System.Collections.IEnumerator LoadTypePic(System.Collections.Generic.List<VideoTypeInfo> infoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> tempDic, System.Collections.Generic.List<UnityEngine.GameObject> obj = null, System.Action action = null, int beginPos = 0)
     {
         // Skips entries already cached. An empty list skips the loop and runs action in the outer
         // else branch.
-        while (beginPos < rankInfoList.Count && tempDic.ContainsKey(rankInfoList[beginPos].videoTypeId))
+        while (beginPos < infoList.Count && tempDic.ContainsKey(infoList[beginPos].videoTypeId))
         {
             beginPos++;
             // When every entry is already cached, the loading tip closes here and action runs in
             // the outer else branch.
-            if (beginPos == rankInfoList.Count)
+            if (beginPos == infoList.Count)
             {
                 UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
                 break;
             }
         }
 
-        if (beginPos < rankInfoList.Count)
+        if (beginPos < infoList.Count)
         {
-            UnityEngine.WWW www = new UnityEngine.WWW(rankInfoList[beginPos].videoTypeCover);
+            UnityEngine.WWW www = new UnityEngine.WWW(infoList[beginPos].videoTypeCover);
             yield return www;
             if (www != null && string.IsNullOrEmpty(www.error))
             {
                 UnityEngine.Texture2D texture2D = www.texture;
                 UnityEngine.Rect tempRect = new UnityEngine.Rect(0, 0, texture2D.width, texture2D.height);
-                // The pivot is Vector2.one, the top-right corner, while LoadRankPic2 uses the
+                // The pivot is Vector2.one, the top-right corner, while LoadClassPic uses the
                 // centre.
                 UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(texture2D, tempRect, UnityEngine.Vector2.one);
 
                 // The check is repeated because a cover may have been added while this download
                 // was waiting.
-                if (!tempDic.ContainsKey(rankInfoList[beginPos].videoTypeId))
+                if (!tempDic.ContainsKey(infoList[beginPos].videoTypeId))
                 {
-                    tempDic.Add(rankInfoList[beginPos].videoTypeId, sprite);
+                    tempDic.Add(infoList[beginPos].videoTypeId, sprite);
                 }
 
                 if (obj != null)
                 {
-                    // obj is indexed in parallel with rankInfoList, so it must be at least as
+                    // obj is indexed in parallel with infoList, so it must be at least as
                     // long.
                     obj[beginPos].GetComponent<UnityEngine.UI.Image>().sprite = sprite;
                 }
 
                 beginPos++;
-                if (beginPos < rankInfoList.Count)
+                if (beginPos < infoList.Count)
                 {
                     // The next coroutine is started before the current www is disposed; the
                     // texture already taken from it stays in the sprite.
-                    StartCoroutine(LoadRankPic(rankInfoList, tempDic, obj, action, beginPos));
+                    StartCoroutine(LoadTypePic(infoList, tempDic, obj, action, beginPos));
                     www.Dispose();
                 }
 
                 // action runs once, after the download of the last entry succeeds.
-                if (action != null && beginPos == rankInfoList.Count)
+                if (action != null && beginPos == infoList.Count)
                 {
                     action();
                     UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
@@ -979,13 +979,13 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
                 // A failed download is skipped, so a cover that never loads does not stop the
                 // chain; it stays out of tempDic.
                 beginPos++;
-                if (beginPos < rankInfoList.Count)
+                if (beginPos < infoList.Count)
                 {
-                    StartCoroutine(LoadRankPic(rankInfoList, tempDic, obj, action, beginPos));
+                    StartCoroutine(LoadTypePic(infoList, tempDic, obj, action, beginPos));
                     www.Dispose();
                 }
 
-                if (action != null && beginPos == rankInfoList.Count)
+                if (action != null && beginPos == infoList.Count)
                 {
                     action();
                     UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
@@ -994,14 +994,14 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
         }
         else
         {
-            if (action != null && beginPos == rankInfoList.Count)
+            if (action != null && beginPos == infoList.Count)
             {
                 action();
             }
         }
     }
 
-    private System.Collections.IEnumerator LoadRankPic2(System.Collections.Generic.List<VideoClassInfo> rankInfoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> tempDic, System.Collections.Generic.List<UnityEngine.GameObject> obj = null, System.Action action = null, int beginPos = 0)
+    private System.Collections.IEnumerator LoadClassPic(System.Collections.Generic.List<VideoClassInfo> infoList, System.Collections.Generic.Dictionary<int, UnityEngine.Sprite> tempDic, System.Collections.Generic.List<UnityEngine.GameObject> obj = null, System.Action action = null, int beginPos = 0)
     {
         // Unlike the type loader, every restart of this coroutine (one per entry) reopens
         // and resets the wait window.
@@ -1010,19 +1010,19 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
         GameInterface.GetInstance().ResetWaitWindow();
 
 
-        while (beginPos < rankInfoList.Count && tempDic.ContainsKey(rankInfoList[beginPos].videoClassId))
+        while (beginPos < infoList.Count && tempDic.ContainsKey(infoList[beginPos].videoClassId))
         {
             beginPos++;
-            if (beginPos == rankInfoList.Count)
+            if (beginPos == infoList.Count)
             {
                 UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
                 break;
             }
         }
 
-        if (beginPos < rankInfoList.Count)
+        if (beginPos < infoList.Count)
         {
-            UnityEngine.WWW www = new UnityEngine.WWW(rankInfoList[beginPos].videoClassCover);
+            UnityEngine.WWW www = new UnityEngine.WWW(infoList[beginPos].videoClassCover);
             yield return www;
 
             if (www != null && string.IsNullOrEmpty(www.error))
@@ -1032,9 +1032,9 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
                 // A centred pivot (0.5, 0.5).
                 UnityEngine.Sprite sprite = UnityEngine.Sprite.Create(texture2D, tempRect, new UnityEngine.Vector2(0.5f, 0.5f));
 
-                if (!tempDic.ContainsKey(rankInfoList[beginPos].videoClassId))
+                if (!tempDic.ContainsKey(infoList[beginPos].videoClassId))
                 {
-                    tempDic.Add(rankInfoList[beginPos].videoClassId, sprite);
+                    tempDic.Add(infoList[beginPos].videoClassId, sprite);
                 }
 
                 if (obj != null)
@@ -1043,13 +1043,13 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
                 }
 
                 beginPos++;
-                if (beginPos < rankInfoList.Count)
+                if (beginPos < infoList.Count)
                 {
-                    StartCoroutine(LoadRankPic2(rankInfoList, tempDic, obj, action, beginPos));
+                    StartCoroutine(LoadClassPic(infoList, tempDic, obj, action, beginPos));
                     www.Dispose();
                 }
 
-                if (action != null && beginPos == rankInfoList.Count)
+                if (action != null && beginPos == infoList.Count)
                 {
                     action();
                     UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
@@ -1059,13 +1059,13 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
             {
                 UnityEngine.Debug.LogError("NULL");
                 beginPos++;
-                if (beginPos < rankInfoList.Count)
+                if (beginPos < infoList.Count)
                 {
-                    StartCoroutine(LoadRankPic2(rankInfoList, tempDic, obj, action, beginPos));
+                    StartCoroutine(LoadClassPic(infoList, tempDic, obj, action, beginPos));
                     www.Dispose();
                 }
 
-                if (action != null && beginPos == rankInfoList.Count)
+                if (action != null && beginPos == infoList.Count)
                 {
                     action();
                     UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
@@ -1076,7 +1076,7 @@ public class VideoClassDownload : UnityEngine.MonoBehaviour, IMsgSender
         {
             // An empty list closes the wait window opened above, as the all-cached loop does.
             UIManager.GetInstance().CloseUIWindows(WindowName.LoadDataTipWindow.ToString());
-            if (action != null && beginPos == rankInfoList.Count)
+            if (action != null && beginPos == infoList.Count)
             {
                 action();
             }

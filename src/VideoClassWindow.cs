@@ -287,7 +287,7 @@ public class VideoClassWindow : BaseUIWindow
         {
             // The sprites arrive asynchronously; the callback assigns only those that are already
             // in typeDic.
-            VideoClassDownload.GetInstance().LoadRankRolePic1(Typeinfo, VideoClassDownload.GetInstance().typeDic, delegate
+            VideoClassDownload.GetInstance().LoadVideoTypePic(Typeinfo, VideoClassDownload.GetInstance().typeDic, delegate
             {
                 for (int i = 0; i < gameo.Count; i++)
                 {
@@ -382,7 +382,7 @@ public class VideoClassWindow : BaseUIWindow
 
         if (VideoClassDic.Count > 0)
         {
-            VideoClassDownload.GetInstance().LoadRankRolePic2(VideoClassDic,
+            VideoClassDownload.GetInstance().LoadVideoClassPic(VideoClassDic,
                 VideoClassDownload.GetInstance().classDic, delegate
                 {
                     for (int i = 0; i < gameo2.Count; i++)
