@@ -13,7 +13,7 @@ public static class FileTool {
 	{
 		try
 		{
-			CreateDirtory(path);
+			CreateDirectory(path);
 			File.WriteAllText(path, info);
 		}
 		catch
@@ -28,7 +28,7 @@ public static class FileTool {
 	{
 		try
 		{
-			CreateDirtory(path);
+			CreateDirectory(path);
 			File.WriteAllBytes(path, info);
 		}
 		catch
@@ -44,7 +44,7 @@ public static class FileTool {
 	public static void EncryptCreateFile(string path, string info)
 	{
 
-		CreateDirtory(path);
+		CreateDirectory(path);
 		info = EncryptString(info);
 		CreateFile(path, info);
 	}
@@ -123,7 +123,7 @@ public static class FileTool {
 	/// <summary>
 	/// 创建文件夹
 	/// </summary>
-	public static void CreateDirtory(string path)
+	public static void CreateDirectory(string path)
 	{
 		try {
 			if (!File.Exists (path)) {
