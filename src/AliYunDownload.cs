@@ -366,7 +366,7 @@ public class AliYunDownload : Singleton<AliYunDownload>
     /// Whether a song's media file is on disk: "201.mid" in midiFilePathLocal, "201.ogg" in
     /// oggFilePathLocal.
     /// </summary>
-    public bool isExistOGG(string fileName)
+    public bool IsExistSongFile(string fileName)
     {
         string ext = Path.GetExtension(fileName).ToLower();
         string dir = ext == ".mid" ? midiFilePathLocal : ext == ".ogg" ? oggFilePathLocal : effectFilePathLocal;

@@ -291,7 +291,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
             // If the .ogg file exists, tempo -1 makes the MIDI keep its own tempo so it stays in
             // step with the recording. Without audio, the audio side is marked ready at once and
             // the caller's speed drives the MIDI.
-            if (AliYunDownload.Instance.isExistOGG(songId + ".ogg"))
+            if (AliYunDownload.Instance.IsExistSongFile(songId + ".ogg"))
             {
                 midi_tempo = -1;
             }

@@ -263,7 +263,7 @@ public class GameManager : Singleton<GameManager>
     public bool CheckSpeedState(string fileName) {
 
         string speedFileName = fileName + ".ogg";
-        if(AliYunDownload.Instance.isExistOGG(speedFileName))
+        if(AliYunDownload.Instance.IsExistSongFile(speedFileName))
         {
             return true;
         }

@@ -730,7 +730,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                 btn_video.transform.Find("shadow").gameObject.Show();
                 btn_video.GetComponent<Toggle>().interactable = false;
             }
-            if (Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 btn_fruit.transform.Find("shadow").gameObject.Hide();
                 btn_animal.transform.Find("shadow").gameObject.Hide();
@@ -769,7 +769,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                 btn_video.transform.Find("shadow").gameObject.Show();
                 btn_video.GetComponent<Toggle>().interactable = false;
             }
-            if (song.fruitModeState == 1 && Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (song.fruitModeState == 1 && Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 btn_fruit.transform.Find("shadow").gameObject.Hide();
                 if (btn_hand != null)
@@ -787,7 +787,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     btn_hand.GetComponent<Toggle>().interactable = false;
                 }
             }
-            if (song.animalModeState == 1 && song.professModeState == 1 && Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (song.animalModeState == 1 && song.professModeState == 1 && Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 btn_animal.transform.Find("shadow").gameObject.Hide();
             }
@@ -796,7 +796,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
                 btn_animal.transform.Find("shadow").gameObject.Show();
                 btn_animal.GetComponent<Toggle>().interactable = false;
             }
-            if (song.professModeState == 1 && Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (song.professModeState == 1 && Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 btn_pro.transform.Find("shadow").gameObject.Hide();
                 // isBarLine is set here only for state 2. State 1 only ever sets it to true, so an

@@ -430,7 +430,7 @@ public class SearchWindow : BaseUIWindow
                 video.transform.Find("shadow").gameObject.Show();
                 video.GetComponent<Toggle>().interactable = false;
             }
-            if (Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 fruit.transform.Find("shadow").gameObject.Hide();
                 animal.transform.Find("shadow").gameObject.Hide();
@@ -462,7 +462,7 @@ public class SearchWindow : BaseUIWindow
                 video.transform.Find("shadow").gameObject.Show();
                 video.GetComponent<Toggle>().interactable = false;
             }
-            if (song.fruitModeState == 1 && Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (song.fruitModeState == 1 && Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 fruit.transform.Find("shadow").gameObject.Hide();
                 btn_hand.transform.Find("shadow").gameObject.Hide();
@@ -476,7 +476,7 @@ public class SearchWindow : BaseUIWindow
             }
 
             // Animal mode needs both its own flag and the professional flag.
-            if (song.animalModeState == 1 && song.professModeState == 1 && Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (song.animalModeState == 1 && song.professModeState == 1 && Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 animal.transform.Find("shadow").gameObject.Hide();
             }
@@ -486,7 +486,7 @@ public class SearchWindow : BaseUIWindow
                 animal.GetComponent<Toggle>().interactable = false;
             }
             // For songState 2, isBarLine ends up equal to whether professional mode is available.
-            if (song.professModeState == 1 && Singleton<AliYunDownload>.Instance.isExistOGG(song.songId + ".mid"))
+            if (song.professModeState == 1 && Singleton<AliYunDownload>.Instance.IsExistSongFile(song.songId + ".mid"))
             {
                 pro.transform.Find("shadow").gameObject.Hide();
                 Singleton<GameManager>.Instance.isBarLine = true;
