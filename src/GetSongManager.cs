@@ -219,7 +219,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
             EventTriggerListener.Get(window.gameObject).my_DragEnd = obj =>
             {
                 //bar的值为0时，拿数据
-                if (windowBar.GetComponent<Scrollbar>().value == 0)
+                if (windowBar.value == 0)
                 {
                     // The cache key is the level id when difficulty is 0, otherwise the difficulty
                     // itself. The same key is used in AboutGetSong and in the response handlers.
@@ -468,7 +468,6 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
         WWW www = new WWW(filePath);
         yield return www;
         JsonData expInfo = null;
-        byte[] tempByte = www.bytes;
         // The first three bytes are skipped as a UTF-8 byte order mark, so the file must begin
         // with one or the first characters will be lost.
         string tempString = Encoding.UTF8.GetString(www.bytes, 3, www.bytes.Length - 3);
@@ -610,7 +609,7 @@ public class GetSongManager : MonoBehaviour, IMsgReceiver, IMsgSender
             SongInfoNet song = songList[i];
             //创建预制体
             GameObject prefab = Resources.Load("Ele/" + prefabName) as GameObject;
-            GameObject obj = Instantiate(prefab, windowGrid) as GameObject;
+            GameObject obj = Instantiate(prefab, windowGrid);
             obj.name = song.songName;
             Text songName = obj.transform.Find("nameMask/name").GetComponent<Text>();
             songName.text = song.songName;
