@@ -10,17 +10,16 @@ public class CheckInternet : Singleton<CheckInternet>
     /// </summary>
     public bool IsInternet()
     {
-        // Returns true for any reachable network, Wi-Fi or carrier data alike, despite the
-        // variable name.
-        bool isWifi = false;
+        // Returns true for any reachable network, Wi-Fi or carrier data alike.
+        bool isReachable = false;
         if (Application.internetReachability == NetworkReachability.NotReachable)  // 没网络
         {
 
-            isWifi = false;
+            isReachable = false;
         }
         else
         {
-            isWifi = true;
+            isReachable = true;
 
             // currentType changes only while reachable; when offline it keeps the last value it
             // had.
@@ -33,13 +32,13 @@ public class CheckInternet : Singleton<CheckInternet>
                 currentType = InternetType.Data;
             }
         }
-        return isWifi;
+        return isReachable;
     }
 
     private const float checkTime = 5f;
-    private float tempCount = 0;
-    private float tempTime = checkTime;
-    private float tempNetTime = 1;
+    private float offlineCount = 0;
+    private float heartTime = checkTime;
+    private float netCheckTime = 1;
     /// 服务器心跳的异常次数
     private int heartErrorCount = 0;
 
@@ -47,23 +46,23 @@ public class CheckInternet : Singleton<CheckInternet>
     {
         // Both countdowns run on the caller's delta time, so nothing ticks unless Update(float) is
         // called every frame.
-        tempTime -= delTime;
-        tempNetTime -= delTime;
+        heartTime -= delTime;
+        netCheckTime -= delTime;
 
         // Reachability is polled once per second, separately from the 5-second heartbeat.
-        if (tempNetTime < 0)
+        if (netCheckTime < 0)
         {
-            tempNetTime = 1;
+            netCheckTime = 1;
             if (IsInternet())
             {
-                tempCount = 0;
+                offlineCount = 0;
             }
             else
             {
                 // The offline counter never stops counting, so after the third straight failed
                 // second the tip is reopened every second until the network returns.
-                tempCount++;
-                if (tempCount > 2)
+                offlineCount++;
+                if (offlineCount > 2)
                 {
                     GameInterface.GetInstance().PauseMidi();
                     GameInterface.GetInstance().OpenTips(TipName.internetExp);
@@ -73,7 +72,7 @@ public class CheckInternet : Singleton<CheckInternet>
 
 
         // 登陆过之后，发送 心跳  每5秒一次
-        if (Singleton<GameManager>.Instance.isLogin && Singleton<GameManager>.Instance.isSendHeart && tempTime < 0)
+        if (Singleton<GameManager>.Instance.isLogin && Singleton<GameManager>.Instance.isSendHeart && heartTime < 0)
         {
             // With no network the heartbeat is skipped, yet the timer still resets, so the next
             // try comes 5 seconds later.
@@ -89,7 +88,7 @@ public class CheckInternet : Singleton<CheckInternet>
             }
             // The timer resets only when the heartbeat block runs; before login it stays below
             // zero and fires as soon as login completes.
-            tempTime = checkTime;
+            heartTime = checkTime;
         }
 
     }
@@ -104,9 +103,9 @@ public class CheckInternet : Singleton<CheckInternet>
         {
             JsonData classRoomInfo = data["classRoomInfo"];
             // Round-trips through JSON text to map the node onto ClassRoomInfo by field name.
-            ClassRoomInfo localclassRoomRecord = JsonMapper.ToObject<ClassRoomInfo>(classRoomInfo.ToJson());
+            ClassRoomInfo classRoom = JsonMapper.ToObject<ClassRoomInfo>(classRoomInfo.ToJson());
 
-            GameInterface.GetInstance().OpenTips(TipName.classTips, localclassRoomRecord.classNumber, localclassRoomRecord.teacherName, localclassRoomRecord.ipAdd);
+            GameInterface.GetInstance().OpenTips(TipName.classTips, classRoom.classNumber, classRoom.teacherName, classRoom.ipAdd);
         }
 
 
