@@ -18,10 +18,10 @@ public class MusicGameNet : MonoBehaviour
     /// 设备唯一表示
     /// </summary>
     public string deviceUniqueIdentifier;
+    static string serverAddress = "https://address.lorbetra.example:8089/";
     /// <summary>
     /// APK版本信息
     /// </summary>
-    static string serverAddress = "https://address.lorbetra.example:8089/";
     string getApkVersionPath;
     /// <summary>
     /// 登录
