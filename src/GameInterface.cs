@@ -43,7 +43,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
 
     public bool isCanClickCollect = true;
 
-    public string SearchTex = string.Empty;
+    public string SearchText = string.Empty;
     /// <summary>
     /// 主界面的游戏部分的实例化
     /// </summary>

@@ -193,7 +193,7 @@ public class SearchWindow : BaseUIWindow
                      isLoading = true;
                      MusicGameNet.GetInstance().SearchSong(keyword, (data) => SearchSongServer(data, keyword));
                  }
-                 GameInterface.GetInstance().SearchTex = searchtxt;
+                 GameInterface.GetInstance().SearchText = searchtxt;
              }
          },isChange: true);
 
