@@ -63,7 +63,7 @@ public class ConfirmRoleDownload : MonoBehaviour, IMsgSender
     /// Role display pictures (photoDisplay, <id>w.png) into the objects' Images (none: only make
     /// sure they are stored locally), then done.
     /// </summary>
-    public void LoadLocalRolePic(List<ConfirmRoleInfo> infos, Action done, List<GameObject> objs)
+    public void LoadLocalRoleDisplayPic(List<ConfirmRoleInfo> infos, Action done, List<GameObject> objs)
     {
         StartCoroutine(LoadRolePics(new List<ConfirmRoleInfo>(infos), objs, true, done));
     }

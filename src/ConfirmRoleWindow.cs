@@ -149,7 +149,7 @@ public class ConfirmRoleWindow : BaseUIWindow
                 // before the pictures are set.
                 ConfirmRoleDownload.GetInstance(null).LoadLocalRolePic(roleInfo, roleObj, () =>
                 {
-                    ConfirmRoleDownload.GetInstance(null).LoadLocalRolePic(roleInfo, () =>
+                    ConfirmRoleDownload.GetInstance(null).LoadLocalRoleDisplayPic(roleInfo, () =>
                     {
                         //加载完成，回调函数
                         if (tempObj != null)

@@ -180,7 +180,7 @@ public class ConfirmWindow : BaseUIWindow
 			List<GameObject> obj = new List<GameObject>();
 			obj.Add(human);
 			//获取自己的头像
-			ConfirmRoleDownload.GetInstance().LoadLocalRolePic(objInfoList, () =>
+			ConfirmRoleDownload.GetInstance().LoadLocalRoleDisplayPic(objInfoList, () =>
 			{
 				// The first rank page is requested only after the player's own avatar has loaded,
 				// so the leaderboard always starts at page 1 here.
