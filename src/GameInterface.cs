@@ -893,7 +893,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
     /// <summary>
     /// 清理界面上的所有旧物体（ABDan）
     /// </summary>
-    private void ClearSomthing()
+    private void ClearSomething()
     {
         // Destroys and empties every note and bar-line list before a repeat section is rebuilt, so
         // no old objects stay on screen. Null entries are skipped.
@@ -1080,7 +1080,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         // Old objects must be cleared before SetSomething sets the new section times. Notes are
         // then made only inside those times, bounds included.
         Singleton<GameManager>.Instance.isABExercise = false;
-        ClearSomthing();
+        ClearSomething();
         SetSomething();
         //生成重复段需要的midi元素
         for (int i = 0; i < AboutMidi.List_MidiData.Count; i++)
