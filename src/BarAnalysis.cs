@@ -82,7 +82,7 @@ public class BarAnalysis : Singleton<BarAnalysis>
                 if (i == 1)
                 {
                     RestInfo restInfo = new RestInfo(RestType.WholeRest, 10, barInfo.beginTime);
-                    restInfo.basicPos.y = 8;
+                    restInfo.basicPos.y = MidiPos.wholeRestY;
                     restInfo.basicLength = 20;
                     restInfo.prefabPath += 1;
                     beatMidiInfo.upRestInfoList.Add(restInfo);

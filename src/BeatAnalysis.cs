@@ -371,27 +371,27 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
             case 2:
                 len = 8f; break;
             case 3:
-                len = 4f; break;
+                len = MidiPos.note3; break;
             case 4:
             case 41:
-                len = 8f; break;
+                len = MidiPos.note4; break;
             case 5:
-                len = 3f; break;
+                len = MidiPos.note5; break;
             case 6:
-                len = 2f; break;
+                len = MidiPos.note6; break;
             case 7:
-                len = 2f; break;
+                len = MidiPos.note7; break;
             case 8:
             case 81:
-                len = 5f; break;
+                len = MidiPos.note8; break;
             case 13:
-                len = 6f; break;
+                len = MidiPos.noteB3; break;
             case 16:
             case 161:
-                len = 3f; break;
+                len = MidiPos.note16; break;
             case 32:
             case 321:
-                len = 2f; break;
+                len = MidiPos.note32; break;
         }
         return len;
     }
@@ -404,51 +404,51 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
         switch (signal)
         {
             case DrumSignal.SNARE:
-                y = -10; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
+                y = MidiPos.snareY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
                 break;
             case DrumSignal.TOM1:
-                y = 17; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
+                y = MidiPos.tom1Y; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
                 break;
             case DrumSignal.TOM2:
-                y = 0; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
+                y = MidiPos.tom2Y; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
                 break;
             case DrumSignal.TOM3:
-                y = -26; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
+                y = MidiPos.tom3Y; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
                 break;
             case DrumSignal.KICK:
                 if (MusicScoreAnalysis.Instance.pointPart)
                 {
-                    y = -25; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/kick/";
+                    y = MidiPos.kickY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/kick/";
                 }
                 else
                 {
-                    y = -43; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
+                    y = MidiPos.oneKickY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/tom123/";
                 }
                 break;
             case DrumSignal.CLOSEHIHAT:
-                y = 34; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/closeHihat/";
+                y = MidiPos.closeHihatY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/closeHihat/";
                 break;
             case DrumSignal.OPENHIHAT:
-                y = 34; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/openHihat/";
+                y = MidiPos.openHihatY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/openHihat/";
                 break;
             case DrumSignal.HIHAT:
                 if (MusicScoreAnalysis.Instance.pointPart)
                 {
-                    y = -40; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/hihat/";
+                    y = MidiPos.hihatY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/hihat/";
                 }
                 else
                 {
-                    y = -60; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/closeHihat/";
+                    y = MidiPos.oneHihatY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/closeHihat/";
                 }
                 break;
             case DrumSignal.CRASH:
-                y = 50; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/crash/";
+                y = MidiPos.crashY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/crash/";
                 break;
             case DrumSignal.RIDE:
-                y = 34; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/ride/";
+                y = MidiPos.rideY; prefabPath = MusicScoreAnalysis.Instance.resPath + "note/ride/";
                 break;
             case DrumSignal.CRASH2:
-                y = 50;
+                y = MidiPos.crash2Y;
                 prefabPath = MusicScoreAnalysis.Instance.resPath + "note/crash2/";
                 break;
             default:
@@ -466,28 +466,28 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
         float restY = 0;
         if (restType == RestType.WholeRest)
         {
-            restY = 8;
+            restY = MidiPos.wholeRestY;
         }
         else if (restType == RestType.HalfRest)
         {
             if (type == 1)
             {
-                restY = 0;
+                restY = MidiPos.upHalfRestY;
             }
             else if (type == 2)
             {
-                restY = -33.5f;
+                restY = MidiPos.downHalfRestY;
             }
         }
         else
         {
             if (type == 1)
             {
-                restY = 5;
+                restY = MidiPos.upQuarterAfterRestY;
             }
             else if (type == 2)
             {
-                restY = -50;
+                restY = MidiPos.downQuarterAfterResY;
             }
         }
         return restY;
