@@ -72,15 +72,15 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
     /// </summary>
     private void DataEmpty(List<RestInfo> restInfoList, int type)
     {
-        RestType tempRotype = (RestType)UnitPat;
+        RestType restType = (RestType)UnitPat;
         if (UnitPat == 8)
         {
-            tempRotype = RestType.QuarterRestDot;
+            restType = RestType.QuarterRestDot;
         }
-        RestInfo tempRestInfo = new RestInfo(tempRotype, 0, beatMidiInfo.beginTime);
-        tempRestInfo.basicPos.y = GetRestBasicY(type, tempRotype);
+        RestInfo tempRestInfo = new RestInfo(restType, 0, beatMidiInfo.beginTime);
+        tempRestInfo.basicPos.y = GetRestBasicY(type, restType);
         tempRestInfo.basicLength = GetBasicLength(UnitPat);
-        tempRestInfo.prefabPath = tempRestInfo.prefabPath + (int)tempRotype;
+        tempRestInfo.prefabPath = tempRestInfo.prefabPath + (int)restType;
         tempRestInfo.beginTime = beatMidiInfo.beginTime;
         // The last bar of the score (index == UnitNumber) gets zero trailing width, so nothing is
         // spaced after the final symbol.
@@ -501,7 +501,7 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
     /// </summary>
     private void CorrectLocationInfo()
     {
-        bool isDive = true;
+        bool isDivisible = true;
         int upTypeValue = (int)beatMidiInfo.minUpNoteType;
         int downTypeValue = (int)beatMidiInfo.minDownNoteType;
 
@@ -513,27 +513,27 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
             {
                 if (upTypeValue % downTypeValue != 0)
                 {
-                    isDive = false;
+                    isDivisible = false;
                 }
             }
             else
             {
                 if (downTypeValue % upTypeValue != 0)
                 {
-                    isDive = false;
+                    isDivisible = false;
                 }
             }
         }
 
-        List<int> one = new List<int>();                //该记录上方，每个节点上的每个音符信息在节拍信息中连表中的索引
-        List<int> two = new List<int>();                //该记录下方，每个节点上的每个音符信息在节拍信息中连表中的索引
-        List<int> thre = new List<int>();               //该记录上方，每个节点上的每个休止符信息在节拍信息中连表中的索引
-        List<int> four = new List<int>();               //该记录下方，每个节点上的每个休止符信息在节拍信息中连表中的索引
+        List<int> upNoteIndexes = new List<int>();                //该记录上方，每个节点上的每个音符信息在节拍信息中连表中的索引
+        List<int> downNoteIndexes = new List<int>();                //该记录下方，每个节点上的每个音符信息在节拍信息中连表中的索引
+        List<int> upRestIndexes = new List<int>();               //该记录上方，每个节点上的每个休止符信息在节拍信息中连表中的索引
+        List<int> downRestIndexes = new List<int>();               //该记录下方，每个节点上的每个休止符信息在节拍信息中连表中的索引
 
-        int unitet = 0;                                 //上方开始查找哪一个索引
-        int downit = 0;                                 //下方开始查找哪一个索引
-        int uprestit = 0;                               //上方休止符查找哪一个索引
-        int downrestit = 0;                             //下方休止符查找哪一个索引
+        int upStart = 0;                                 //上方开始查找哪一个索引
+        int downStart = 0;                                 //下方开始查找哪一个索引
+        int upRestStart = 0;                               //上方休止符查找哪一个索引
+        int downRestStart = 0;                             //下方休止符查找哪一个索引
         float oldX = -1;                                //每次最大， 用于判断间隙是否需要加大
         float upBasicX = GetBasicLength((int)minNoteType);
 
@@ -565,47 +565,47 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
             float maxY = -100;     //最大Y轴
             // The lower voice grows downward, so this tracks the lowest (most negative) Y,
             // starting from 0.
-            float dwonmaxY = 0;    //最小Y轴
-            for (int j = unitet; j < beatMidiInfo.upInfoList.Count; j++)
+            float downMaxY = 0;    //最小Y轴
+            for (int j = upStart; j < beatMidiInfo.upInfoList.Count; j++)
             {
-                if (isExsit(beatMidiInfo.upInfoList[j].BeginTime, minNoteTime * i))
+                if (isExist(beatMidiInfo.upInfoList[j].BeginTime, minNoteTime * i))
                 {
-                    one.Add(j);
+                    upNoteIndexes.Add(j);
                     // The start index is moved to the last match, not past it, so that match is
                     // tested again on the next slot.
-                    unitet = j;
+                    upStart = j;
                     if (maxY < beatMidiInfo.upInfoList[j].BasicPos.y)
                     {
                         maxY = beatMidiInfo.upInfoList[j].BasicPos.y;
                     }
                 }
             }
-            for (int j = downit; j < beatMidiInfo.downInfoList.Count; j++)
+            for (int j = downStart; j < beatMidiInfo.downInfoList.Count; j++)
             {
-                if (isExsit(beatMidiInfo.downInfoList[j].BeginTime, minNoteTime * i))
+                if (isExist(beatMidiInfo.downInfoList[j].BeginTime, minNoteTime * i))
                 {
-                    two.Add(j);
-                    downit = j;
-                    if (dwonmaxY > beatMidiInfo.downInfoList[j].BasicPos.y)
+                    downNoteIndexes.Add(j);
+                    downStart = j;
+                    if (downMaxY > beatMidiInfo.downInfoList[j].BasicPos.y)
                     {
-                        dwonmaxY = beatMidiInfo.downInfoList[j].BasicPos.y;
+                        downMaxY = beatMidiInfo.downInfoList[j].BasicPos.y;
                     }
                 }
             }
-            for (int j = uprestit; j < beatMidiInfo.upRestInfoList.Count; j++)
+            for (int j = upRestStart; j < beatMidiInfo.upRestInfoList.Count; j++)
             {
-                if (isExsit(beatMidiInfo.upRestInfoList[j].beginTime, minNoteTime * i))
+                if (isExist(beatMidiInfo.upRestInfoList[j].beginTime, minNoteTime * i))
                 {
-                    thre.Add(j);
-                    uprestit = j;
+                    upRestIndexes.Add(j);
+                    upRestStart = j;
                 }
             }
-            for (int j = downrestit; j < beatMidiInfo.downRestInfoList.Count; j++)
+            for (int j = downRestStart; j < beatMidiInfo.downRestInfoList.Count; j++)
             {
-                if (isExsit(beatMidiInfo.downRestInfoList[j].beginTime, minNoteTime * i))
+                if (isExist(beatMidiInfo.downRestInfoList[j].beginTime, minNoteTime * i))
                 {
-                    four.Add(j);
-                    downrestit = j;
+                    downRestIndexes.Add(j);
+                    downRestStart = j;
                 }
             }
 
@@ -615,19 +615,19 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
             {
                 beatMidiInfo.upMaxY = maxY;
             }
-            if (dwonmaxY != 0 && beatMidiInfo.downMaxY > dwonmaxY)
+            if (downMaxY != 0 && beatMidiInfo.downMaxY > downMaxY)
             {
-                beatMidiInfo.downMaxY = dwonmaxY;
+                beatMidiInfo.downMaxY = downMaxY;
             }
             float maxX = 0;
             // endBasicLen is set as a side effect by GetMaxPos. It ends up as the trailing width
             // of whichever list supplied the largest X.
             endBasicLen = 0;
-            maxX = GetMaxPos(one, 1, maxX);
-            maxX = GetMaxPos(two, 2, maxX);
-            maxX = GetMaxPos(thre, 3, maxX);
-            maxX = GetMaxPos(four, 4, maxX);
-            if (isDive)
+            maxX = GetMaxPos(upNoteIndexes, 1, maxX);
+            maxX = GetMaxPos(downNoteIndexes, 2, maxX);
+            maxX = GetMaxPos(upRestIndexes, 3, maxX);
+            maxX = GetMaxPos(downRestIndexes, 4, maxX);
+            if (isDivisible)
             {
                 // Forces at least upBasicX between consecutive columns. For example, with oldX 10
                 // and upBasicX 3, a column at 11 moves to 13.
@@ -635,10 +635,10 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
                 {
                     maxX = oldX + upBasicX;
                 }
-                SetMaxPos(one, 1, maxX, maxY);
-                SetMaxPos(two, 2, maxX, dwonmaxY);
-                SetMaxPos(thre, 3, maxX, 0);
-                SetMaxPos(four, 4, maxX, 0);
+                SetMaxPos(upNoteIndexes, 1, maxX, maxY);
+                SetMaxPos(downNoteIndexes, 2, maxX, downMaxY);
+                SetMaxPos(upRestIndexes, 3, maxX, 0);
+                SetMaxPos(downRestIndexes, 4, maxX, 0);
             }
 
             if (maxX > 0 || endBasicLen > 0)  //同一个坐标
@@ -649,10 +649,10 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
                 endBasicLen = 0;
                 maxX = 0;
             }
-            one.Clear();
-            two.Clear();
-            thre.Clear();
-            four.Clear();
+            upNoteIndexes.Clear();
+            downNoteIndexes.Clear();
+            upRestIndexes.Clear();
+            downRestIndexes.Clear();
         }
     }
 
@@ -662,7 +662,7 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
     /// </summary>
     private float GetMaxPos(List<int> info, int mark, float pos)
     {
-        float resduce = pos;
+        float maxPos = pos;
         if (info.Count != 0)
         {
             int index = info[0];
@@ -671,7 +671,7 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
                 float newPos = beatMidiInfo.upInfoList[index].BasicPos.x;
                 if (newPos >= pos)
                 {
-                    resduce = newPos;
+                    maxPos = newPos;
                     endBasicLen = beatMidiInfo.upInfoList[index].BasicLength;
                 }
             }
@@ -680,7 +680,7 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
                 float newPos = beatMidiInfo.downInfoList[index].BasicPos.x;
                 if (newPos >= pos)
                 {
-                    resduce = newPos;
+                    maxPos = newPos;
                     endBasicLen = beatMidiInfo.downInfoList[index].BasicLength;
                 }
             }
@@ -689,7 +689,7 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
                 float newPos = beatMidiInfo.upRestInfoList[index].basicPos.x;
                 if (newPos >= pos)
                 {
-                    resduce = newPos;
+                    maxPos = newPos;
                     endBasicLen = beatMidiInfo.upRestInfoList[index].basicLength;
                 }
             }
@@ -698,24 +698,24 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
                 float newPos = beatMidiInfo.downRestInfoList[index].basicPos.x;
                 if (newPos >= pos)
                 {
-                    resduce = newPos;
+                    maxPos = newPos;
                     endBasicLen = beatMidiInfo.downRestInfoList[index].basicLength;
                 }
             }
         }
-        return resduce;
+        return maxPos;
     }
 
     //通过音符的开始时间来确定该音符是否存在于连表中
-    private bool isExsit(double beginTime, double nowTime)
+    private bool isExist(double beginTime, double nowTime)
     {
-        bool isExsit = false;
+        bool isExist = false;
         double result = System.Math.Abs(beginTime - beatMidiInfo.beginTime - nowTime);
         if (result < devDigit)
         {
-            isExsit = true;
+            isExist = true;
         }
-        return isExsit;
+        return isExist;
     }
     //修正音符的坐标，统一成同一个
     private void SetMaxPos(List<int> info, int mark, float pos, float maxY)
