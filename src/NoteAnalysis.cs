@@ -10,25 +10,25 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
 
     /// <param name="beginMidiData">一个midi节点</param>
     /// <returns></returns>
-    public MidiInfo AnalysisMidiData(DrumMidiData beginMidiData,double existTime1, int unitPat,double patEndTime,double patTime)
+    public MidiInfo AnalysisMidiData(DrumMidiData beginMidiData,double noteExistTime, int unitPat,double patEndTime,double patTime)
     {
         //存储的mididata数据
         //此处patEndTime为该小节的理论结束时间，当该小节mididata数据的时间midiData.time存在于[0,patEndTime]内，但是drumData.existTime + drumData.time > patEndTime ， 设置midi数据的existTime 为 patEndTime - drumData.time
-        double existTime = existTime1;
+        double existTime = noteExistTime;
         // Clip a note that runs past the bar end to the bar end, unless its start is within 1 ms
         // of a triplet note, which keeps its full length.
-        if (beginMidiData.time + existTime1 > patEndTime && existTime1 < patTime)
+        if (beginMidiData.time + noteExistTime > patEndTime && noteExistTime < patTime)
         {
-            bool isTolose = true;
+            bool isToClip = true;
             for (int i = 0; i < Singleton<MusicScoreAnalysis>.Instance.threeInfo.Count; i++)
             {
                 if(Mathf.Abs((float)(Singleton<MusicScoreAnalysis>.Instance.threeInfo[i].time - beginMidiData.time)) < 1)
                 {
-                    isTolose = false;
+                    isToClip = false;
                     break;
                 }
             }
-            if(isTolose)
+            if(isToClip)
                 existTime = patEndTime - beginMidiData.time;
         }
         MidiInfo midiInfo = new MidiInfo();  ////需要分析赋值的属性
@@ -43,7 +43,7 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
     /// 计算出nottype 第一个临时选取(noteAnalysis)
     /// </summary>
     /// <param name="midiExistTime">相当于签子的长度</param>
-    /// <param name="midistpeed">相当于百分比</param>
+    /// <param name="midiSpeed">相当于百分比</param>
     /// <returns></returns>
     public MidiInfo GetNoteType(double midiExistTime, float midiSpeed, int unitPat)
     {
@@ -56,33 +56,33 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
         NoteType noteType;
 
         // Length of one quarter note in ms; at 120 bpm this is 500.
-        var wholeTime = 60d / midiSpeed * 1000;
-        double exsitTime;
+        var quarterTime = 60d / midiSpeed * 1000;
+        double existTime;
         var note = 0;
 
         // The unitPat argument is always overridden, so note values are always computed in
         // quarter-based terms.
         unitPat = 4;
 
-        float reTiocs = 0.2f;
+        float tolerance = 0.2f;
 
-        if (midiExistTime >= wholeTime)
+        if (midiExistTime >= quarterTime)
         {
             ////先把四分休止以上单位计算剔除
-            var relaRatios = (int)(midiExistTime / wholeTime);
+            var relaRatios = (int)(midiExistTime / quarterTime);
 
             for (int m = 1; m < 10; m++)
             {
                 // Longer than a quarter: find m within 20% of m quarters; 1000 ms at 120 bpm gives
                 // m = 2, note = 4 / 2 = 2. No match in 1 to 9 keeps the whole quarters it holds, so
                 // a dotted quarter (750 ms) gives m = 1, a quarter note.
-                if (Mathf.Abs((float)(1 - wholeTime * m / midiExistTime)) < reTiocs)
+                if (Mathf.Abs((float)(1 - quarterTime * m / midiExistTime)) < tolerance)
                 {
                     relaRatios = m;
                     break;
                 }
             }
-            exsitTime = relaRatios * wholeTime;
+            existTime = relaRatios * quarterTime;
 
             if (relaRatios != 0)
             {
@@ -90,16 +90,16 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
                 note = unitPat / (relaRatios == 3 ? 2 : relaRatios);
             }
         }
-        else if ((midiExistTime / wholeTime < 0.85f) && (0.66f < midiExistTime / wholeTime))
+        else if ((midiExistTime / quarterTime < 0.85f) && (0.66f < midiExistTime / quarterTime))
         {
             note = 81;
-            exsitTime = wholeTime * 3 / 4;
+            existTime = quarterTime * 3 / 4;
 
         }
-        else if ((midiExistTime / wholeTime < 0.66f) && (0.53f < midiExistTime / wholeTime))
+        else if ((midiExistTime / quarterTime < 0.66f) && (0.53f < midiExistTime / quarterTime))
         {
             note = 13;
-            exsitTime = wholeTime * 2 / 3;
+            existTime = quarterTime * 2 / 3;
         }
         else
         {
@@ -113,9 +113,9 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
                 // earlier, so very short notes become 32nds.
                 if (m > 4)
                 {
-                    reTiocs = 0.1f;
+                    tolerance = 0.1f;
                 }
-                if (Mathf.Abs((float)(1 - (wholeTime / (m * midiExistTime)))) < reTiocs)
+                if (Mathf.Abs((float)(1 - (quarterTime / (m * midiExistTime)))) < tolerance)
                 {
                     relaRatios = m;
                     break;
@@ -142,12 +142,12 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
             }
 
             // Uses relaRatios, so a tuplet value of 3 at 500 ms gives about 166.7 ms.
-            exsitTime = wholeTime / relaRatios;
+            existTime = quarterTime / relaRatios;
         }
 
         noteType = (NoteType)note;
         midiInfo.NoteType = noteType;
-        midiInfo.ExistTime = exsitTime;
+        midiInfo.ExistTime = existTime;
 
         return midiInfo;
     }
@@ -163,27 +163,27 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
         ////该节拍是计算出的结果 需要diy 但是数据精度也需要控制
 
         RestType type = RestType.None;
-        double wholeTime = 60d / midiSpeed * 1000; //获得四分休止符的时间        
+        double quarterTime = 60d / midiSpeed * 1000; //获得四分休止符的时间        
         float minError = 0.1f;
         List<double> timelist = new List<double>();
-        double wholeRestTime = wholeTime * 4;
+        double wholeRestTime = quarterTime * 4;
         timelist.Add(wholeRestTime); //全休止符
-        double halfRestTime = wholeTime * 2;
+        double halfRestTime = quarterTime * 2;
         timelist.Add(halfRestTime); //二分休止符
-        double quarterRestTime = wholeTime * 1;
+        double quarterRestTime = quarterTime * 1;
         timelist.Add(quarterRestTime); //四分休止符       从四分休止符起，可以附点
-        double eighthRestTime = wholeTime * 0.5;
+        double eighthRestTime = quarterTime * 0.5;
         timelist.Add(eighthRestTime); //八分休止符
-        double sixteen = wholeTime * 0.25;
+        double sixteen = quarterTime * 0.25;
         timelist.Add(sixteen); //十六分
-        double thirty = wholeTime * 0.125;
+        double thirty = quarterTime * 0.125;
         timelist.Add(thirty); //三十二分
         double eightDot = sixteen * 3;
         timelist.Add(eightDot); //八分休止符-附点
         double sixteenDot = thirty * 3;
         timelist.Add(sixteenDot);  //十六分休止符附点
         // 0.0625 * 3 of a quarter is a dotted 32nd (3/16); at 500 ms this is 93.75 ms.
-        double thirtyDot = wholeTime * 0.0625 * 3;
+        double thirtyDot = quarterTime * 0.0625 * 3;
         timelist.Add(thirtyDot); //三十二分休止符-附点
 
         //需要保存该节拍的用于后续的计算
