@@ -100,22 +100,22 @@ public class BarAnalysis : Singleton<BarAnalysis>
                     // is too late.
                     if (info[j].time < splitTime + timeSpace - permissibleError)
                     {
-                        MidiInfo juneInfo = Singleton<NoteAnalysis>.Instance.AnalysisMidiData(info[j], info[j].existTime, barInfo.unitPat, splitTime + timeSpace, timeSpace);
+                        MidiInfo noteInfo = Singleton<NoteAnalysis>.Instance.AnalysisMidiData(info[j], info[j].existTime, barInfo.unitPat, splitTime + timeSpace, timeSpace);
 
                         if (Singleton<MusicScoreAnalysis>.Instance.pointPart)
                         {
-                            if (juneInfo.MidiSignal == DrumSignal.KICK || juneInfo.MidiSignal == DrumSignal.HIHAT)
+                            if (noteInfo.MidiSignal == DrumSignal.KICK || noteInfo.MidiSignal == DrumSignal.HIHAT)
                             {
-                                beatMidiInfo.downInfoList.Add(juneInfo);
+                                beatMidiInfo.downInfoList.Add(noteInfo);
                             }
                             else
                             {
-                                beatMidiInfo.upInfoList.Add(juneInfo);
+                                beatMidiInfo.upInfoList.Add(noteInfo);
                             }
                         }
                         else
                         {
-                            beatMidiInfo.upInfoList.Add(juneInfo);
+                            beatMidiInfo.upInfoList.Add(noteInfo);
                         }
 
                         // Moving noteStart on means each note is given to exactly one beat.
@@ -255,14 +255,14 @@ public class BarAnalysis : Singleton<BarAnalysis>
         return isExist;
     }
 
-    void HandleHalfRest(List<RestInfo> obj1, List<RestInfo> obj2, Vector3 size)
+    void HandleHalfRest(List<RestInfo> firstRests, List<RestInfo> secondRests, Vector3 offset)
     {
         // Turns the first rest into a half rest, moves it by the given offset and removes the
         // second rest. Both lists must be non-empty.
-        obj1[0].restType = RestType.HalfRest;
-        obj1[0].prefabPath = Singleton<MusicScoreAnalysis>.Instance.resPath + ResPath.Note + ResPath.Rest + 2;
-        obj1[0].basicPos += size;
-        obj2.Clear();
+        firstRests[0].restType = RestType.HalfRest;
+        firstRests[0].prefabPath = Singleton<MusicScoreAnalysis>.Instance.resPath + ResPath.Note + ResPath.Rest + 2;
+        firstRests[0].basicPos += offset;
+        secondRests.Clear();
     }
 
     /// <summary>
