@@ -214,13 +214,13 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
         return rowInfo;
     }
 
-    private List<SortLine> CaculateRealPosition(List<SortLine> obj)
+    private List<SortLine> CaculateRealPosition(List<SortLine> rowInfo)
     {
         double oneLineBarLineTime = 0;
 
-        for (int i = 0; i < obj.Count; i++)
+        for (int i = 0; i < rowInfo.Count; i++)
         {
-            SortLine onerow = obj[i];
+            SortLine onerow = rowInfo[i];
             for (int cont = 0; cont < onerow.info.Count; cont++)
             {
                 BarMidiInfo oneBarInfo = onerow.info[cont];
@@ -246,9 +246,9 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
                     oneBeatInfo.Pos.z = 0;
                     // Only rows with a row after them update the row duration; the last row reuses
                     // the previous value.
-                    if (i < obj.Count - 1)
+                    if (i < rowInfo.Count - 1)
                     {
-                        oneLineBarLineTime = obj[i + 1].beginTime - onerow.beginTime;
+                        oneLineBarLineTime = rowInfo[i + 1].beginTime - onerow.beginTime;
                     }
                     MarkInfo info = new MarkInfo(oneBeatInfo.beginTime, oneBeatInfo.Pos + new Vector3(2, 0, 0), onerow.index, onerow.lineXEndPos, oneLineBarLineTime);
                     markInfo.Add(info);
@@ -264,26 +264,26 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
 
         }
         //添加最后一行最后小节线的时间
-        if (obj.Count == 0)
+        if (rowInfo.Count == 0)
         {
-            return obj;
+            return rowInfo;
         }
         SortLine lastInfo;
-        if (obj.Count > 1)
+        if (rowInfo.Count > 1)
         {
-            lastInfo = obj[obj.Count - 1];
+            lastInfo = rowInfo[rowInfo.Count - 1];
         }
         else
         {
             // Throws when the last bar holds no beats.
-            lastInfo = obj[0];
+            lastInfo = rowInfo[0];
         }
         Vector3 barEndPos = new Vector3(lastInfo.lineXEndPos - 20, lastInfo.lineY, 0);
         BarMidiInfo tempSpeedInfo = lastInfo.info[lastInfo.info.Count - 1];
         double endTime = tempSpeedInfo.infoList[tempSpeedInfo.infoList.Count - 1].beginTime + tempSpeedInfo.infoList[tempSpeedInfo.infoList.Count - 1].existTime;
-        MarkInfo info3 = new MarkInfo(endTime, barEndPos, lastInfo.index, lastInfo.lineXEndPos, oneLineBarLineTime);
-        markInfo.Add(info3);
-        return obj;
+        MarkInfo lastMark = new MarkInfo(endTime, barEndPos, lastInfo.index, lastInfo.lineXEndPos, oneLineBarLineTime);
+        markInfo.Add(lastMark);
+        return rowInfo;
 
     }
     #region 分析谱
