@@ -7,7 +7,7 @@ public class AudioManager : MonoBehaviour
     public AudioSource _BGM;
     private AudioSource _MidAndVoice;
 
-    private MidAndVoiceObject __midAndVoice;
+    private MidAndVoiceObject midAndVoiceObject;
 
     private static AudioManager instance= null;
 
@@ -33,7 +33,7 @@ public class AudioManager : MonoBehaviour
         _BGM=transform.Find("BGM").GetComponent<AudioSource>();
 
         _MidAndVoice=transform.Find("MidAndVoice").GetComponent<AudioSource>();
-        __midAndVoice = _MidAndVoice.GetComponent<MidAndVoiceObject>();
+        midAndVoiceObject = _MidAndVoice.GetComponent<MidAndVoiceObject>();
 
         
 
@@ -46,7 +46,7 @@ public class AudioManager : MonoBehaviour
             return;
             
         }
-        __midAndVoice.LoadExternalAudio(path);
+        midAndVoiceObject.LoadExternalAudio(path);
     }
 
     public AudioSource GetAudio() {
