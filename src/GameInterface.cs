@@ -1093,7 +1093,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         List<BarMidiInfo> abBarList = Singleton<MusicScoreAnalysis>.Instance.GetBarInfo(ResPath.ABStart, ResPath.ABEnd);
         // Bar-line positions are worked out for the section's bars before the bar lines are
         // created from barLineInfoList.
-        Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(abBarList, MidiPos.YPostionAni, MidiPos.XStartPositionAni, MidiPos.XEndPostionPAni);
+        Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(abBarList, MidiPos.YPositionAni, MidiPos.XStartPositionAni, MidiPos.XEndPositionAni);
         //生成重复段需要的小节线
         if (Singleton<GameManager>.Instance.isBarLine)
         {

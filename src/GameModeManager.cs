@@ -448,13 +448,13 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
 
     public static void LoadAndAnalysisMidi()
     {
-        midiInfoList = Singleton<MusicScoreAnalysis>.Instance.HandleMidiInfo(MidiPos.YPostionPro, MidiPos.XStartPositionPro, MidiPos.XEndPostionPro);
+        midiInfoList = Singleton<MusicScoreAnalysis>.Instance.HandleMidiInfo(MidiPos.YPositionPro, MidiPos.XStartPositionPro, MidiPos.XEndPositionPro);
         cursor_info = Singleton<MusicScoreAnalysis>.Instance.markInfo;
         barMidiInfoList = Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList;
     }
     public static void LoadAndProAnalysisMidi()
     {
-        midiInfoList = Singleton<MusicScoreAnalysis>.Instance.HandleMidiInfo(MidiPos.YPostionAni, MidiPos.XStartPositionAni, MidiPos.XEndPostionPAni);
+        midiInfoList = Singleton<MusicScoreAnalysis>.Instance.HandleMidiInfo(MidiPos.YPositionAni, MidiPos.XStartPositionAni, MidiPos.XEndPositionAni);
         cursor_info = Singleton<MusicScoreAnalysis>.Instance.markInfo;
         barMidiInfoList = Singleton<MusicScoreAnalysis>.Instance.barMidiInfoList;
 
@@ -804,12 +804,12 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
         {
             case EGameMode.ProMode:
                 {
-                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(barInfo, MidiPos.YPostionPro, MidiPos.XStartPositionPro, MidiPos.XEndPostionPro);
+                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(barInfo, MidiPos.YPositionPro, MidiPos.XStartPositionPro, MidiPos.XEndPositionPro);
                     break;
                 }
             case EGameMode.AnimalMode:
                 {
-                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(barInfo, MidiPos.YPostionAni, MidiPos.XStartPositionAni, MidiPos.XEndPostionPAni);
+                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(barInfo, MidiPos.YPositionAni, MidiPos.XStartPositionAni, MidiPos.XEndPositionAni);
                     break;
                 }
         }

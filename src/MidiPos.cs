@@ -66,14 +66,14 @@ public class MidiPos
     /// 0 and the pattern repeats every four lines.
     /// </summary>
     public static float[] XStartPositionPro = new float[] { -740f, -740f, -740f, -740f };
-    public static float[] XEndPostionPro = new float[] { 800f, 800f, 800f, 800f };
-    public static float[] YPostionPro = new float[] { 316f, 80f, -210f, -446 };
+    public static float[] XEndPositionPro = new float[] { 800f, 800f, 800f, 800f };
+    public static float[] YPositionPro = new float[] { 316f, 80f, -210f, -446 };
     public static float[] XStartPositionAni = new float[] { -830F, 100F };
-    public static float[] XEndPostionPAni = new float[] { -36f, 880f };
+    public static float[] XEndPositionAni = new float[] { -36f, 880f };
     /// <summary>
     /// Two entries, so lines alternate between the two X ranges when these arrays are passed in.
     /// </summary>
-    public static float[] YPostionAni = new float[] { -10f, -10f };  ////谱表中不同行的Y间隔
+    public static float[] YPositionAni = new float[] { -10f, -10f };  ////谱表中不同行的Y间隔
     public static float firstLineY = 316f;
     public static float twoLineY = 80f;
     public static float threeLineY = -210f;

@@ -137,7 +137,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
     /// <summary>
     /// *5划分谱的结构数量以及位置
     /// </summary>
-    public List<SortLine> HandleMidiInfo(float[] YPostion, float[] XStartPosition, float[] XEndPostion)
+    public List<SortLine> HandleMidiInfo(float[] YPosition, float[] XStartPosition, float[] XEndPosition)
     {
         // AnalysisMusicScore appends bars and clears all input lists at its end, so each call
         // needs fresh input data added beforehand.
@@ -147,7 +147,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
 
         //计算该种类型的每一行信息  该方法中可能会影响原midi数据的文件
         List<SortLine> rowInfo = new List<SortLine>();
-        rowInfo = CaculateLineMidiInfo(barMidiInfoList, YPostion, XStartPosition, XEndPostion);
+        rowInfo = CaculateLineMidiInfo(barMidiInfoList, YPosition, XStartPosition, XEndPosition);
         return rowInfo;
     }
     /// <summary>
