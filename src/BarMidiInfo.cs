@@ -17,7 +17,7 @@ public class BarMidiInfo
     /// <summary>
     /// A value of -1 means the position has not been set.
     /// </summary>
-    public float merterX = -1 ;
+    public float meterX = -1 ;
     public float speedX = -1;
     public float barLine = -1;
 }

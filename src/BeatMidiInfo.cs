@@ -103,18 +103,18 @@ public class MarkInfo
     public double time;
     public int lineIndex;
     public Vector3 pos;
-    public float xEndPosiion;
-    public double exsistTime;
+    public float xEndPosition;
+    public double existTime;
 
     public MarkInfo()
     {
     }
-    public MarkInfo(double beginTime, Vector3 pos, int lineIndex, float xEndPosiion, double exsistTime)
+    public MarkInfo(double beginTime, Vector3 pos, int lineIndex, float xEndPosition, double existTime)
     {
         this.time = beginTime;
         this.pos = pos;
         this.lineIndex = lineIndex;
-        this.xEndPosiion = xEndPosiion;
-        this.exsistTime = exsistTime;
+        this.xEndPosition = xEndPosition;
+        this.existTime = existTime;
     }
 }

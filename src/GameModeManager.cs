@@ -413,8 +413,8 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
                 BarMidiInfo barInfo = lineInfo.info[j];
 
                 CreateBarLine(barInfo, lineInfo, par);
-                // A merterX of -1 means the bar has no time signature to show.
-                if (barInfo.merterX != -1f)
+                // A meterX of -1 means the bar has no time signature to show.
+                if (barInfo.meterX != -1f)
                 {
                     float x = 0;
                     if (j == 0)
@@ -715,13 +715,13 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     {
                         if (cursor_info[cursor_now + 1].lineIndex % 2 == 1)
                         {
-                            posX = cursor_info[cursor_now].xEndPosiion;
+                            posX = cursor_info[cursor_now].xEndPosition;
                             t = t - 0.05f;
                         }
                     }
                     else
                     {
-                        posX = cursor_info[cursor_now].xEndPosiion;
+                        posX = cursor_info[cursor_now].xEndPosition;
                         t = t - 0.05f;
                     }
                 }

@@ -68,7 +68,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
             barMidiInfo.unitPat = unitPat;
             barMidiInfo.beginTime = barBeginTime;
             barMidiInfo.index = barIndex;
-            // speedX and merterX are set only on the first bar and on bars where tempo or meter
+            // speedX and meterX are set only on the first bar and on bars where tempo or meter
             // changes, marking where a new marking is needed.
             if (barMidiInfo.speed != changeSpeed || barIndex == 1)
             {
@@ -77,7 +77,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
             }
             if (unitPat != changeUnitPat || unitNumber != changeUnitNumber)
             {
-                barMidiInfo.merterX = 1f;
+                barMidiInfo.meterX = 1f;
                 changeUnitPat = unitPat;
                 changeUnitNumber = unitNumber;
             }

@@ -93,10 +93,10 @@ public class MidiTests
         List<BarMidiInfo> bars = Bars(new[] { 0, 38, Q, at, marker, 10, at + 12 * Q, 38, Q });
         Assert.All(bars.Take(fromBar), b => Assert.Equal((4, 4, 4), (b.unitNumber, b.unitPat, b.infoList.Count)));
         BarMidiInfo bar = bars[fromBar];
-        Assert.Equal((number, pat, beats, 1f), (bar.unitNumber, bar.unitPat, bar.infoList.Count, bar.merterX));
+        Assert.Equal((number, pat, beats, 1f), (bar.unitNumber, bar.unitPat, bar.infoList.Count, bar.meterX));
         Assert.Equal(fromBar * 2000.0, bar.beginTime);
         Assert.Equal(barMs, bars[fromBar + 1].beginTime - bar.beginTime, 3);
-        Assert.Equal(-1f, bars[fromBar + 1].merterX);
+        Assert.Equal(-1f, bars[fromBar + 1].meterX);
     }
 
     [Theory]
@@ -139,7 +139,7 @@ public class MidiTests
         // Three bars of quarters fill the first row, four empty bars the second, bar 8 the third.
         Bars(Enumerable.Range(0, 12).Select(i => i * Q).Append(28 * Q).SelectMany(t => new[] { t, 38, Q }).ToArray());
         var marks = Singleton<MusicScoreAnalysis>.Instance.markInfo;
-        Assert.Equal(new[] { 6000.0, 8000 }, new[] { 1, 2 }.Select(row => marks.Where(m => m.lineIndex == row).Select(m => m.exsistTime).Distinct().Single()));
+        Assert.Equal(new[] { 6000.0, 8000 }, new[] { 1, 2 }.Select(row => marks.Where(m => m.lineIndex == row).Select(m => m.existTime).Distinct().Single()));
     }
 
     [Fact]
