@@ -98,8 +98,8 @@ public class BarObject : MonoBehaviour
                         Vector3 distance = end_position - startPos;
                         // Fraction of the path still to travel, e.g. 0.5 s left of 2 s places the
                         // marker a quarter of the way from the end.
-                        float precent = (float)(barInfo.beginTime - ResPath.lastTime) / 1000f / ResPath.Fruit_MoveTime;
-                        _Root.position = end_position - precent * distance;
+                        float percent = (float)(barInfo.beginTime - ResPath.lastTime) / 1000f / ResPath.Fruit_MoveTime;
+                        _Root.position = end_position - percent * distance;
                     }
                 }
                 break;

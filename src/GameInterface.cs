@@ -205,7 +205,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         var songId = GameManager.Instance.chooseSongInfo.songId.ToString();
         // The voice setting is applied before any mode-specific analysis, so every mode parses
         // with it.
-        MidiPlayer.GetInstance().SetMidiVocie(GameManager.Instance.CheckSpeedState(songId));
+        MidiPlayer.GetInstance().SetMidiVoice(GameManager.Instance.CheckSpeedState(songId));
         switch (state)   //MIDI解析
         {
             // Animal mode reuses the fruit note analysis, then runs the extra Pro-style load.
@@ -1093,7 +1093,7 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         List<BarMidiInfo> abBarList = Singleton<MusicScoreAnalysis>.Instance.GetBarInfo(ResPath.ABStart, ResPath.ABEnd);
         // Bar-line positions are worked out for the section's bars before the bar lines are
         // created from barLineInfoList.
-        Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(abBarList, MidiPos.YPositionAni, MidiPos.XStartPositionAni, MidiPos.XEndPositionAni);
+        Singleton<MusicScoreAnalysis>.Instance.CalculateLineMidiInfo(abBarList, MidiPos.YPositionAni, MidiPos.XStartPositionAni, MidiPos.XEndPositionAni);
         //生成重复段需要的小节线
         if (Singleton<GameManager>.Instance.isBarLine)
         {

@@ -804,12 +804,12 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
         {
             case EGameMode.ProMode:
                 {
-                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(barInfo, MidiPos.YPositionPro, MidiPos.XStartPositionPro, MidiPos.XEndPositionPro);
+                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CalculateLineMidiInfo(barInfo, MidiPos.YPositionPro, MidiPos.XStartPositionPro, MidiPos.XEndPositionPro);
                     break;
                 }
             case EGameMode.AnimalMode:
                 {
-                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CaculateLineMidiInfo(barInfo, MidiPos.YPositionAni, MidiPos.XStartPositionAni, MidiPos.XEndPositionAni);
+                    midiInfoList = Singleton<MusicScoreAnalysis>.Instance.CalculateLineMidiInfo(barInfo, MidiPos.YPositionAni, MidiPos.XStartPositionAni, MidiPos.XEndPositionAni);
                     break;
                 }
         }

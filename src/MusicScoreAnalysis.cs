@@ -147,13 +147,13 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
 
         //计算该种类型的每一行信息  该方法中可能会影响原midi数据的文件
         List<SortLine> rowInfo = new List<SortLine>();
-        rowInfo = CaculateLineMidiInfo(barMidiInfoList, YPosition, XStartPosition, XEndPosition);
+        rowInfo = CalculateLineMidiInfo(barMidiInfoList, YPosition, XStartPosition, XEndPosition);
         return rowInfo;
     }
     /// <summary>
     /// *6计算每一行的midi信息
     /// </summary>
-    public List<SortLine> CaculateLineMidiInfo(List<BarMidiInfo> infoBar, float[] yPosition, float[] xStartPosition, float[] xEndPosition)
+    public List<SortLine> CalculateLineMidiInfo(List<BarMidiInfo> infoBar, float[] yPosition, float[] xStartPosition, float[] xEndPosition)
     {
         markInfo.Clear();
         barLineInfoList.Clear();
@@ -210,11 +210,11 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
             }
         }
         //* 7计算该小节所有节拍的真实坐标
-        rowInfo = CaculateRealPosition(rowInfo);
+        rowInfo = CalculateRealPosition(rowInfo);
         return rowInfo;
     }
 
-    private List<SortLine> CaculateRealPosition(List<SortLine> rowInfo)
+    private List<SortLine> CalculateRealPosition(List<SortLine> rowInfo)
     {
         double oneLineBarLineTime = 0;
 

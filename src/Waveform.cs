@@ -61,8 +61,8 @@ public class Waveform : MonoBehaviour
                     cubePos.Set(wavex, Cube_List[i].position.y,Cube_List[i].position.z );
 
 
-                    Vector3 offest = Left_or_Right ? new Vector3(-0.1f, 0, 0) : new Vector3(0.05f, 0, 0);
-                    linerenderer.SetPosition(i, cubePos + offest);
+                    Vector3 offset = Left_or_Right ? new Vector3(-0.1f, 0, 0) : new Vector3(0.05f, 0, 0);
+                    linerenderer.SetPosition(i, cubePos + offset);
                     // Bars jump out to a new peak at once, then fall back 0.03 per fixed step, so
                     // peaks decay smoothly.
                     if (Mathf.Abs(Cube_List[i].position.x) < Mathf.Abs(cubePos.x))
@@ -71,8 +71,8 @@ public class Waveform : MonoBehaviour
                     }
                     else if (Mathf.Abs(Cube_List[i].position.x) > Mathf.Abs(cubePos.x))
                     {
-                        Vector3 _offest = Left_or_Right ? new Vector3(-0.03f, 0, 0) : new Vector3(0.03f, 0, 0);
-                        Cube_List[i].position += _offest;
+                        Vector3 _offset = Left_or_Right ? new Vector3(-0.03f, 0, 0) : new Vector3(0.03f, 0, 0);
+                        Cube_List[i].position += _offset;
                     }
                 }
             }

@@ -124,7 +124,7 @@ namespace UnityMidi {
             }));
 		}
 
-        public void SetMidiVocie(bool param)
+        public void SetMidiVoice(bool param)
         {
             isMute = param;
         }
@@ -132,7 +132,7 @@ namespace UnityMidi {
         public void PlayMidi()
         {
             // Mute is decided here from whether the recorded song file exists, overriding any
-            // earlier SetMidiVocie call.
+            // earlier SetMidiVoice call.
             string oggPath = Singleton<AliYunDownload>.Instance.oggFilePathLocal + Singleton<GameManager>.Instance.chooseSongInfo.songId + ".ogg";
             if (FileTool.IsExistFile(oggPath))
             {
