@@ -146,8 +146,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
         AnalysisMusicScore();
 
         //计算该种类型的每一行信息  该方法中可能会影响原midi数据的文件
-        List<SortLine> rowInfo = new List<SortLine>();
-        rowInfo = CalculateLineMidiInfo(barMidiInfoList, YPosition, XStartPosition, XEndPosition);
+        List<SortLine> rowInfo = CalculateLineMidiInfo(barMidiInfoList, YPosition, XStartPosition, XEndPosition);
         return rowInfo;
     }
     /// <summary>
@@ -313,7 +312,6 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
     private float GetLineXYPos(int lineIndex, float[] objPosition)
     {
         int len = objPosition.Length;
-        float temp = 0;
         // Maps 1-based line numbers cyclically onto the array: with length 4, line 4 uses index 3
         // and line 5 uses index 0.
         int index = lineIndex % len;
@@ -321,8 +319,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
         {
             index = len;
         }
-        temp = objPosition[index - 1];
-        return temp;
+        return objPosition[index - 1];
     }
     private void JudgmentTime(double time)
     {

@@ -31,8 +31,7 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
             if(isToClip)
                 existTime = patEndTime - beginMidiData.time;
         }
-        MidiInfo midiInfo = new MidiInfo();  ////需要分析赋值的属性
-        midiInfo = GetNoteType(existTime, (float)beginMidiData.speed, unitPat);
+        MidiInfo midiInfo = GetNoteType(existTime, (float)beginMidiData.speed, unitPat);  ////需要分析赋值的属性
         midiInfo.MidiSignal = DrumSignalGet.FromSignal_Note(beginMidiData.noteId);
         midiInfo.BeginTime = beginMidiData.time;
         return midiInfo;
@@ -192,8 +191,7 @@ public class NoteAnalysis : Singleton<NoteAnalysis>
         // 0 and the result is WholeRest, not None.
         for (int i = 0; i < timelist.Count; i++)
         {
-            double tempError = 0;
-            tempError = System.Math.Abs(restExistTime / (timelist[i]) - 1);
+            double tempError = System.Math.Abs(restExistTime / (timelist[i]) - 1);
             if (tempError < minError)
             {
                 index = i;

@@ -108,10 +108,8 @@ namespace UnityMidi {
             isMute = true;
             midiInfoList.Clear();
             StreamingAssetResouce source = new StreamingAssetResouce();
-            source.streamingAssetPath = filePath;
+            source.streamingAssetPath = "file:///" + filePath;
             Debug.LogError("midiPath=" + filePath + "  tempo=" + tempo);
-            string temp = "file:///" + filePath;
-            source.streamingAssetPath= temp;
 
             StartCoroutine(LoadData(source, () =>
             {
