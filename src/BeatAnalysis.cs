@@ -97,7 +97,7 @@ public class BeatAnalysis : Singleton<BeatAnalysis>
         }
     }
 
-    //第四步：将节信息解析成休止符、音符信息
+    //将节信息解析成休止符、音符信息
     //      一个音符为一个节点，计算休止符，休止符累计到一个音符上，累计个数需要根据相邻的音符的节拍差，横线个数也是根据相邻音符节拍差来判定的
     private void AnalysisData(List<MidiInfo> midiInfoList, List<RestInfo> restInfoList, int type)
     {

@@ -135,7 +135,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
         return beginBarInfo;
     }
     /// <summary>
-    /// *5划分谱的结构数量以及位置
+    /// 划分谱的结构数量以及位置
     /// </summary>
     public List<SortLine> HandleMidiInfo(float[] YPosition, float[] XStartPosition, float[] XEndPosition)
     {
@@ -150,7 +150,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
         return rowInfo;
     }
     /// <summary>
-    /// *6计算每一行的midi信息
+    /// 计算每一行的midi信息
     /// </summary>
     public List<SortLine> CalculateLineMidiInfo(List<BarMidiInfo> infoBar, float[] yPosition, float[] xStartPosition, float[] xEndPosition)
     {
@@ -208,7 +208,7 @@ public class MusicScoreAnalysis : Singleton<MusicScoreAnalysis>
                 lineIndex++;
             }
         }
-        //* 7计算该小节所有节拍的真实坐标
+        //计算该小节所有节拍的真实坐标
         rowInfo = CalculateRealPosition(rowInfo);
         return rowInfo;
     }
