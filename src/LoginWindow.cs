@@ -18,7 +18,7 @@ public class LoginWindow : BaseUIWindow
     private bool isAccount;
     private Text accountNum;
     private Text passwordNum;
-    private Text displayCount;
+    private Text displayAccount;
     private Text deviceId;
     private GameObject accountOn;
     private GameObject passwordOn;
@@ -117,7 +117,7 @@ public class LoginWindow : BaseUIWindow
         backBtn = transform.Find("LoginBg/BackBtn").gameObject;
 
         AutomaticLogin = transform.Find("AutomaticLogin").gameObject;
-        displayCount = transform.Find("AutomaticLogin/account").gameObject.GetComponent<Text>();
+        displayAccount = transform.Find("AutomaticLogin/account").gameObject.GetComponent<Text>();
 
         registerBg = transform.Find("RegisterBg").gameObject;
         btn_no = registerBg.transform.Find("btn_no").gameObject;
@@ -715,7 +715,7 @@ public class LoginWindow : BaseUIWindow
             localAccount = info[0];
             localPassword = info[1];
 
-            displayCount.text = "账号  " + info[0];
+            displayAccount.text = "账号  " + info[0];
             AutomaticLogin.Show();
             btn_register.Hide();
             btnLogin.Hide();

@@ -11,7 +11,7 @@ using System;
 /// </summary>
 public class StartWindow : BaseUIWindow
 {
-    private GameObject disPlayUpdate;
+    private GameObject displayUpdate;
     private GameObject internetTips;
     private GameObject closeTips;
     private GameObject loadTime;
@@ -49,7 +49,7 @@ public class StartWindow : BaseUIWindow
         SocketUnity.GetInstance(ConnectCAndUnity.root);
        
         CurrentUIType.Scene = EGameScene.Start;
-        disPlayUpdate = transform.Find("displayUpdate").gameObject;
+        displayUpdate = transform.Find("displayUpdate").gameObject;
         internetTips = transform.Find("tips").gameObject;
         closeTips = transform.Find("tips/certain").gameObject;
         loadTime = transform.Find("loadTime").gameObject;
@@ -182,7 +182,7 @@ public class StartWindow : BaseUIWindow
             // also sets isUpdateAsset.
             if (isUpdateAsset)
             {
-                disPlayUpdate.SetActive(true);
+                displayUpdate.SetActive(true);
                 loadTime.SetActive(false);
                 aliyun.DownLoadAsset(() =>
                 {
@@ -197,7 +197,7 @@ public class StartWindow : BaseUIWindow
                         // in Update over from download progress to load progress.
                         isUpdateAsset = false;
                         isLoadComplete = true;
-                        disPlayUpdate.SetActive(false);
+                        displayUpdate.SetActive(false);
                         loadTime.SetActive(true);
                         LoadAssetBundle();
                     }
@@ -212,7 +212,7 @@ public class StartWindow : BaseUIWindow
                 else
                 {
                     isLoadComplete = true;
-                    disPlayUpdate.SetActive(false);
+                    displayUpdate.SetActive(false);
                     loadTime.SetActive(true);
                     LoadAssetBundle();
                 }
@@ -287,7 +287,7 @@ public class StartWindow : BaseUIWindow
             // index goes past the last file.
             if (aliyun.CurrentIndex <= aliyun.UpdateCount)
             {
-                disPlayUpdate.GetComponent<Text>().text = aliyun.CurrentIndex + "/" + aliyun.UpdateCount;
+                displayUpdate.GetComponent<Text>().text = aliyun.CurrentIndex + "/" + aliyun.UpdateCount;
             }
             process.fillAmount = aliyun.downloadProgress;
         }
