@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI;
 using LitJson;
 using System.Collections.Generic;
 using UnityEngine.Networking;
@@ -141,8 +140,8 @@ public class StartWindow : BaseUIWindow
         }
         else
         {
-            GameManager.Instance.SoundEffect = global::SetVoice.open;
-            GameManager.Instance.BGM = global::SetVoice.open;
+            GameManager.Instance.SoundEffect = SetVoice.open;
+            GameManager.Instance.BGM = SetVoice.open;
         }
         if (GameManager.Instance.BGM == SetVoice.open)
         {
