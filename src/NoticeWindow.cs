@@ -12,14 +12,14 @@ using UnityEngine.UI;
 public class NoticeWindow : BaseUIWindow
 {
     private GameObject btn_Update, btn_Active, window, content, grid, cont, btn_back;
-    private GameObject noticeScrollbar, contentScrollbar, updateNotice, activeNotice, backgroound, qrWindow, close;
+    private GameObject noticeScrollbar, contentScrollbar, updateNotice, activeNotice, background, qrWindow, close;
     private GameManager gameManager;
     private Text nowVersion, u_content, version, date,updateNum,activeNum;
     /// <summary>
-    /// names holds the selected notice's object name and temps the selected tab's object name; both
-    /// stop a re-selection from reloading.
+    /// shownNotice holds the selected notice's object name and shownTab the selected tab's object
+    /// name; both stop a re-selection from reloading.
     /// </summary>
-    private string names, temps;
+    private string shownNotice, shownTab;
     private int status;
     private int type;
     private Image infoImg,qrImg;
@@ -31,8 +31,8 @@ public class NoticeWindow : BaseUIWindow
             RunUpfateOrActive(obj);
         });
         gameManager                 = Singleton<GameManager>.Instance;
-        names                       = string.Empty;
-        temps                       = string.Empty;
+        shownNotice                 = string.Empty;
+        shownTab                    = string.Empty;
         btn_back                    = transform.Find("Btn_Back").gameObject;
         window                      = transform.Find("Window").gameObject;
         grid                        = window.transform.Find("grid").gameObject;
@@ -50,7 +50,7 @@ public class NoticeWindow : BaseUIWindow
         infoImg                     = transform.Find("Content/content/cont/infoImg").gameObject.GetComponent<Image>();
         updateNum                   = transform.Find("Btn_Control/Btn_Update/Update/num").GetComponent<Text>();
         activeNum                   = transform.Find("Btn_Control/Btn_Active/Active/num").GetComponent<Text>();
-        backgroound                 = transform.Find("backGround").gameObject;
+        background                  = transform.Find("backGround").gameObject;
         close                       = transform.Find("Close").gameObject;
         qrWindow                    = transform.Find("Qr").gameObject;
         qrImg                       = transform.Find("Qr/qr").GetComponent<Image>();
@@ -89,7 +89,7 @@ public class NoticeWindow : BaseUIWindow
         // shows the backdrop and close button instead of the back button. Both must be boxed ints
         // or the casts throw.
         int type = (int)obj[0];
-        int isBak = (int)obj[1];
+        int showBackground = (int)obj[1];
         if (type == 1)
         {
             // Setting isOn fires the tab Toggle's listener from NoticeClick, which is what loads
@@ -103,9 +103,9 @@ public class NoticeWindow : BaseUIWindow
             btn_Active.GetComponent<Toggle>().isOn = true;
         }
 
-        if (isBak == 1)
+        if (showBackground == 1)
         {
-            backgroound.SetActive(true);
+            background.SetActive(true);
             close.SetActive(true);
             btn_back.SetActive(false);
         }
@@ -113,7 +113,7 @@ public class NoticeWindow : BaseUIWindow
         {
             Debug.Log(1111);
             close.SetActive(false);
-            backgroound.SetActive(false);
+            background.SetActive(false);
             btn_back.SetActive(true);
         }
     }
@@ -151,7 +151,7 @@ public class NoticeWindow : BaseUIWindow
         {
             // This runs only when a tab is switched on and differs from the last loaded tab, so
             // re-clicking the current tab does not fetch again.
-            if (value && temps != obj.name)
+            if (value && shownTab != obj.name)
             {
                 for (int i = 0; i < grid.transform.childCount; i++)
                 {
@@ -171,10 +171,10 @@ public class NoticeWindow : BaseUIWindow
                     u_content.gameObject.SetActive(true);
                     version.gameObject.SetActive(true);
                 }
-                // temps is set right after the request is sent, so a second click before the reply
-                // arrives is ignored, and a reply for a tab left since is dropped.
-                MusicGameNet.GetInstance().NoticeInfo(type, data => { if (temps == obj.name) NoticeInfoServer(data); });
-                temps = obj.name;
+                // shownTab is set right after the request is sent, so a second click before the
+                // reply arrives is ignored, and a reply for a tab left since is dropped.
+                MusicGameNet.GetInstance().NoticeInfo(type, data => { if (shownTab == obj.name) NoticeInfoServer(data); });
+                shownTab = obj.name;
 
             }
         });
@@ -223,12 +223,12 @@ public class NoticeWindow : BaseUIWindow
                 {
                     block.transform.Find("Red").gameObject.SetActive(false);
                 }
-                SongClick(block, list[i]);
+                NoticeItemClick(block, list[i]);
             }
         }
 
     }
-    private void SongClick(GameObject obj, NoticeInfoNet info)
+    private void NoticeItemClick(GameObject obj, NoticeInfoNet info)
     {
         if (obj.GetComponent<Toggle>() == null)
         {
@@ -243,7 +243,7 @@ public class NoticeWindow : BaseUIWindow
                 obj.transform.Find("Red").gameObject.SetActive(false);
                 // Reselecting the notice already shown does nothing. Cached content is rendered
                 // locally; anything else is requested from the server.
-                if (names != obj.name)
+                if (shownNotice != obj.name)
                 {
                     status = info.state;
                     if (info.type == 1)
@@ -270,7 +270,7 @@ public class NoticeWindow : BaseUIWindow
                     }
                   
                     contentScrollbar.GetComponent<Scrollbar>().value = 1.0f;
-                    names = obj.name;
+                    shownNotice = obj.name;
                     version.text = obj.name + " (" + info.noticeTime + ")";
                 }
             }
@@ -426,8 +426,8 @@ public class NoticeWindow : BaseUIWindow
     }
 
     /// <summary>
-    /// Clearing temps and names and switching both tabs off makes the next RunUpfateOrActive load
-    /// the list again.
+    /// Clearing shownTab and shownNotice and switching both tabs off makes the next
+    /// RunUpfateOrActive load the list again.
     /// </summary>
     private void ClearData()
     {
@@ -441,7 +441,7 @@ public class NoticeWindow : BaseUIWindow
         nowVersion.text = string.Empty;
         btn_Update.GetComponent<Toggle>().isOn = false;
         btn_Active.GetComponent<Toggle>().isOn = false;
-        names = string.Empty;
-        temps = string.Empty;
+        shownNotice = string.Empty;
+        shownTab = string.Empty;
     }
 }
