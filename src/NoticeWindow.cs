@@ -199,16 +199,16 @@ public class NoticeWindow : BaseUIWindow
         string mess = data["message"].ToString();
         if (code == "200" && mess == "success")
         {
-            JsonData title = data["noticeInfo"];
-            List<NoticeInfoNet> list = JsonMapper.ToObject<List<NoticeInfoNet>>(title.ToJson());
+            JsonData noticeData = data["noticeInfo"];
+            List<NoticeInfoNet> list = JsonMapper.ToObject<List<NoticeInfoNet>>(noticeData.ToJson());
             // Every entry builds a list row. The header text and version label always use entry 0,
             // the newest one the server returns.
             for (int i = 0; i < list.Count; i++)
             {
                 NoticeInfoNet info = new NoticeInfoNet();
                 info = list[i];
-                GameObject data2 = (GameObject)Resources.Load("PrefabData/NoticeData");
-                GameObject block = Instantiate(data2, grid.transform);
+                GameObject noticePrefab = (GameObject)Resources.Load("PrefabData/NoticeData");
+                GameObject block = Instantiate(noticePrefab, grid.transform);
                 block.name = list[i].noticeName;
                 block.transform.Find("Name").GetComponent<Text>().text = list[i].noticeName;
                 MacroMethod.CheckNameCount(block.transform.Find("Name").GetComponent<Text>(), list[i].noticeName);
@@ -289,7 +289,7 @@ public class NoticeWindow : BaseUIWindow
         string mess = data["message"].ToString();
         if (code == "200" && mess == "success")
         {
-            JsonData title = data["noticeContent"];
+            JsonData contentData = data["noticeContent"];
             int noticeType = int.Parse(data["type"].ToString());
             int id = int.Parse(data["noticeId"].ToString());
             if (noticeType == 1)
@@ -305,7 +305,7 @@ public class NoticeWindow : BaseUIWindow
                     gameManager.updateCount--;
                     NoticeCountShow(gameManager.updateCount, updateNotice);
                 }
-                List<NoticeInfoLocal> list = JsonMapper.ToObject<List<NoticeInfoLocal>>(title.ToJson());
+                List<NoticeInfoLocal> list = JsonMapper.ToObject<List<NoticeInfoLocal>>(contentData.ToJson());
                 // A second reply for the same id (reselected before the first arrived) replaces the
                 // cached entry.
                 gameManager.updateNoticeDic[id] = list;
@@ -324,9 +324,9 @@ public class NoticeWindow : BaseUIWindow
                 }
                 // Event content is a single object, with the poster image URL in content and the
                 // QR payload in url.
-                NoticeInfoLocal list = JsonMapper.ToObject<NoticeInfoLocal>(title.ToJson());
-                string content = list.content;
-                string qrUrl = list.url;
+                NoticeInfoLocal notice = JsonMapper.ToObject<NoticeInfoLocal>(contentData.ToJson());
+                string content = notice.content;
+                string qrUrl = notice.url;
                 if (infoImg.sprite != null)
                 {
                     infoImg.sprite = null;
