@@ -205,8 +205,6 @@ public class NoticeWindow : BaseUIWindow
             // the newest one the server returns.
             for (int i = 0; i < list.Count; i++)
             {
-                NoticeInfoNet info = new NoticeInfoNet();
-                info = list[i];
                 GameObject noticePrefab = (GameObject)Resources.Load("PrefabData/NoticeData");
                 GameObject block = Instantiate(noticePrefab, grid.transform);
                 block.name = list[i].noticeName;
@@ -325,13 +323,11 @@ public class NoticeWindow : BaseUIWindow
                 // Event content is a single object, with the poster image URL in content and the
                 // QR payload in url.
                 NoticeInfoLocal notice = JsonMapper.ToObject<NoticeInfoLocal>(contentData.ToJson());
-                string content = notice.content;
-                string qrUrl = notice.url;
                 if (infoImg.sprite != null)
                 {
                     infoImg.sprite = null;
                 }
-                StartCoroutine(LoadImage(content, id, qrUrl));
+                StartCoroutine(LoadImage(notice.content, id, notice.url));
             }
 
         }
@@ -401,7 +397,7 @@ public class NoticeWindow : BaseUIWindow
         if (www != null && string.IsNullOrEmpty(www.error))
         {
             Dictionary<Sprite, Sprite> spriteDic = new Dictionary<Sprite, Sprite>();
-            Texture2D t2d = www.texture as Texture2D;
+            Texture2D t2d = www.texture;
             Rect rect = new Rect(0, 0, t2d.width, t2d.height);
             Sprite s = Sprite.Create(t2d, rect, new Vector2(0.5f, 0.5f));
             infoImg.sprite = s;
