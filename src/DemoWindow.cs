@@ -33,19 +33,19 @@ public class DemoWindow : BaseUIWindow
 	/// Expects obj to hold a string, a List&lt;string&gt; and an int in that order; any other shape
 	/// throws on the cast.
 	/// </summary>
-	public void RegistTestFuction(object[] obj)
+	public void RegistTestFunction(object[] obj)
 	{
-		TestFuction((string)obj[0], (List<string>)obj[1], (int)obj[2]);
+		TestFunction((string)obj[0], (List<string>)obj[1], (int)obj[2]);
 	}
 
-	void TestFuction(string obj, List<string> obj2, int obj3)
+	void TestFunction(string text, List<string> list, int number)
 	{
-		Debug.LogError(obj);
-		for (int i = 0; i < obj2.Count; i++)
+		Debug.LogError(text);
+		for (int i = 0; i < list.Count; i++)
 		{
-			Debug.LogError(obj2[i]);
+			Debug.LogError(list[i]);
 		}
-		Debug.LogError(obj3);
+		Debug.LogError(number);
 	}
 	void Update()
 	{

@@ -8,7 +8,7 @@ using DG.Tweening;
 public class LoadDataTipWindow : BaseUIWindow
 {
     private GameObject loadPic;
-    private DG.Tweening.Tweener tempTween;
+    private DG.Tweening.Tweener spinTween;
 
     private float closeTime = 15;
     private void Awake()
@@ -22,7 +22,7 @@ public class LoadDataTipWindow : BaseUIWindow
         closeTime = 15;
         // Unscaled time with endless loops keeps the spinner turning even when timeScale is 0; at
         // 720° per 1.5 s that is two full turns per loop.
-        tempTween = loadPic.transform.DORotate(new Vector3(0, 0, -720), 1.5f).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(true);
+        spinTween = loadPic.transform.DORotate(new Vector3(0, 0, -720), 1.5f).SetEase(Ease.Linear).SetLoops(-1).SetUpdate(true);
 
     }
 
@@ -46,11 +46,11 @@ public class LoadDataTipWindow : BaseUIWindow
 
         // All-zero quaternion, as the file's own code sets it.
         loadPic.transform.localRotation = new Quaternion(0, 0, 0, 0);  //重置角度
-        if (tempTween != null)
+        if (spinTween != null)
         {
             // The tween must be killed here or it keeps running on a hidden object and a new one
             // stacks on the next OnEnable.
-            tempTween.Kill();
+            spinTween.Kill();
         }
     }
 

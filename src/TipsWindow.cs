@@ -240,11 +240,11 @@ public class TipsWindow : BaseUIWindow
             case TipName.classTips:
                 isClose = false;
                 string number = (string)param[1];
-                string teacherNme = (string)param[2];
+                string teacher = (string)param[2];
                 serverIpAdd = (string)param[3];
                 recordClassNumber = number;
                 classNumber.text = number;
-                teacherName.text = teacherNme;
+                teacherName.text = teacher;
                 classTips.Show();
                 break;
         }
