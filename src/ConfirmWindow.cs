@@ -19,7 +19,7 @@ public class ConfirmWindow : BaseUIWindow
 	private Text my_names, my_rank, my_mark, my_num;
 	private Image my_head, head, dan;
 	private List<ConfirmRankInfo> rankInfoList = new List<ConfirmRankInfo>();
-	private List<ConfirmRoleInfo> objInfoList = new List<ConfirmRoleInfo>();
+	private List<ConfirmRoleInfo> ownRoleList = new List<ConfirmRoleInfo>();
 	private List<GameObject> rankObj = new List<GameObject>();
 	private ConfirmRoleInfo roleInfo = new ConfirmRoleInfo();
 	private int page;
@@ -118,7 +118,7 @@ public class ConfirmWindow : BaseUIWindow
 	private void OnDisable()
 	{
 		rankInfoList.Clear();
-		objInfoList.Clear();
+		ownRoleList.Clear();
 		rankObj.Clear();
 		// Destroys every generated row so the next opening builds the leaderboard from scratch.
 		for (int i = 0; i < grid.transform.childCount; i++)
@@ -134,7 +134,7 @@ public class ConfirmWindow : BaseUIWindow
 		string msg = data["message"].ToString();
 		if (code == "200" && msg == "success")
 		{
-			objInfoList.Clear();
+			ownRoleList.Clear();
 			JsonData CustomInfo = data["customInfo"];
 			JsonData userCheckoutInfo = data["userCheckoutInfo"];
 			int isRanking = int.Parse(data["isRanking"].ToString());
@@ -176,17 +176,17 @@ public class ConfirmWindow : BaseUIWindow
 			{
 				roleInfo.photoDisplay = "file:///" +  Singleton<AliYunDownload>.Instance.RolePicPath + roleid + "w.png";
 			}
-			objInfoList.Add(roleInfo);
-			List<GameObject> obj = new List<GameObject>();
-			obj.Add(human);
+			ownRoleList.Add(roleInfo);
+			List<GameObject> ownRoleObjs = new List<GameObject>();
+			ownRoleObjs.Add(human);
 			//获取自己的头像
-			ConfirmRoleDownload.GetInstance().LoadLocalRoleDisplayPic(objInfoList, () =>
+			ConfirmRoleDownload.GetInstance().LoadLocalRoleDisplayPic(ownRoleList, () =>
 			{
 				// The first rank page is requested only after the player's own avatar has loaded,
 				// so the leaderboard always starts at page 1 here.
 				isLoading = true;
 				MusicGameNet.GetInstance().GetCustomRank(1, GetCustomRankServer);
-			}, obj);
+			}, ownRoleObjs);
 		}
 	}
 	/// <summary>
@@ -216,13 +216,13 @@ public class ConfirmWindow : BaseUIWindow
 					ConfirmRankInfo info = new ConfirmRankInfo();
 					info = confirmRankInfo[i];
 					rankInfoList.Add(info);
-					GameObject obj = Resources.Load("Ele/ConfirmData") as GameObject;
+					GameObject rankPrefab = Resources.Load("Ele/ConfirmData") as GameObject;
 					//生成物体
-					GameObject data1 = GameObject.Instantiate(obj, grid.transform) as GameObject;
-					rankObj.Add(data1);
-					MacroMethod.CheckNameCount(data1.transform.Find("name").GetComponent<Text>(), confirmRankInfo[i].userName);
-					data1.transform.Find("score").GetComponent<Text>().text = confirmRankInfo[i].score.ToString();
-					data1.transform.Find("number").GetComponent<Text>().text = confirmRankInfo[i].customNum.ToString();
+					GameObject row = GameObject.Instantiate(rankPrefab, grid.transform) as GameObject;
+					rankObj.Add(row);
+					MacroMethod.CheckNameCount(row.transform.Find("name").GetComponent<Text>(), confirmRankInfo[i].userName);
+					row.transform.Find("score").GetComponent<Text>().text = confirmRankInfo[i].score.ToString();
+					row.transform.Find("number").GetComponent<Text>().text = confirmRankInfo[i].customNum.ToString();
 					string head = confirmRankInfo[i].token;
 					//计算排名
 					int rankNum = confirmRankInfo[i].rank;
@@ -230,16 +230,16 @@ public class ConfirmWindow : BaseUIWindow
 					// shows as plain text.
 					if (rankNum <= 3)
 					{
-						data1.transform.Find("rank").gameObject.SetActive(false);
-						data1.transform.Find("rankImage").gameObject.SetActive(true);
-						Image image = data1.transform.Find("rankImage").GetComponent<Image>();
+						row.transform.Find("rank").gameObject.SetActive(false);
+						row.transform.Find("rankImage").gameObject.SetActive(true);
+						Image image = row.transform.Find("rankImage").GetComponent<Image>();
 						image.sprite = Resources.Load<Sprite>("Image/Rank/" + rankNum);
 					}
 					else
 					{
-						data1.transform.Find("rank").gameObject.SetActive(true);
-						data1.transform.Find("rankImage").gameObject.SetActive(false);
-						data1.transform.Find("rank").GetComponent<Text>().text = confirmRankInfo[i].rank.ToString();
+						row.transform.Find("rank").gameObject.SetActive(true);
+						row.transform.Find("rankImage").gameObject.SetActive(false);
+						row.transform.Find("rank").GetComponent<Text>().text = confirmRankInfo[i].rank.ToString();
 					}
 				}
 				List<ConfirmRankInfo> pageInfos = rankInfoList;
