@@ -159,7 +159,6 @@ public class ConfirmWindow : BaseUIWindow
 				noRank.SetActive(false);
 				my_rank.text = confirmSelf.rank.ToString();
 				my_mark.text = confirmSelf.score.ToString();
-				string head = confirmSelf.token;
 				my_num.text = confirmSelf.customNum.ToString();
 			}
 			else
@@ -213,17 +212,14 @@ public class ConfirmWindow : BaseUIWindow
 				//按照返回键的List生成排行榜
 				for (int i = 0; i < confirmRankInfo.Count; i++)
 				{
-					ConfirmRankInfo info = new ConfirmRankInfo();
-					info = confirmRankInfo[i];
-					rankInfoList.Add(info);
+					rankInfoList.Add(confirmRankInfo[i]);
 					GameObject rankPrefab = Resources.Load("Ele/ConfirmData") as GameObject;
 					//生成物体
-					GameObject row = GameObject.Instantiate(rankPrefab, grid.transform) as GameObject;
+					GameObject row = GameObject.Instantiate(rankPrefab, grid.transform);
 					rankObj.Add(row);
 					MacroMethod.CheckNameCount(row.transform.Find("name").GetComponent<Text>(), confirmRankInfo[i].userName);
 					row.transform.Find("score").GetComponent<Text>().text = confirmRankInfo[i].score.ToString();
 					row.transform.Find("number").GetComponent<Text>().text = confirmRankInfo[i].customNum.ToString();
-					string head = confirmRankInfo[i].token;
 					//计算排名
 					int rankNum = confirmRankInfo[i].rank;
 					// Ranks 1 to 3 show a medal sprite named by the rank number; any higher rank
