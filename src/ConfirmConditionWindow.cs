@@ -63,7 +63,7 @@ public class ConfirmConditionWindow : BaseUIWindow
         }, false);
     }
 
-    private void SetSomthing()
+    private void ShowConfirmInfo()
     {
         Num.text = game.confirmInfo.gameNum.ToString();
         SongName.CheckNameCount(game.confirmInfo.gameName);
@@ -98,9 +98,9 @@ public class ConfirmConditionWindow : BaseUIWindow
             else
             {
                 GameEnd.Hide();
-                JsonData list = data["gameInfo"];
-                Singleton<GameManager>.Instance.confirmInfo = JsonMapper.ToObject<ConfirmInfo>(list.ToJson());
-                SetSomthing();
+                JsonData gameInfo = data["gameInfo"];
+                Singleton<GameManager>.Instance.confirmInfo = JsonMapper.ToObject<ConfirmInfo>(gameInfo.ToJson());
+                ShowConfirmInfo();
             }
         }
 

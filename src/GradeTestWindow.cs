@@ -104,7 +104,7 @@ public class GradeTestWindow : BaseUIWindow
         {
             if (manager.isReset)
             {
-                SetSomthing();
+                ShowGrades();
 
             }
         }
@@ -119,10 +119,10 @@ public class GradeTestWindow : BaseUIWindow
     {
 
         ProxyExamInfo proxyExamInfo = new ProxyExamInfo();
-        JsonData data1 = data["examInfo"];
+        JsonData examData = data["examInfo"];
         // Sorts levels into basic skills and song practice by type name. A missing type leaves
         // that field null.
-        List<ExamInfo> examInfo = JsonMapper.ToObject<List<ExamInfo>>(data1.ToJson());
+        List<ExamInfo> examInfo = JsonMapper.ToObject<List<ExamInfo>>(examData.ToJson());
         for (int i = 0; i < examInfo.Count; i++)
         {
             if (examInfo[i].examTypeName == "基本功")
@@ -137,20 +137,20 @@ public class GradeTestWindow : BaseUIWindow
         // A second response for this course (the window enabled again before results arrived, or
         // after a failed results request) replaces the cached entry.
         manager.examInfo[manager.chooseSongInfo.courseId] = proxyExamInfo;
-        // Results are requested only after exam info is stored, so SetSomthing always sees both.
+        // Results are requested only after exam info is stored, so ShowGrades always sees both.
         MusicGameNet.GetInstance().GetGradeQuery(manager.chooseSongInfo.courseId, GradeInfoServer);
     }
 
     void GradeInfoServer(JsonData data)
     {
-        JsonData data1 = data["userGradeInfo"];
-        List<GradeInfo> gradeInfo = JsonMapper.ToObject<List<GradeInfo>>(data1.ToJson());
+        JsonData gradeData = data["userGradeInfo"];
+        List<GradeInfo> gradeInfo = JsonMapper.ToObject<List<GradeInfo>>(gradeData.ToJson());
         manager.gradeInfo[manager.chooseSongInfo.courseId] = gradeInfo;
-        SetSomthing();
+        ShowGrades();
 
     }
 
-    void SetSomthing()
+    void ShowGrades()
     {
         for (int i = 0; i < modeBtn.childCount; i++)
         {
