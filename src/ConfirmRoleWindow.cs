@@ -79,7 +79,7 @@ public class ConfirmRoleWindow : BaseUIWindow
             List<ConfirmRoleInfo> roleArray = JsonMapper.ToObject<List<ConfirmRoleInfo>>(gameRoleInfo.ToJson());
             if (roleArray.Count > 0)
             {
-                GameObject tempObj = null;
+                GameObject usedRoleObj = null;
                 for (int i = 0; i < roleArray.Count; i++)
                 {
                     ConfirmRoleInfo model = new ConfirmRoleInfo();
@@ -87,18 +87,18 @@ public class ConfirmRoleWindow : BaseUIWindow
                     // The path is built from the role id, so a new id never reuses an old file.
                     // model.photo is only set when the file exists; otherwise it keeps the value
                     // parsed from the server.
-                    string value = "file:///" + AliYunDownload.Instance.RolePicPath + model.id + ".png";//保证下载下来的是最新的ID
-                    string value1 = "file:///" + AliYunDownload.Instance.RolePicPath + model.id + "w.png";//显示图
+                    string photoPath = "file:///" + AliYunDownload.Instance.RolePicPath + model.id + ".png";//保证下载下来的是最新的ID
+                    string displayPath = "file:///" + AliYunDownload.Instance.RolePicPath + model.id + "w.png";//显示图
                     if (FileTool.IsExistFile(AliYunDownload.Instance.RolePicPath + model.id + ".png"))
                     {
-                        model.photo = value;
+                        model.photo = photoPath;
                     }
                     if (FileTool.IsExistFile(AliYunDownload.Instance.RolePicPath + model.id + "w.png"))
                     {
-                        model.photoDisplay = value1;
+                        model.photoDisplay = displayPath;
                     }
-                    GameObject ModeFab = Resources.Load("Ele/RoleData") as GameObject;
-                    GameObject itemObj = Instantiate(ModeFab, grid.transform);
+                    GameObject rolePrefab = Resources.Load("Ele/RoleData") as GameObject;
+                    GameObject itemObj = Instantiate(rolePrefab, grid.transform);
                     itemObj.name = roleArray[i].name;
                     roleInfo.Add(model);
                     roleObj.Add(itemObj);
@@ -141,7 +141,7 @@ public class ConfirmRoleWindow : BaseUIWindow
 
                     if (model.statues == 1)
                     {
-                        tempObj = itemObj;
+                        usedRoleObj = itemObj;
                     }
                 }
                 // Only one item, the last one with statues == 1, is switched on, and only after
@@ -152,12 +152,12 @@ public class ConfirmRoleWindow : BaseUIWindow
                     ConfirmRoleDownload.GetInstance(null).LoadLocalRoleDisplayPic(roleInfo, () =>
                     {
                         //加载完成，回调函数
-                        if (tempObj != null)
+                        if (usedRoleObj != null)
                         {
                             // Switching this toggle on runs the listener added in RoleClick, so
                             // opening the screen also sends a RoleUse request for the role already
                             // in use.
-                            tempObj.GetComponent<Toggle>().isOn = true;//选中默认被使用的角色
+                            usedRoleObj.GetComponent<Toggle>().isOn = true;//选中默认被使用的角色
                         }
                     }, null);
                 });
@@ -312,7 +312,7 @@ public class ConfirmRoleWindow : BaseUIWindow
         // The tip images differ in size, so each sprite is shown at its native size.
         tips.SetNativeSize();
     }
-    void HidTip()
+    void HideTip()
     {
         bounced.Hide();
         success.Show();
@@ -345,7 +345,7 @@ public class ConfirmRoleWindow : BaseUIWindow
     /// </summary>
     IEnumerator ShowSuccess()
     {
-        HidTip();
+        HideTip();
         yield return new WaitForSeconds(1);
         success.Hide();
     }
