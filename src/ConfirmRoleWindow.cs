@@ -82,8 +82,7 @@ public class ConfirmRoleWindow : BaseUIWindow
                 GameObject usedRoleObj = null;
                 for (int i = 0; i < roleArray.Count; i++)
                 {
-                    ConfirmRoleInfo model = new ConfirmRoleInfo();
-                    model = roleArray[i];
+                    ConfirmRoleInfo model = roleArray[i];
                     // The path is built from the role id, so a new id never reuses an old file.
                     // model.photo is only set when the file exists; otherwise it keeps the value
                     // parsed from the server.
