@@ -246,11 +246,11 @@ public class ConfirmEndWindow : BaseUIWindow
                 List<string> spriteList = new List<string>();
                 for (int i = 0; i < jdata.Count; i++)
                 {
-                    JsonData temp = jdata[i];
-                    string sprite = temp["giftSprite"].ToString();
-                    string text = temp["giftText"].ToString();
-                    GameObject grid = Resources.Load("Ele/giftEle") as GameObject;
-                    GameObject item = Instantiate(grid, Giftgrid);
+                    JsonData gift = jdata[i];
+                    string sprite = gift["giftSprite"].ToString();
+                    string text = gift["giftText"].ToString();
+                    GameObject giftPrefab = Resources.Load("Ele/giftEle") as GameObject;
+                    GameObject item = Instantiate(giftPrefab, Giftgrid);
                     item.transform.Find("Text").GetComponent<Text>().text = text;
                     spriteList.Add(sprite);
                 }
@@ -288,13 +288,13 @@ public class ConfirmEndWindow : BaseUIWindow
             // Balances change only when both code "200" and message "success" come back. int.Parse
             // throws if either field is not an integer string.
             GameManager.Instance.userInfo.gameCoin = int.Parse(data["gameCoin"].ToString());
-            int prize = int.Parse(data["sum"].ToString());
+            int coin = int.Parse(data["sum"].ToString());
             // A negative sum is clamped, so practiceCoin is never stored below zero.
-            if (prize < 0)
+            if (coin < 0)
             {
-                prize = 0;
+                coin = 0;
             }
-            GameManager.Instance.userInfo.practiceCoin = prize;
+            GameManager.Instance.userInfo.practiceCoin = coin;
         }
     }
 
