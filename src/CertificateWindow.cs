@@ -16,8 +16,8 @@ public class CertificateWindow : BaseUIWindow
     GameObject BtnData;
 
     GameObject btn_big;
-    GameObject b_certicatice;
-    GameObject nocerticate;
+    GameObject b_certificate;
+    GameObject noCertificate;
     GameObject noIpa;
     GameObject btn_Prove;
 
@@ -65,10 +65,10 @@ public class CertificateWindow : BaseUIWindow
         seal = transform.Find("ProveImg/seal").GetComponent<Image>();
         prove = transform.Find("ProveImg").GetComponent<Image>();
 
-        b_certicatice = transform.Find("Certificate").gameObject;
+        b_certificate = transform.Find("Certificate").gameObject;
 
 
-        nocerticate = transform.Find("noIpa").gameObject;//没有技法章节
+        noCertificate = transform.Find("noIpa").gameObject;//没有技法章节
         noIpa = transform.Find("NoIpa").gameObject;//没有Ipa
         btn_Prove= transform.Find("NoIpa").gameObject;
         if (GameManager.Instance.screenRatio == ScreenRatio.ratio1080)
@@ -120,7 +120,7 @@ public class CertificateWindow : BaseUIWindow
     {
         RegisterEventClick("Btn_Big", (go) =>
         {
-            b_certicatice.SetActive(true);
+            b_certificate.SetActive(true);
             // SetUpdate(true) runs the tween on unscaled time, so it still plays when
             // Time.timeScale is 0. The certificate grows to 1.7 times its size and moves to the
             // centre over 0.5 s.
@@ -132,7 +132,7 @@ public class CertificateWindow : BaseUIWindow
     {
         RegisterEventClick("Certificate", (go) =>
         {
-            b_certicatice.SetActive(false);
+            b_certificate.SetActive(false);
             prove.rectTransform.DOScale(new Vector3(1, 1), 0.5f).SetEase(Ease.Linear).SetUpdate(true);
             // Goes back to scale 1 at (399, 47). This must match the certificate's resting
             // anchored position, or shrinking leaves it out of place.
@@ -242,7 +242,7 @@ public class CertificateWindow : BaseUIWindow
     /// Name and gender are white here, and SetMidPos does not reset them, so going from this layout
     /// to the mid one keeps them white.
     /// </summary>
-    void SetHignPos()
+    void SetHighPos()
     {
         names.rectTransform.localPosition = new Vector3(344, 75, 0);
         gender.rectTransform.localPosition = new Vector3(534, 95, 0);
@@ -410,21 +410,21 @@ public class CertificateWindow : BaseUIWindow
         btn_skill.GetComponent<Toggle>().isOn = true;
         btn_pricatice.GetComponent<Toggle>().isOn = false;
         chooseBookType = 1;
-        CertificateInfo temp;
+        CertificateInfo certificate;
         // selectName is null until a row is picked. In that case no certificate matches and the
         // empty state is shown.
-        if (GetBookInfoByName(chooseBookType, selectName, out temp))
+        if (GetBookInfoByName(chooseBookType, selectName, out certificate))
         {
             prove.gameObject.SetActive(true);
             btn_big.SetActive(true);
-            nocerticate.SetActive(false);
-            ShowChooseContent(type, temp);
+            noCertificate.SetActive(false);
+            ShowChooseContent(type, certificate);
         }
         else
         {
             prove.gameObject.SetActive(false);
             btn_big.SetActive(false);
-            nocerticate.SetActive(true);
+            noCertificate.SetActive(true);
             // Clears the texts so that no details from the previous certificate stay behind the
             // empty-state panel.
             ClearData();
@@ -437,30 +437,30 @@ public class CertificateWindow : BaseUIWindow
         btn_skill.GetComponent<Toggle>().isOn = false;
         btn_pricatice.GetComponent<Toggle>().isOn = true;
         chooseBookType = 2;
-        CertificateInfo temp;
-        if (GetBookInfoByName(chooseBookType, selectName, out temp))
+        CertificateInfo certificate;
+        if (GetBookInfoByName(chooseBookType, selectName, out certificate))
         {
             prove.gameObject.SetActive(true);
             btn_big.SetActive(true);
-            nocerticate.SetActive(false);
-            ShowChooseContent(type, temp);
+            noCertificate.SetActive(false);
+            ShowChooseContent(type, certificate);
         }
         else
         {
             prove.gameObject.SetActive(false);
             btn_big.SetActive(false);
-            nocerticate.SetActive(true);
+            noCertificate.SetActive(true);
             ClearData();
         }
     }
 
 
     /// <summary>
-    /// The type parameter is not read; the layout follows temp.type.
+    /// The type parameter is not read; the layout follows certificate.type.
     /// </summary>
-    void ShowChooseContent(int type, CertificateInfo temp)
+    void ShowChooseContent(int type, CertificateInfo certificate)
     {
-        prove.sprite = ResourceLoadManager.GetInstance().LoadSpriteOfBundle(AssetBundleName.androidipa, temp.certificateId);
+        prove.sprite = ResourceLoadManager.GetInstance().LoadSpriteOfBundle(AssetBundleName.androidipa, certificate.certificateId);
 
         MacroMethod.CheckName(names, 106, GameManager.Instance.userInfo.name);
         gender.text = GameManager.Instance.userInfo.sex;
@@ -468,27 +468,27 @@ public class CertificateWindow : BaseUIWindow
         MacroMethod.CheckName(engName, 106, GameManager.Instance.userInfo.englishName);
         engGender.text = GameManager.Instance.userInfo.englishSex;
 
-        timer.text = temp.getDate;
-        number.text = temp.certificateNumber;
-        if (temp.type == 0)
+        timer.text = certificate.getDate;
+        number.text = certificate.certificateNumber;
+        if (certificate.type == 0)
         {
             SetQimengInfo();
         }
 
-        if (temp.type == 1)
+        if (certificate.type == 1)
         {
             SetPrimaryPos();
         }
 
 
-        if (temp.type == 2)
+        if (certificate.type == 2)
         {
             SetMidPos();
         }
 
-        if (temp.type == 3)
+        if (certificate.type == 3)
         {
-            SetHignPos();
+            SetHighPos();
         }
     }
 
@@ -499,7 +499,7 @@ public class CertificateWindow : BaseUIWindow
     /// </summary>
     bool GetBookInfoByName(int types, string name, out CertificateInfo bookInfo)
     {
-        bool flag = false;
+        bool found = false;
         bookInfo = new CertificateInfo();
 
         if (types == 1)
@@ -509,7 +509,7 @@ public class CertificateWindow : BaseUIWindow
                 if (GameManager.Instance.baseInfoDic[i].certificateName == name)
                 {
                     bookInfo = GameManager.Instance.baseInfoDic[i];
-                    flag = true;
+                    found = true;
                 }
             }
         }
@@ -520,22 +520,22 @@ public class CertificateWindow : BaseUIWindow
                 if (GameManager.Instance.songInfoDic[i].certificateName == name)
                 {
                     bookInfo = GameManager.Instance.songInfoDic[i];
-                    flag = true;
+                    found = true;
                 }
             }
         }
         else
         {
-            flag = false;
+            found = false;
             bookInfo = null;
         }
-        return flag;
+        return found;
     }
 
     /// <summary>
     /// Same tab rule as the server fill: the larger list is chosen and a tie goes to technique.
     /// </summary>
-    void CreatCachObj()
+    void CreatCacheObj()
     {
         int baseNum = GameManager.Instance.baseInfoDic.Count;
         int songNum = GameManager.Instance.songInfoDic.Count;
@@ -579,14 +579,14 @@ public class CertificateWindow : BaseUIWindow
         {
             // Only the name and time are copied. They are enough for the row label and for the
             // lookup by name when the row is clicked.
-            CertificateInfo temp = new CertificateInfo();
-            temp.certificateName = info[i].certificateName;
-            temp.getTime = info[i].getTime;
+            CertificateInfo rowInfo = new CertificateInfo();
+            rowInfo.certificateName = info[i].certificateName;
+            rowInfo.getTime = info[i].getTime;
 
             //新创建一个对象
             BtnData = (GameObject)Resources.Load("PrefabData/content");
             GameObject obj = Instantiate(BtnData, grid.transform);
-            ContentClick(obj, temp);
+            ContentClick(obj, rowInfo);
 
             names.text = GameManager.Instance.userInfo.name;
             gender.text = GameManager.Instance.userInfo.sex;
