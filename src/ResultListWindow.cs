@@ -125,10 +125,9 @@ public class ResultListWindow : BaseUIWindow
             joinTime.text = info.joinTime + "加入麦德魔方机构爵士鼓教程";
 
             //标题
-            string firsts = info.firstTime;
             // An empty firstTime means no first song is on record; the first-song line is hidden
             // and the day count moves up to fill its place.
-            if (firsts == string.Empty)
+            if (info.firstTime == string.Empty)
             {
                 firstSong.gameObject.SetActive(false);
                 dayNum.transform.localPosition = new Vector3(107.8f, 173.0f, 0.0f);
