@@ -55,7 +55,7 @@ public class MainWindow : BaseUIWindow
     private GameObject soundOpen;
     private GameObject soundClose;
     //光标
-    private GameObject moveCousor;
+    private GameObject moveCursor;
     private GameObject jumpCursor;
     private GameObject cursorBg;
     private GameObject cursorClose;
@@ -158,7 +158,7 @@ public class MainWindow : BaseUIWindow
         tipBg = transform.Find("Title/Bounced/Tip").gameObject;
         cursorBg = transform.Find("Title/Bounced/CursorBg").gameObject;
         cursorClose = transform.Find("Title/Bounced/CursorBg/close").gameObject;
-        moveCousor = transform.Find("Title/Bounced/CursorBg/cursorSet/move").gameObject;
+        moveCursor = transform.Find("Title/Bounced/CursorBg/cursorSet/move").gameObject;
         jumpCursor = transform.Find("Title/Bounced/CursorBg/cursorSet/jump").gameObject;
         //提示
         tip = transform.Find("Title/Bounced/Tip/tips").GetComponent<Image>();
@@ -349,12 +349,12 @@ public class MainWindow : BaseUIWindow
             // were.
             if (gameManager.voiceSetInfo.cursorSet == 1)
             {
-                moveCousor.GetComponent<Toggle>().isOn = false;
+                moveCursor.GetComponent<Toggle>().isOn = false;
                 jumpCursor.GetComponent<Toggle>().isOn = true;
             }
             else if (gameManager.voiceSetInfo.cursorSet == 2)
             {
-                moveCousor.GetComponent<Toggle>().isOn = true;
+                moveCursor.GetComponent<Toggle>().isOn = true;
                 jumpCursor.GetComponent<Toggle>().isOn = false;
             }
             cursorBg.Show();
@@ -546,7 +546,7 @@ public class MainWindow : BaseUIWindow
 
         #region 光标
         //光标
-        moveCousor.GetComponent<Toggle>().onValueChanged.AddListener((value) =>
+        moveCursor.GetComponent<Toggle>().onValueChanged.AddListener((value) =>
         {
             if (value == true)
             {
