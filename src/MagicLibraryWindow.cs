@@ -29,13 +29,13 @@ public class MagicLibraryWindow : BaseUIWindow
     Transform modeBtn;
     GameObject currentName;
 
-    string names;
+    string loadedName;
     Vector2 contentSize;
 
     void Awake()
     {
         CurrentUIType.uiWindowShowMode = UIWindowShowMode.HideOther;
-        names = string.Empty;
+        loadedName = string.Empty;
         rank = transform.Find("Window/content/Rank").gameObject;
         childRank =  transform.Find("Window/content/Rank/ChildRank").gameObject;
 
@@ -151,7 +151,7 @@ public class MagicLibraryWindow : BaseUIWindow
         {
             modeBtn.transform.GetChild(i).GetComponent<Toggle>().isOn = false;
         }
-        names = string.Empty;
+        loadedName = string.Empty;
     }
 
     void ClearData(GameObject obj)
@@ -164,12 +164,12 @@ public class MagicLibraryWindow : BaseUIWindow
 
     /// <summary>
     /// Wires one collapsible section header. When it opens or closes, it shows or hides its first
-    /// child (the label list) and moves the sections below it by 65 units per label; temp 1 moves
-    /// both targets, temp 2 moves only target2, and any other value moves neither. Example: opening
-    /// a list with 4 labels pushes the lower sections down 4 * 65 = 260 and grows the content
-    /// height by 260.
+    /// child (the label list) and moves the sections below it by 65 units per label; sectionIndex 1
+    /// moves both targets, sectionIndex 2 moves only target2, and any other value moves neither.
+    /// Example: opening a list with 4 labels pushes the lower sections down 4 * 65 = 260 and grows
+    /// the content height by 260.
     /// </summary>
-    void ChangePosition(GameObject self, GameObject target1, GameObject target2,int temp)
+    void ChangePosition(GameObject self, GameObject target1, GameObject target2,int sectionIndex)
     {
         self.GetComponent<Toggle>().onValueChanged.AddListener((isOn) =>
         {
@@ -184,12 +184,12 @@ public class MagicLibraryWindow : BaseUIWindow
                 {
                     obj.transform.GetChild(i).GetComponent<Toggle>().isOn = false;
                 }
-                if (temp==1)
+                if (sectionIndex==1)
                 {
                     target1.transform.localPosition = new Vector3(0, target1.transform.localPosition.y - obj.transform.childCount * 65, 0);
                     target2.transform.localPosition = new Vector3(0, target2.transform.localPosition.y - obj.transform.childCount * 65, 0);
                 }
-                if (temp==2)
+                if (sectionIndex==2)
                 {
                     target2.transform.localPosition = new Vector3(0, target2.transform.localPosition.y - obj.transform.childCount * 65, 0);
                 }
@@ -203,12 +203,12 @@ public class MagicLibraryWindow : BaseUIWindow
             {
                 obj.SetActive(false);
                 self.transform.Find("switch").GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/shang"); 
-                if (temp==1)
+                if (sectionIndex==1)
                 {
                     target1.transform.localPosition = new Vector3(0, target1.transform.localPosition.y + obj.transform.childCount * 65, 0);
                     target2.transform.localPosition = new Vector3(0, target2.transform.localPosition.y + obj.transform.childCount * 65, 0);
                 }
-                if (temp==2)
+                if (sectionIndex==2)
                 {
                     target2.transform.localPosition = new Vector3(0, target2.transform.localPosition.y + obj.transform.childCount * 65, 0);
                 }
@@ -263,7 +263,7 @@ public class MagicLibraryWindow : BaseUIWindow
             {
                 // Fires only when a label turns on and is not the one already loaded, so the same
                 // list is not fetched twice in a row.
-                if (value&&names != obj.name)
+                if (value&&loadedName != obj.name)
                 {
                     currentName = obj;
                     // Each new choice resets the mode buttons to default and defaultMode to 1
@@ -285,7 +285,7 @@ public class MagicLibraryWindow : BaseUIWindow
                         GetSongManager.GetInstance().GetSong(window, "courseEle", modeBtn, null,0);
                     }
                    
-                    names = obj.name;
+                    loadedName = obj.name;
                 }
                
             });
@@ -329,14 +329,14 @@ public class MagicLibraryWindow : BaseUIWindow
         if (code == "200" && message == "success")
         {
             JsonData SongJson = data["songBookInfo"];
-            List<SongBookInfo> temp = JsonMapper.ToObject<List<SongBookInfo>>(SongJson.ToJson());
+            List<SongBookInfo> songBook = JsonMapper.ToObject<List<SongBookInfo>>(SongJson.ToJson());
             List<int> typeId = new List<int>();
-            if (temp.Count > 0)
+            if (songBook.Count > 0)
             {
                 SongBookInfo obj = new SongBookInfo();
-                for (int i = 0; i < temp.Count; i++)
+                for (int i = 0; i < songBook.Count; i++)
                 {
-                    obj = temp[i];
+                    obj = songBook[i];
                    
                     if (!typeId.Contains(obj.songTypeId))
                     {
@@ -378,15 +378,15 @@ public class MagicLibraryWindow : BaseUIWindow
 
     void CreatLable()
     {
-        List<SongBookInfo> tem = new List<SongBookInfo>();
+        List<SongBookInfo> songBook = new List<SongBookInfo>();
         List<int> typeId = new List<int>();
-        tem = Singleton<GameManager>.Instance.songbook;
-        for (int i = 0; i < tem.Count; i++)
+        songBook = Singleton<GameManager>.Instance.songbook;
+        for (int i = 0; i < songBook.Count; i++)
         {
             SongBookInfo obj = new SongBookInfo();
             // Only the type id is needed here to collect distinct style buttons from the cached
             // book.
-            obj.songTypeId = tem[i].songTypeId;
+            obj.songTypeId = songBook[i].songTypeId;
             if (!typeId.Contains(obj.songTypeId))
             {
                 typeId.Add(obj.songTypeId);
@@ -426,9 +426,9 @@ public class MagicLibraryWindow : BaseUIWindow
         {
             if (isOn)
             {
-                // Clearing names lets the same level or ranking label fire again after a style was
-                // chosen, since LableClick ignores a label whose name equals names.
-                names = string.Empty;
+                // Clearing loadedName lets the same level or ranking label fire again after a style
+                // was chosen, since LableClick ignores a label whose name equals loadedName.
+                loadedName = string.Empty;
                 int temp = ID;
                 currentName = obj;
                 btn_default.GetComponent<Toggle>().isOn = true;
