@@ -109,23 +109,23 @@ public class HomeworkWindow : BaseUIWindow
                         MacroMethod.CheckNameCount(h.transform.Find("teacherName").GetComponent<Text>(),homeworkListInfo[i].teacherName);
                         h.transform.Find("classNumber").GetComponent<Text>().text = homeworkListInfo[i].classNumber;
                         h.transform.Find("time").GetComponent<Text>().text = homeworkListInfo[i].completedTime;
-                        GameObject complte = h.transform.Find("complete").gameObject;
+                        GameObject complete = h.transform.Find("complete").gameObject;
                         // isCompleted 1 and 2 pick their own sprite; every other value gets the
                         // third.
                         if (homeworkListInfo[i].isCompleted == 1)
                         {
-                            complte.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Homework/yes");
+                            complete.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Homework/yes");
                         }
                         else if (homeworkListInfo[i].isCompleted == 2)
                         {
-                            complte.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Homework/no");
+                            complete.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Homework/no");
                         }
                         else
                         {
-                            complte.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Homework/qi");
+                            complete.GetComponent<Image>().sprite = Resources.Load<Sprite>("Image/Homework/qi");
                         }
                         // The tap target is the completion icon, not the whole row.
-                        EventTriggerListener.Get(complte).onUp = (go) =>
+                        EventTriggerListener.Get(complete).onUp = (go) =>
                         {
                             // isChange false keeps this list as it is when coming back from the
                             // song list.
