@@ -105,8 +105,8 @@ public class HomeworkStartWindow : BaseUIWindow
         speed.text = songInfo.speed.ToString();
         // When CheckSpeedState is true for this song the speed panel is hidden behind the shadow
         // and the assigned speed is used unchanged.
-        bool isHomeworkStartWindow= Singleton<GameManager>.Instance.CheckSpeedState(songInfo.songId);
-        if (isHomeworkStartWindow)
+        bool isSpeedFixed= Singleton<GameManager>.Instance.CheckSpeedState(songInfo.songId);
+        if (isSpeedFixed)
         {
             shadow.Show();
             speedInfo.Hide();
