@@ -48,50 +48,50 @@ public class HomeworkEndWindow : BaseUIWindow {
         bg = transform.Find("BG").GetComponent<Image>();
         tip = transform.Find("Tip").GetComponent<Image>();
         //hit连击数字
-        Image m_Max_1 = transform.Find("Score/MaxCombo/K").GetComponent<Image>();
-        Image m_Max_2 = transform.Find("Score/MaxCombo/H").GetComponent<Image>();
-        Image m_Max_3 = transform.Find("Score/MaxCombo/D").GetComponent<Image>();
-        Image m_Max_4 = transform.Find("Score/MaxCombo/S").GetComponent<Image>();
-        MaxCombo.Add(m_Max_1);
-        MaxCombo.Add(m_Max_2);
-        MaxCombo.Add(m_Max_3);
-        MaxCombo.Add(m_Max_4);
+        Image maxCombo_K = transform.Find("Score/MaxCombo/K").GetComponent<Image>();
+        Image maxCombo_H = transform.Find("Score/MaxCombo/H").GetComponent<Image>();
+        Image maxCombo_D = transform.Find("Score/MaxCombo/D").GetComponent<Image>();
+        Image maxCombo_S = transform.Find("Score/MaxCombo/S").GetComponent<Image>();
+        MaxCombo.Add(maxCombo_K);
+        MaxCombo.Add(maxCombo_H);
+        MaxCombo.Add(maxCombo_D);
+        MaxCombo.Add(maxCombo_S);
         //hit积分数字
-        Image m_Perfect_2 = transform.Find("Score/Perfect/K").GetComponent<Image>();
-        Image m_Perfect_3 = transform.Find("Score/Perfect/H").GetComponent<Image>();
-        Image m_Perfect_4 = transform.Find("Score/Perfect/D").GetComponent<Image>();
-        Image m_Perfect_5 = transform.Find("Score/Perfect/S").GetComponent<Image>();
-        Number_Perfect.Add(m_Perfect_2);
-        Number_Perfect.Add(m_Perfect_3);
-        Number_Perfect.Add(m_Perfect_4);
-        Number_Perfect.Add(m_Perfect_5);
+        Image perfect_K = transform.Find("Score/Perfect/K").GetComponent<Image>();
+        Image perfect_H = transform.Find("Score/Perfect/H").GetComponent<Image>();
+        Image perfect_D = transform.Find("Score/Perfect/D").GetComponent<Image>();
+        Image perfect_S = transform.Find("Score/Perfect/S").GetComponent<Image>();
+        Number_Perfect.Add(perfect_K);
+        Number_Perfect.Add(perfect_H);
+        Number_Perfect.Add(perfect_D);
+        Number_Perfect.Add(perfect_S);
         //miss积分数字
-        Image m_Miss_2 = transform.Find("Score/Miss/K").GetComponent<Image>();
-        Image m_Miss_3 = transform.Find("Score/Miss/H").GetComponent<Image>();
-        Image m_Miss_4 = transform.Find("Score/Miss/D").GetComponent<Image>();
-        Image m_Miss_5 = transform.Find("Score/Miss/S").GetComponent<Image>();
-        Number_Miss.Add(m_Miss_2);
-        Number_Miss.Add(m_Miss_3);
-        Number_Miss.Add(m_Miss_4);
-        Number_Miss.Add(m_Miss_5);
+        Image miss_K = transform.Find("Score/Miss/K").GetComponent<Image>();
+        Image miss_H = transform.Find("Score/Miss/H").GetComponent<Image>();
+        Image miss_D = transform.Find("Score/Miss/D").GetComponent<Image>();
+        Image miss_S = transform.Find("Score/Miss/S").GetComponent<Image>();
+        Number_Miss.Add(miss_K);
+        Number_Miss.Add(miss_H);
+        Number_Miss.Add(miss_D);
+        Number_Miss.Add(miss_S);
         //指示物积分数字
-        Image m_Totle_2 = transform.Find("Score/Totle/K").GetComponent<Image>();
-        Image m_Totle_3 = transform.Find("Score/Totle/H").GetComponent<Image>();
-        Image m_Totle_4 = transform.Find("Score/Totle/D").GetComponent<Image>();
-        Image m_Totle_5 = transform.Find("Score/Totle/S").GetComponent<Image>();
-        Number_Totle.Add(m_Totle_2);
-        Number_Totle.Add(m_Totle_3);
-        Number_Totle.Add(m_Totle_4);
-        Number_Totle.Add(m_Totle_5);
+        Image totle_K = transform.Find("Score/Totle/K").GetComponent<Image>();
+        Image totle_H = transform.Find("Score/Totle/H").GetComponent<Image>();
+        Image totle_D = transform.Find("Score/Totle/D").GetComponent<Image>();
+        Image totle_S = transform.Find("Score/Totle/S").GetComponent<Image>();
+        Number_Totle.Add(totle_K);
+        Number_Totle.Add(totle_H);
+        Number_Totle.Add(totle_D);
+        Number_Totle.Add(totle_S);
         //得分积分数字
-        Image m_Over_2 = transform.Find("Score/Over/K").GetComponent<Image>();
-        Image m_Over_3 = transform.Find("Score/Over/H").GetComponent<Image>();
-        Image m_Over_4 = transform.Find("Score/Over/D").GetComponent<Image>();
-        Image m_Over_5 = transform.Find("Score/Over/S").GetComponent<Image>();
-        Number_OverGet.Add(m_Over_2);
-        Number_OverGet.Add(m_Over_3);
-        Number_OverGet.Add(m_Over_4);
-        Number_OverGet.Add(m_Over_5);
+        Image num_OverGet_K = transform.Find("Score/Over/K").GetComponent<Image>();
+        Image num_OverGet_H = transform.Find("Score/Over/H").GetComponent<Image>();
+        Image num_OverGet_D = transform.Find("Score/Over/D").GetComponent<Image>();
+        Image num_OverGet_S = transform.Find("Score/Over/S").GetComponent<Image>();
+        Number_OverGet.Add(num_OverGet_K);
+        Number_OverGet.Add(num_OverGet_H);
+        Number_OverGet.Add(num_OverGet_D);
+        Number_OverGet.Add(num_OverGet_S);
     }
     private void OnEnable() {
         // The song is stopped as soon as the result screen opens.
@@ -174,16 +174,16 @@ public class HomeworkEndWindow : BaseUIWindow {
         };
         //继续
         EventTriggerListener.Get(continues).onUp = delegate (GameObject go) {
-            bool isTure = false;
+            bool hasUnfinished = false;
             // Continue does anything only if some song still has isComplete 0 or 2; if every song
             // is finished, the press is ignored.
             for (int i = 0; i < Singleton<GameManager>.Instance.praticeSongInfo.Count; i++) {
                 if (Singleton<GameManager>.Instance.praticeSongInfo[i].isComplete == 2 || Singleton<GameManager>.Instance.praticeSongInfo[i].isComplete == 0) {
-                    isTure = true;
+                    hasUnfinished = true;
                     break;
                 }
             }
-            if (isTure) {
+            if (hasUnfinished) {
                 if (Singleton<GameManager>.Instance.praticeSong != null) {
                     int index = int.Parse(Singleton<GameManager>.Instance.praticeSong.index);
                     int dataCount = Singleton<GameManager>.Instance.praticeSongInfo.Count;
