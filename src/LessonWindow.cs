@@ -88,12 +88,12 @@ public class LessonWindow : BaseUIWindow
             return;
         }
         int index = 0;
-        foreach (CourseInfo temp in dic.Values)
+        foreach (CourseInfo lesson in dic.Values)
         {
             index++;
             // A null return, when the prefab is missing, is allowed here; firstChild then falls
             // back to the hierarchy below.
-            GameObject btn = CreateCourseBtn(temp, btnToggle.transform, delegate (GameObject go)
+            GameObject btn = CreateCourseBtn(lesson, btnToggle.transform, delegate (GameObject go)
             {
                 for (int i = 0; i < content.transform.childCount; i++)
                 {
@@ -121,11 +121,11 @@ public class LessonWindow : BaseUIWindow
                         content.GetComponent<GridLayoutGroup>().spacing = new Vector2(35, 0);
                     }
 
-                    foreach (CourseInfo temp1 in tempDic.Values)
+                    foreach (CourseInfo course in tempDic.Values)
                     {
-                        CreateCourseBtn(temp1, content.transform, delegate (GameObject go1)
+                        CreateCourseBtn(course, content.transform, delegate (GameObject courseBtn)
                         {
-                            ThreeClick(go1);
+                            ThreeClick(courseBtn);
                         });
                     }
                 }
@@ -200,9 +200,9 @@ public class LessonWindow : BaseUIWindow
                     content.GetComponent<RectTransform>().pivot = new Vector2(0f, 0.5f);
                     content.GetComponent<GridLayoutGroup>().spacing = new Vector2(35, 0);
                 }
-                foreach (CourseInfo temp in tempDic.Values)
+                foreach (CourseInfo course in tempDic.Values)
                 {
-                    CreateCourseBtn(temp, content.transform, delegate (GameObject go)
+                    CreateCourseBtn(course, content.transform, delegate (GameObject go)
                     {
                         ThreeClick(go);
                     });
@@ -235,28 +235,28 @@ public class LessonWindow : BaseUIWindow
     /// <summary>
     /// Returns null when no prefab exists for the courseId, and callers get no button.
     /// </summary>
-    private GameObject CreateCourseBtn(CourseInfo temp, Transform par, EventTriggerListener.VoidDelegate action)
+    private GameObject CreateCourseBtn(CourseInfo course, Transform par, EventTriggerListener.VoidDelegate action)
     {
-        GameObject clone = ResourceLoadManager.GetInstance().LoadAssetOfResource("androidbuttonlist/" + temp.courseId);
+        GameObject clone = ResourceLoadManager.GetInstance().LoadAssetOfResource("androidbuttonlist/" + course.courseId);
         if (clone != null)
         {
-            clone.name = temp.courseId.ToString();
+            clone.name = course.courseId.ToString();
             clone.transform.parent = par;
             clone.transform.localScale = Vector3.one;
             // State 2 is locked but still clickable to show the hint. State 3 is locked without a
             // hint. Both leave the toggle non-interactable, so action never fires from a user
             // click.
-            if (temp.courseState == 2)
+            if (course.courseState == 2)
             {
                 clone.transform.Find("lock").gameObject.SetActive(true);
                 clone.GetComponent<Toggle>().interactable = false;
                 EventTriggerListener.Get(clone).SetScaleChange(false).onUp = delegate (GameObject go)
                 {
-                    gameManager.tempCourseId = temp.courseId;
+                    gameManager.tempCourseId = course.courseId;
                     OpenUIWindow(WindowName.LessonTipWindow.ToString());
                 };
             }
-            else if (temp.courseState == 3)
+            else if (course.courseState == 3)
             {
                 clone.transform.Find("lock").gameObject.SetActive(true);
                 clone.GetComponent<Toggle>().interactable = false;
