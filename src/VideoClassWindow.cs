@@ -19,7 +19,7 @@ public class VideoClassWindow : BaseUIWindow
     ///右侧课程下的grid
     private GameObject Classgrid;
     ///左侧分类界面
-    private GameObject TypeWidown;
+    private GameObject TypeWindow;
     /// 左侧分类下的grid
     private GameObject TypeGrid;
     ///右侧课程的滚动条
@@ -32,9 +32,9 @@ public class VideoClassWindow : BaseUIWindow
 
     private string currentName;
     private List<VideoTypeInfo> Typeinfo = new List<VideoTypeInfo>();
-    private List<VideoClassInfo> VideoClassDic = new List<VideoClassInfo>();
-    private List<GameObject> gameo = new List<GameObject>();
-    private List<GameObject> gameo2 = new List<GameObject>();
+    private List<VideoClassInfo> VideoClassList = new List<VideoClassInfo>();
+    private List<GameObject> typeItems = new List<GameObject>();
+    private List<GameObject> classItems = new List<GameObject>();
     private int Initpage = 1;
     private int videoTypeId = -1; 
     private bool isLoading;
@@ -51,10 +51,10 @@ public class VideoClassWindow : BaseUIWindow
         Classwindow = transform.Find("ClassWindow").gameObject;
         Classgrid = transform.Find("ClassWindow/Grid").gameObject;
 
-        TypeWidown = transform.Find("TypeWindow").gameObject;
+        TypeWindow = transform.Find("TypeWindow").gameObject;
         TypeGrid = transform.Find("TypeWindow/Grid").gameObject;
         ClassScrollbar = transform.Find("ClassWindow/Scrollbar").gameObject;
-        typeScrollbar = TypeWidown.transform.Find("Scrollbar").GetComponent<Scrollbar>();
+        typeScrollbar = TypeWindow.transform.Find("Scrollbar").GetComponent<Scrollbar>();
        
         if (Singleton<GameManager>.Instance.screenRatio == ScreenRatio.ratio1080)
         {
@@ -94,9 +94,9 @@ public class VideoClassWindow : BaseUIWindow
                     Destroy(Classgrid.transform.GetChild(i).gameObject);
                 }
             }
-            // GetVideoifyServer builds the category toggles when the response arrives, so the list
+            // GetVideoTypeServer builds the category toggles when the response arrives, so the list
             // stays empty until then.
-            MusicGameNet.GetInstance().GetVideoType(GetVideoifyServer);
+            MusicGameNet.GetInstance().GetVideoType(GetVideoTypeServer);
         }
         
         //重置左侧分类的滚动条到最上面
@@ -143,7 +143,7 @@ public class VideoClassWindow : BaseUIWindow
     #region 视频课堂分类的具体业务
 
     //获取视频课程的分类信息
-    public void GetVideoifyServer(JsonData data)
+    public void GetVideoTypeServer(JsonData data)
     {
         string code = data["code"].ToString();
         string message = data["message"].ToString();
@@ -210,9 +210,9 @@ public class VideoClassWindow : BaseUIWindow
     //创建视频课程分类的信息
     public void CreateVideotype(List<VideoTypeInfo> videoTypeInfo)
     { 
-        // gameo and Typeinfo run in parallel by index, so the sprite callback below can pair each
-        // toggle with its category.
-        gameo.Clear();
+        // typeItems and Typeinfo run in parallel by index, so the sprite callback below can pair
+        // each toggle with its category.
+        typeItems.Clear();
         Typeinfo.Clear();
         
         for (int i = 0; i < videoTypeInfo.Count; i++)
@@ -221,7 +221,7 @@ public class VideoClassWindow : BaseUIWindow
             Typeinfo.Add(v);
             GameObject prefab = Resources.Load<GameObject>(string.Format("VideoClass/VideoType/1"));
             GameObject obj = Instantiate(prefab, TypeGrid.transform);
-            gameo.Add(obj);
+            typeItems.Add(obj);
             // The object name carries the category id as text; the toggle listener parses it back
             // to an int.
             obj.name = v.videoTypeId.ToString();
@@ -289,11 +289,11 @@ public class VideoClassWindow : BaseUIWindow
             // in typeDic.
             VideoClassDownload.GetInstance().LoadVideoTypePic(Typeinfo, VideoClassDownload.GetInstance().typeDic, delegate
             {
-                for (int i = 0; i < gameo.Count; i++)
+                for (int i = 0; i < typeItems.Count; i++)
                 {
                     if (VideoClassDownload.GetInstance().typeDic.ContainsKey(Typeinfo[i].videoTypeId))
                     {
-                        gameo[i].GetComponent<Image>().sprite = VideoClassDownload.GetInstance().typeDic[Typeinfo[i].videoTypeId];
+                        typeItems[i].GetComponent<Image>().sprite = VideoClassDownload.GetInstance().typeDic[Typeinfo[i].videoTypeId];
                     }
                     
                 }
@@ -318,15 +318,15 @@ public class VideoClassWindow : BaseUIWindow
     /// </summary>
     public void CreateVideoinfo(List<VideoClassInfo> videoClassInfo)
     {
-        gameo2.Clear();
-        VideoClassDic.Clear();
+        classItems.Clear();
+        VideoClassList.Clear();
         for (int i = 0; i < videoClassInfo.Count; i++)
         {
             var classinfo = videoClassInfo[i];
             GameObject prefab = Resources.Load<GameObject>(string.Format("VideoClass/VideoClass/Vidoedata"));
             GameObject obj = Instantiate(prefab, Classgrid.transform);
-            VideoClassDic.Add(classinfo);
-            gameo2.Add(obj);
+            VideoClassList.Add(classinfo);
+            classItems.Add(obj);
             
             //课程名称
             var classname = obj.transform.Find("mask/Text").GetComponent<Text>();
@@ -380,17 +380,17 @@ public class VideoClassWindow : BaseUIWindow
             obj.GetComponent<Toggle>().isOn = false;
         }
 
-        if (VideoClassDic.Count > 0)
+        if (VideoClassList.Count > 0)
         {
-            VideoClassDownload.GetInstance().LoadVideoClassPic(VideoClassDic,
+            VideoClassDownload.GetInstance().LoadVideoClassPic(VideoClassList,
                 VideoClassDownload.GetInstance().classDic, delegate
                 {
-                    for (int i = 0; i < gameo2.Count; i++)
+                    for (int i = 0; i < classItems.Count; i++)
                     {
-                        VideoClassInfo item = VideoClassDic[i];
+                        VideoClassInfo item = VideoClassList[i];
                         if (VideoClassDownload.GetInstance().classDic.ContainsKey(item.videoClassId))
                         {
-                            gameo2[i].transform.Find("Image").GetComponent<Image>().sprite = VideoClassDownload
+                            classItems[i].transform.Find("Image").GetComponent<Image>().sprite = VideoClassDownload
                                 .GetInstance().classDic[item.videoClassId];
                         }
 
