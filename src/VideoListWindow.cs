@@ -191,15 +191,15 @@ public class VideoListWindow : BaseUIWindow
         {
             VideoInfo videoInfo = videoinfo[i];
             //加载子列表
-            var prefab1 = Resources.Load<GameObject>(string.Format("VideoClass/VideoListdata"));
-            var obj1 = Instantiate(prefab1, grid.transform);
-            obj1.name = videoInfo.videoId.ToString();
+            var prefab = Resources.Load<GameObject>(string.Format("VideoClass/VideoListdata"));
+            var item = Instantiate(prefab, grid.transform);
+            item.name = videoInfo.videoId.ToString();
 
             //开始游戏提示按钮
-            GameObject prompt = obj1.transform.Find("Btn_start").gameObject;
+            GameObject prompt = item.transform.Find("Btn_start").gameObject;
 
             //获取文字组件
-            text = obj1.transform.Find("Text_name").GetComponent<Text>();
+            text = item.transform.Find("Text_name").GetComponent<Text>();
             text.text = videoInfo.videoName;
 
             // The lambda captures this iteration's videoInfo, so each start button records its own
