@@ -21,7 +21,7 @@ public class VideoWindow : BaseUIWindow
 
 
     private VideoPlayer vPlayer;
-    private RawImage videoCavas;
+    private RawImage videoCanvas;
 
     private GameObject btnPlay;
     private GameObject btnPause;
@@ -81,7 +81,7 @@ public class VideoWindow : BaseUIWindow
         MsgDispatcher.RegisterEvent(this, WindowName.VideoWindow, "PauseVideo", PauseVideo);
 
         vPlayer = transform.Find("VideoPlayer").GetComponent<VideoPlayer>();
-        videoCavas = transform.Find("VideoPlayer").GetComponent<RawImage>();
+        videoCanvas = transform.Find("VideoPlayer").GetComponent<RawImage>();
 
         btnList = transform.Find("BtnList").gameObject;
 
@@ -319,7 +319,7 @@ public class VideoWindow : BaseUIWindow
             }
         };
 
-        EventTriggerListener.Get(videoCavas.gameObject).SetScaleChange(false).onUp = (go) =>
+        EventTriggerListener.Get(videoCanvas.gameObject).SetScaleChange(false).onUp = (go) =>
         {
             if (vPlayer.isPrepared)
             {
@@ -360,7 +360,7 @@ public class VideoWindow : BaseUIWindow
         };
 
 
-        EventTriggerListener.Get(videoCavas.gameObject).my_DragBegin = (go) =>
+        EventTriggerListener.Get(videoCanvas.gameObject).my_DragBegin = (go) =>
         {
             if (vPlayer.isPrepared)
             {
@@ -371,7 +371,7 @@ public class VideoWindow : BaseUIWindow
             }
         };
 
-        EventTriggerListener.Get(videoCavas.gameObject).my_Drag = (go) =>
+        EventTriggerListener.Get(videoCanvas.gameObject).my_Drag = (go) =>
         {
             if (vPlayer.isPrepared)
             {
@@ -394,7 +394,7 @@ public class VideoWindow : BaseUIWindow
                 btnPauseCenter.Hide();
             }
         };
-        EventTriggerListener.Get(videoCavas.gameObject).my_DragEnd = (go) =>
+        EventTriggerListener.Get(videoCanvas.gameObject).my_DragEnd = (go) =>
         {
             if (vPlayer.isPrepared)
             {
@@ -703,7 +703,7 @@ public class VideoWindow : BaseUIWindow
         videoProcess.interactable = true;
         loadPicture.Hide();
         Logo.Hide();
-        videoCavas.texture = vPlayer.texture;
+        videoCanvas.texture = vPlayer.texture;
         // Duration in seconds: 5400 frames at 30 fps gives 180, shown as 03:00.
         videoProcess.maxValue = (float)vPlayer.frameCount / vPlayer.frameRate;
 
