@@ -134,7 +134,7 @@ public class ClassRoomWindow : BaseUIWindow
         if (Singleton<GameManager>.Instance.classSongInfo.songId != -1)
         {
             string songName = Singleton<GameManager>.Instance.classSongInfo.songName;
-            string songLevel = Singleton<GameManager>.Instance.classSongInfo.songId.ToString();
+            string songId = Singleton<GameManager>.Instance.classSongInfo.songId.ToString();
             int songSpeed = Singleton<GameManager>.Instance.classSongInfo.songSpeed;
             // isProfess 1 turns on bar lines for the game that follows.
             if (Singleton<GameManager>.Instance.classSongInfo.isProfess == 1)
@@ -158,17 +158,17 @@ public class ClassRoomWindow : BaseUIWindow
                 //游戏
                 case 2:
                     Singleton<GameManager>.Instance.mode = ChooseMode.one;
-                    GameInterface.GetInstance().LoadGameFile(songName, songLevel, songSpeed, EGameMode.FruitMode);
+                    GameInterface.GetInstance().LoadGameFile(songName, songId, songSpeed, EGameMode.FruitMode);
                     break;
                 //专业模式
                 case 3:
                     Singleton<GameManager>.Instance.mode = ChooseMode.three;
-                    GameInterface.GetInstance().LoadGameFile(songName, songLevel, songSpeed, EGameMode.ProMode);
+                    GameInterface.GetInstance().LoadGameFile(songName, songId, songSpeed, EGameMode.ProMode);
                     break;
                 //动物模式
                 case 4:
                     Singleton<GameManager>.Instance.mode = ChooseMode.two;
-                    GameInterface.GetInstance().LoadGameFile(songName, songLevel, songSpeed, EGameMode.AnimalMode);
+                    GameInterface.GetInstance().LoadGameFile(songName, songId, songSpeed, EGameMode.AnimalMode);
                     break;
                 default:
                     break;
