@@ -101,9 +101,9 @@ public class ClassRoomRecordDetailWindow : BaseUIWindow
                                 {
                                     for (int w = 0; w < infos.Count - 1 - q; w++)
                                     {
-                                        string[] temp1 = infos[w].score.Split('/');
-                                        string[] temp2 = infos[w + 1].score.Split('/');
-                                        if (int.Parse(temp1[0]) < int.Parse(temp2[0]))
+                                        string[] score = infos[w].score.Split('/');
+                                        string[] nextScore = infos[w + 1].score.Split('/');
+                                        if (int.Parse(score[0]) < int.Parse(nextScore[0]))
                                         {
                                             StudentInfo temp = infos[w];
                                             infos[w] = infos[w + 1];
