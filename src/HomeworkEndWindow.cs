@@ -259,7 +259,7 @@ public class HomeworkEndWindow : BaseUIWindow {
     private void JudgeFruitModeLevel() {
         // Score divided by note count gives the level. For example, 85 of 100 gives 0.85, level 2.
         // With no notes, 0/0 is NaN and matches no branch, so the old level is kept.
-        float fr = (float)(AboutMidi.Game_GetScore) / (float)(AboutMidi.List_MidiData.Count);
+        float fr = (float)(AboutMidi.Game_GetScore) / AboutMidi.List_MidiData.Count;
         if (fr >= 0 && fr <= 0.6f) {
             AboutMidi.FruitMode_Level = 0;
         } else if (fr > 0.6f && fr <= 0.8f) {

@@ -46,7 +46,7 @@ public class HomeworkStartWindow : BaseUIWindow
         speed = transform.Find("Info/speed").GetComponent<Text>();
         
         speedContent = transform.Find("SpeedInfo/Speed/content/cont").GetComponent<Text>();
-        number = transform.Find("SpeedInfo/Number").gameObject.transform;
+        number = transform.Find("SpeedInfo/Number");
         shadow = transform.Find("Tip").gameObject;
         speedInfo = transform.Find("SpeedInfo").gameObject;
         tip = transform.Find("Tips").gameObject;

@@ -91,10 +91,9 @@ public class MagicLibraryWindow : BaseUIWindow
     void OnEnable()
     {
         Singleton<GameManager>.Instance.ChooseWindowName = WindowName.MagicLibraryWindow;
-        int temp = style.transform.childCount;
         // The screen is rebuilt only when search or back asked for it with isReset, or when no
         // style buttons exist yet; otherwise the previous choice and layout are kept.
-        if (Singleton<GameManager>.Instance.isReset || temp == 0)
+        if (Singleton<GameManager>.Instance.isReset || style.transform.childCount == 0)
         {
             // The first ranking label is turned off first so that turning it on again below raises
             // onValueChanged and loads its songs.
@@ -378,9 +377,8 @@ public class MagicLibraryWindow : BaseUIWindow
 
     void CreatLable()
     {
-        List<SongBookInfo> songBook = new List<SongBookInfo>();
+        List<SongBookInfo> songBook = Singleton<GameManager>.Instance.songbook;
         List<int> typeId = new List<int>();
-        songBook = Singleton<GameManager>.Instance.songbook;
         for (int i = 0; i < songBook.Count; i++)
         {
             SongBookInfo obj = new SongBookInfo();
@@ -429,13 +427,12 @@ public class MagicLibraryWindow : BaseUIWindow
                 // Clearing loadedName lets the same level or ranking label fire again after a style
                 // was chosen, since LableClick ignores a label whose name equals loadedName.
                 loadedName = string.Empty;
-                int temp = ID;
                 currentName = obj;
                 btn_default.GetComponent<Toggle>().isOn = true;
                 btn_new.GetComponent<Toggle>().isOn = false;
                            
                 Singleton<GameManager>.Instance.defaultMode = 1;
-                Singleton<GameManager>.Instance.SetChooseSongInfo(2, temp);
+                Singleton<GameManager>.Instance.SetChooseSongInfo(2, ID);
                 GetSongManager.GetInstance().GetSong(window, "courseEle", modeBtn, null, 0);
             }
         });

@@ -201,7 +201,7 @@ public class SearchWindow : BaseUIWindow
         {
             // Dragging to scrollbar value 0, the bottom of the list, loads the next page of the
             // current keyword, but only once its first page is cached.
-            if (bar.GetComponent<Scrollbar>().value == 0 && searchtxt != null && manager.searchInfo.ContainsKey(searchtxt))
+            if (bar.value == 0 && searchtxt != null && manager.searchInfo.ContainsKey(searchtxt))
             {
                 ProxySongInfo songRecord = manager.searchInfo[searchtxt];
                 // page is the next page to ask for; it is raised after each non-empty reply, so

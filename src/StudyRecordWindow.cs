@@ -40,7 +40,7 @@ public class StudyRecordWindow : BaseUIWindow
     }
     private void DrupRecord()
     {
-        EventTriggerListener.Get(window.gameObject).my_DragEnd = (GameObject go) =>
+        EventTriggerListener.Get(window).my_DragEnd = (GameObject go) =>
         {
             // A scrollbar value of 0 means the list has been dragged to the bottom, which asks for
             // the next page, once the reply for the page asked for last is in.
