@@ -95,17 +95,16 @@ public class DrumSignalSource : MonoBehaviour
                 return false;
             }
             // 关闭由 hMidiIn 指定的 MIDI 输入设备。
-            bool flag = (NativeMethods.midiInClose(param) == 0);
-            return flag;
+            return NativeMethods.midiInClose(param) == 0;
         }
 
         private static bool Open(int id, out IntPtr objParam)
         {
             IntPtr hMidiIn = IntPtr.Zero; //for each open device 
-            bool flag = false;
-            flag = NativeMethods.midiInOpen(out hMidiIn, id, midiInProc, IntPtr.Zero, NativeMethods.CALLBACK_FUNCTION) == NativeMethods.MMSYSERR_NOERROR;
+            bool opened = false;
+            opened = NativeMethods.midiInOpen(out hMidiIn, id, midiInProc, IntPtr.Zero, NativeMethods.CALLBACK_FUNCTION) == NativeMethods.MMSYSERR_NOERROR;
             objParam = hMidiIn;
-            return flag;
+            return opened;
         }
 
         private static bool Start(IntPtr param)
@@ -145,23 +144,23 @@ public class DrumSignalSource : MonoBehaviour
         /// </summary>
         public static void Connect()//连接鼓设备
         {
-            bool userBool = false;
-            bool chanBool = false;
+            bool userFound = false;
+            bool chanFound = false;
             for (int i = 0; i < Count; i++)
             {
-                bool flag = false;
+                bool opened = false;
                 IntPtr hMidiIn = IntPtr.Zero;
-                flag = Open(i, out hMidiIn);
+                opened = Open(i, out hMidiIn);
                 if (hMidiIn != IntPtr.Zero)
                 {
                     midiDevice.Add(hMidiIn); //所有打开的设备都收集到一个List中 方便管理 
                 }
-                if (flag)
+                if (opened)
                 {
                     Start(hMidiIn);
                 }
             }
-            List<IntPtr> lst = new List<IntPtr>();
+            List<IntPtr> lostDevices = new List<IntPtr>();
             lock (drumSignalList)
             {
                 drumSignalList.Clear();
@@ -170,17 +169,17 @@ public class DrumSignalSource : MonoBehaviour
             {
                 // A successful restart is the liveness test; the stop and start around the checks
                 // keep the device running.
-                bool flag = Start(midiDevice[i]);
-                if (flag)
+                bool started = Start(midiDevice[i]);
+                if (started)
                 {
                     Stop(midiDevice[i]);
                     if (userDevice != IntPtr.Zero && userDevice == midiDevice[i])
                     {
-                        userBool = true;
+                        userFound = true;
                     }
                     if (chanDevice.Count > 0 && chanDevice.ContainsKey(midiDevice[i]))
                     {
-                        chanBool = true;
+                        chanFound = true;
                     }
                     Start(midiDevice[i]);
                 }
@@ -190,25 +189,25 @@ public class DrumSignalSource : MonoBehaviour
                     {
                         chanDevice.Remove(midiDevice[i]);
                     }
-                    lst.Add(midiDevice[i]);
+                    lostDevices.Add(midiDevice[i]);
                 }
             }
-            for (int i = 0; i < lst.Count; i++)
+            for (int i = 0; i < lostDevices.Count; i++)
             {
-                Stop(lst[i]);
-                Close(lst[i]);
-                midiDevice.Remove(lst[i]);
+                Stop(lostDevices[i]);
+                Close(lostDevices[i]);
+                midiDevice.Remove(lostDevices[i]);
             }
-            lst.Clear();
+            lostDevices.Clear();
             // If the user device survived but no other device did, the rest become other devices;
             // if only other devices survived, the last one not among them becomes the user device.
             for (int i = 0; i < midiDevice.Count; i++)
             {
-                if (userBool && !chanBool && midiDevice[i] != userDevice)
+                if (userFound && !chanFound && midiDevice[i] != userDevice)
                 {
                     chanDevice.Add(midiDevice[i], 0);
                 }
-                if (!userBool && chanBool && !chanDevice.ContainsKey(midiDevice[i]))
+                if (!userFound && chanFound && !chanDevice.ContainsKey(midiDevice[i]))
                 {
                     userDevice = midiDevice[i];
                 }
@@ -240,29 +239,29 @@ public class DrumSignalSource : MonoBehaviour
                     // the note number, the third the velocity.
                     dwParam1 &= 0xFFFFFF;
 
-                    uint lwA = 0;
-                    uint lwB = 0;
+                    uint status = 0;
+                    uint note = 0;
 
-                    lwA = (dwParam1) & 0xff;
-                    lwB = (dwParam1 >> 8) & 0xff;
+                    status = (dwParam1) & 0xff;
+                    note = (dwParam1 >> 8) & 0xff;
 
                     uint ChannelNumber = (dwParam1) & 0xf;
                     uint velocity = (dwParam1 >> 16) & 0xff;
-                    DrumSignal ds = DrumSignalGet.FromSignal((int)lwB);
+                    DrumSignal ds = DrumSignalGet.FromSignal((int)note);
                     if (DrumSignalSource.isPlayPk)
                     {
                         if (hMidiIn == userDevice)
                         {
-                            ds = DrumSignalGet.FromSignal((int)lwB);
+                            ds = DrumSignalGet.FromSignal((int)note);
                         }
                         else
                         {
-                            ds = DrumSignalGet.FromSignal((int)lwB);
+                            ds = DrumSignalGet.FromSignal((int)note);
                         }
                     }
                     // Low nibble 9 is MIDI channel 10, the percussion channel; only note-ons (high
                     // nibble 9) of mapped drum notes with a velocity above 0 go further.
-                    if (ds != DrumSignal.None && ChannelNumber == 9 && (lwA & 0xf0) == 0x90 && velocity > 0)
+                    if (ds != DrumSignal.None && ChannelNumber == 9 && (status & 0xf0) == 0x90 && velocity > 0)
                     {
                         // While setting up, the first device to send a drum hit becomes the user
                         // device and all other open devices become other devices.
