@@ -520,8 +520,8 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
         {
             for (int i = 0; i < info.Count; i++)
             {
-                object obj1 = Resources.Load(info[i].linepath, typeof(GameObject));
-                GameObject noteobj = (GameObject)Instantiate((GameObject)obj1);
+                object prefab = Resources.Load(info[i].linepath, typeof(GameObject));
+                GameObject noteobj = Instantiate((GameObject)prefab);
                 noteobj.transform.SetParent(par);
                 noteobj.transform.localPosition = info[i].pos;
                 // Only the left and right line prefabs keep full scale. Every other line is
@@ -605,7 +605,7 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
     {
         Debug.Log(path);
         object obj = Resources.Load(path, typeof(GameObject));
-        GameObject noteobj = (GameObject)Instantiate((GameObject)obj);
+        GameObject noteobj = Instantiate((GameObject)obj);
         noteobj.transform.SetParent(par);
         noteobj.transform.localScale = scale;
         noteobj.transform.localPosition = pos;
