@@ -268,7 +268,7 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
         }
     }
 
-    public void CreateObj(DrumMidiData data, List<MidiGameObject> list, int get_name)
+    public void CreateObj(DrumMidiData data, List<MidiGameObject> list, int index)
     {
         int note = (int)DrumSignalGet.FromSignal_Note(data.noteId);
         // A note id that maps to -1 has no drum slot and gets no object.
@@ -287,7 +287,7 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
         }
         GameObject obj = Instantiate(Resources.Load(noteUrl) as GameObject);
         obj.Hide();
-        obj.name = get_name.ToString();
+        obj.name = index.ToString();
         obj.transform.SetParent(AboutMidi.MidiObj_StartPos[(int)DrumSignalGet.FromSignal_Note(data.noteId)]);
         MidiGameObject mobj = obj.AddComponent<MidiGameObject>();
         mobj.Init(obj.transform, data, _Mode);
@@ -438,7 +438,7 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     CreateRest(beatMidiInfo.downRestInfoList, par);
                     CreateLine(beatMidiInfo.upLineInfo, par);
                     CreateLine(beatMidiInfo.downLineInfo, par);
-                    CreateLedatoLine(beatMidiInfo, lineInfo, par);
+                    CreateLegatoLine(beatMidiInfo, lineInfo, par);
                 }
             }
         }
@@ -541,7 +541,7 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
             }
         }
     }
-    private void CreateLedatoLine(BeatMidiInfo beatMidiInfo, SortLine lineInfo, Transform par)
+    private void CreateLegatoLine(BeatMidiInfo beatMidiInfo, SortLine lineInfo, Transform par)
     {
         if (beatMidiInfo.legatoLineInfo.Count > 0)
         {

@@ -172,12 +172,12 @@ public class MidiGameObject : MonoBehaviour, IMsgReceiver, IMsgSender
                 // physics step.
                 _Root.localRotation = GameModeManager._Root.rotation;
 
-                DestroyFruitModle();
+                DestroyFruitModel();
                 break;
         }
     }
 
-    void DestroyFruitModle()
+    void DestroyFruitModel()
     {
         // Once an unhit object falls to the height of the first click-drum marker it is destroyed.
         // Missing the 0.5 s miss window before that happens would skip the miss count.
