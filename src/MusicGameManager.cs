@@ -101,9 +101,9 @@ public class MusicGameManager : Singleton<MusicGameManager>, IMsgReceiver, IMsgS
     private void HitDrum(DrumSignal drum,EGameMode mode)
     {
         int signal = (int)drum;
-        if (signal == 9 || signal == 10)
+        if (signal == (int)DrumSignal.OPENHIHAT || signal == (int)DrumSignal.CLOSEHIHAT)
         {
-            signal = 1;
+            signal = (int)DrumSignal.HIHAT;
         }
         // The animation runs before the timing check, so the pad reacts even when the hit misses.
         GetDrumChange(signal,mode);
@@ -141,13 +141,12 @@ public class MusicGameManager : Singleton<MusicGameManager>, IMsgReceiver, IMsgS
         switch (mode)
         {
             case EGameMode.FruitMode:
-                float num = 1f;
                 // Kills the running tween first so quick repeat hits restart the bounce from 0.85
                 // and do not stack scales.
                 AboutMidi.MidiObj_ClickDrum[signal].DOKill();
                 AboutMidi.MidiObj_ClickDrum[signal].localScale = new Vector3(0.85f, 0.85f, 0.85f);
                 // Fixed update ties the 0.2 second bounce to the physics step.
-                AboutMidi.MidiObj_ClickDrum[signal].DOScale(new Vector3(num, num, num), 0.2f).SetUpdate(UpdateType.Fixed);
+                AboutMidi.MidiObj_ClickDrum[signal].DOScale(Vector3.one, 0.2f).SetUpdate(UpdateType.Fixed);
                 FruitGameWindow fgw = ((UIManager.GetInstance().GetWindowByName(WindowName.FruitGameWindow.ToString()) as FruitGameWindow));
                 if (fgw != null)
                 {
