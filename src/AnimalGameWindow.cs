@@ -49,7 +49,7 @@ public class AnimalGameWindow : BaseUIWindow
     private int ComboNumber;
     private bool isTiming;
     private float runTime = 1f;
-    private float totlaTime_timing;
+    private float totalTime_timing;
     private int gen_timing;
     private bool isTipExit;
     private float posX;
@@ -368,7 +368,7 @@ public class AnimalGameWindow : BaseUIWindow
         ImageFadeEffect(hitEffect);
         ComboEffects();
     }
-    private void MissComberCheck()
+    private void MissComboCheck()
     {
         ComboNumber = 0;
         hitEffect.sprite = miss_Effect.sprite;
@@ -406,7 +406,7 @@ public class AnimalGameWindow : BaseUIWindow
         // A miss still advances progress, so the last note ends the song whether it was hit or
         // missed.
         SongProgressBar();
-        MissComberCheck();
+        MissComboCheck();
         // Kills running fades and makes the combo digits fully transparent, so a zero combo shows
         // no number.
         for (int i = 0; i < List_ComboImage.Count; i++)
@@ -598,7 +598,7 @@ public class AnimalGameWindow : BaseUIWindow
     public void ABDanMissHit()
     {
         AboutMidi.ABDan_Miss++;
-        MissComberCheck();
+        MissComboCheck();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             List_ComboImage[i].DOKill(false);
@@ -609,7 +609,7 @@ public class AnimalGameWindow : BaseUIWindow
     ///倒计时
     private void BeginTiming()
     {
-        totlaTime_timing = 0;
+        totalTime_timing = 0;
         timing.DOKill(false);
         Sprite sp = Singleton<MusicGameManager>.Instance.ComboNumber[3 - gen_timing];
         timing.color = Color.white;
@@ -651,11 +651,11 @@ public class AnimalGameWindow : BaseUIWindow
             }
             else
             {
-                totlaTime_timing += Time.unscaledDeltaTime;
-                if (totlaTime_timing >= runTime)
+                totalTime_timing += Time.unscaledDeltaTime;
+                if (totalTime_timing >= runTime)
                 {
                     Debug.LogError("gen===" + gen_timing);
-                    totlaTime_timing = 0;
+                    totalTime_timing = 0;
                     BeginTiming();
                 }
             }
@@ -664,8 +664,8 @@ public class AnimalGameWindow : BaseUIWindow
         // paused.
         if (isTiming)
         {
-            totlaTime_timing += Time.unscaledDeltaTime;
-            if (totlaTime_timing >= runTime)
+            totalTime_timing += Time.unscaledDeltaTime;
+            if (totalTime_timing >= runTime)
             {
                 BeginTiming();
             }
@@ -692,7 +692,7 @@ public class AnimalGameWindow : BaseUIWindow
         ComboNumber = 0;
         isTiming = false;
         isTipExit = false;
-        totlaTime_timing = 0;
+        totalTime_timing = 0;
         gen_timing = 0;
         AboutMidi.MidiObj_ClickDrum.Clear();
         AboutMidi.MidiObj_EndPos.Clear();

@@ -17,7 +17,7 @@ public class FruitGameWindow : BaseUIWindow
     private int CurUIScore, ComboNumber;
     private float runTime = 1f;
     private bool isTiming, isTipExit, isABDanStart;
-    private float totlaTime_timing, totlaTime;
+    private float totalTime_timing, totalTime;
     private int num, gen_timing;
     private static Action gq;
 
@@ -370,7 +370,7 @@ public class FruitGameWindow : BaseUIWindow
     /// <summary>
     /// Miss  COMBO 判断
     /// </summary>
-    private void MissComberCheck()
+    private void MissComboCheck()
     {
         ComboNumber = 0;
         hitEffect.sprite = miss_Effect.sprite;
@@ -412,7 +412,7 @@ public class FruitGameWindow : BaseUIWindow
         //暂停过程进度条同步
         SongProgressBar();
         //连击数量相关显示
-        MissComberCheck();
+        MissComboCheck();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             // Running fade tweens are killed first, or they would keep writing alpha after the
@@ -562,7 +562,7 @@ public class FruitGameWindow : BaseUIWindow
     public void ABDanMissHit()
     {
         AboutMidi.ABDan_Miss += 1;
-        MissComberCheck();
+        MissComboCheck();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             List_ComboImage[i].DOKill(false);
@@ -646,7 +646,7 @@ public class FruitGameWindow : BaseUIWindow
 
     private void BeginTiming()
     {
-        totlaTime_timing = 0;
+        totalTime_timing = 0;
         timing.DOKill(false);
         // gen_timing runs 0,1,2, so this picks digit sprites 3,2,1 from the combo digit sprite
         // list for the countdown.
@@ -699,20 +699,20 @@ public class FruitGameWindow : BaseUIWindow
             }
             else
             {
-                totlaTime_timing += Time.unscaledDeltaTime;
-                if (totlaTime_timing >= runTime)
+                totalTime_timing += Time.unscaledDeltaTime;
+                if (totalTime_timing >= runTime)
                 {
-                    totlaTime_timing = 0;
+                    totalTime_timing = 0;
                     BeginTiming();
                 }
             }
         }
-        // Local resume path started by ContunieTiming; BeginTiming resets totlaTime_timing, so
+        // Local resume path started by ContunieTiming; BeginTiming resets totalTime_timing, so
         // each digit lasts runTime seconds.
         if (isTiming)
         {
-            totlaTime_timing += Time.unscaledDeltaTime;
-            if (totlaTime_timing >= runTime)
+            totalTime_timing += Time.unscaledDeltaTime;
+            if (totalTime_timing >= runTime)
             {
                 BeginTiming();
             }
@@ -767,7 +767,7 @@ public class FruitGameWindow : BaseUIWindow
         ComboNumber = 0;
         isTiming = false;
         isTipExit = false;
-        totlaTime_timing = 0;
+        totalTime_timing = 0;
         gen_timing = 0;
         for (int i = 0; i < 9; i++)
         {

@@ -53,7 +53,7 @@ public class HandGameWindow : BaseUIWindow
     private int CurUIScore;
     private int ComboNumber;
     private bool isTiming;
-    private float totlaTime_timing;
+    private float totalTime_timing;
     private int gen_timing;
     private bool isTipExit;
 
@@ -381,7 +381,7 @@ public class HandGameWindow : BaseUIWindow
         ComboEffects();
     }
 
-    private void MissComberCheck()
+    private void MissComboCheck()
     {
         ComboNumber = 0;
         hitEffect.sprite = miss_Effect.sprite;
@@ -407,7 +407,7 @@ public class HandGameWindow : BaseUIWindow
     public void MissHit()
     {
         SongProgressBar();
-        MissComberCheck();
+        MissComboCheck();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             // DOKill runs first so that a running fade cannot overwrite the immediate hide.
@@ -565,7 +565,7 @@ public class HandGameWindow : BaseUIWindow
     public void ABDanMissHit()
     {
         AboutMidi.ABDan_Miss++;
-        MissComberCheck();
+        MissComboCheck();
         for (int i = 0; i < List_ComboImage.Count; i++)
         {
             List_ComboImage[i].DOKill();
@@ -576,7 +576,7 @@ public class HandGameWindow : BaseUIWindow
 
     private void BeginTiming()
     {
-        totlaTime_timing = 0;
+        totalTime_timing = 0;
         timing.DOKill();
         Sprite sprite;
         // Countdown sprites are picked in reverse from the digit sprite list: gen_timing 0,1,2
@@ -624,11 +624,11 @@ public class HandGameWindow : BaseUIWindow
             { SocketUnity.GetInstance().continueTime -= Time.unscaledDeltaTime; }
             else
             {
-                totlaTime_timing += Time.unscaledDeltaTime;
-                if (totlaTime_timing >= runTime)
+                totalTime_timing += Time.unscaledDeltaTime;
+                if (totalTime_timing >= runTime)
                 {
                     Debug.LogError("gen==="+gen_timing);
-                    totlaTime_timing = 0f;
+                    totalTime_timing = 0f;
                     BeginTiming();
                 }
             }
@@ -637,8 +637,8 @@ public class HandGameWindow : BaseUIWindow
         // path above.
         if(isTiming)
         {
-            totlaTime_timing += Time.unscaledDeltaTime;
-            if (totlaTime_timing >= runTime)
+            totalTime_timing += Time.unscaledDeltaTime;
+            if (totalTime_timing >= runTime)
             { BeginTiming(); }
         }
     }
@@ -662,7 +662,7 @@ public class HandGameWindow : BaseUIWindow
         ComboNumber = 0;
         isTiming = false;
         isTipExit = false;
-        totlaTime_timing = 0f;
+        totalTime_timing = 0f;
         gen_timing = 0;
         AboutMidi.MidiObj_ClickDrum.Clear();
         AboutMidi.MidiObj_EndPos.Clear();

@@ -55,7 +55,7 @@ public class ProGameWindow : BaseUIWindow
     /// </summary>
     private float runTime = 1.0f;
 
-    private float totlaTime_timing = 0;
+    private float totalTime_timing = 0;
 
     /// <summary>
     /// gen_timing indexes the countdown step: 0, 1 or 2, and it picks sprite 3 - gen_timing, so the
@@ -495,7 +495,7 @@ public class ProGameWindow : BaseUIWindow
 
     private void BeginTiming()
     {
-        totlaTime_timing = 0f;
+        totalTime_timing = 0f;
         // Killing the previous fade first stops it from fighting the fresh white colour of the new
         // digit.
         timing.DOKill(false);
@@ -544,10 +544,10 @@ public class ProGameWindow : BaseUIWindow
             }
             else
             {
-                totlaTime_timing += Time.unscaledDeltaTime;
-                if (totlaTime_timing >= runTime)
+                totalTime_timing += Time.unscaledDeltaTime;
+                if (totalTime_timing >= runTime)
                 {
-                    totlaTime_timing = 0;
+                    totalTime_timing = 0;
                     BeginTiming();
                 }
             }
@@ -556,8 +556,8 @@ public class ProGameWindow : BaseUIWindow
         // both set, so the steps can run faster.
         if (isTiming)
         {
-            totlaTime_timing += Time.unscaledDeltaTime;
-            if (totlaTime_timing >= runTime)
+            totalTime_timing += Time.unscaledDeltaTime;
+            if (totalTime_timing >= runTime)
             {
                 BeginTiming();
             }
@@ -603,7 +603,7 @@ public class ProGameWindow : BaseUIWindow
         isTipExit = false;
         // The chained assignment sets gen_timing to 0, and that 0 int is then assigned to the
         // float total as well.
-        totlaTime_timing = gen_timing = 0;
+        totalTime_timing = gen_timing = 0;
         wait.DOKill();
         // The wait image is left fully transparent, and loading is shown again ready for the next
         // CloseLoading.
