@@ -189,12 +189,12 @@ public class AnimalGameWindow : BaseUIWindow
     /// </summary>
     public void ShowPuaseBg(object[] obj)
     {
-        int num = 0;
+        int type = 0;
         if (obj != null && obj.Length > 0)
         {
-            num = (int)obj[0];
+            type = (int)obj[0];
         }
-        if (num == 1)
+        if (type == 1)
         {
             pauseBg.Hide();
         }
@@ -348,8 +348,8 @@ public class AnimalGameWindow : BaseUIWindow
         for (int i = 0; i < 4; i++)
         {
             Image image = transform.Find("Combo/StarBoom/" + i).GetComponent<Image>();
-            BaseAnimation bs = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 22));
-            bs.InitImage(image);
+            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 22));
+            anim.InitImage(image);
         }
     }
     #region ------------------游戏事件----------------------
@@ -547,7 +547,7 @@ public class AnimalGameWindow : BaseUIWindow
             if (Singleton<GameManager>.Instance.isAB)
             {
                 AboutMidi.ABDan_TotleScore += AboutMidi.ABDan_Perfect;
-                UploadClassScore ul = new UploadClassScore()
+                UploadClassScore uploadClassScore = new UploadClassScore()
                 {
                     token = Singleton<GameManager>.Instance.userInfo.token,
                     classNumber = Singleton<GameManager>.Instance.classRoomInfo.classNumber,
@@ -555,11 +555,11 @@ public class AnimalGameWindow : BaseUIWindow
                     account = Singleton<GameManager>.Instance.userInfo.account,
                     score = AboutMidi.ABDan_TotleScore
                 };
-                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, ul);
+                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, uploadClassScore);
             }
             else
             {
-                UploadClassScore ul = new UploadClassScore()
+                UploadClassScore uploadClassScore = new UploadClassScore()
                 {
                     token = Singleton<GameManager>.Instance.userInfo.token,
                     classNumber = Singleton<GameManager>.Instance.classRoomInfo.classNumber,
@@ -567,7 +567,7 @@ public class AnimalGameWindow : BaseUIWindow
                     account = Singleton<GameManager>.Instance.userInfo.account,
                     score = AboutMidi.Game_GetScore
                 };
-                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, ul);
+                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, uploadClassScore);
             }
         }       
     }

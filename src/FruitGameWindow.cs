@@ -164,13 +164,13 @@ public class FruitGameWindow : BaseUIWindow
     }
     public void ShowPuaseBg(object[] obj)
     {
-        int temp = 0;
+        int type = 0;
         if (obj != null && obj.Length > 0)
         {
             // A first argument of 1 always hides the pause background, whatever the pause state.
-            temp = (int)obj[0];
+            type = (int)obj[0];
         }
-        if (temp == 1)
+        if (type == 1)
         {
             pauseBg.Hide();
             return;
@@ -329,16 +329,16 @@ public class FruitGameWindow : BaseUIWindow
             Image obj = transform.Find("Drum/" + i).GetComponent<Image>();
             // The first nine AnimationName values are the drum animations, indexed like the Drum
             // children 0 to 8.
-            BaseAnimation animatio = AnimationManager.GetInstance().GetAnimationByName((AnimationName)i);
-            animatio.InitImage(obj);
+            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName((AnimationName)i);
+            anim.InitImage(obj);
         }
         for (int i = 0; i < 4; i++)
         {
             Image obj = transform.Find("Combo/StarBoom/" + i).GetComponent<Image>();
             // AnimationName values 9 to 12 are the combo star bursts; ComboEffects and Exit rely
             // on this same offset.
-            BaseAnimation animatio = AnimationManager.GetInstance().GetAnimationByName((AnimationName)i + 9);
-            animatio.InitImage(obj);
+            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName((AnimationName)i + 9);
+            anim.InitImage(obj);
         }
     }
     /// <summary>
@@ -611,13 +611,13 @@ public class FruitGameWindow : BaseUIWindow
                 // In section practice this round's perfect hits are added to a running class
                 // total, and that total is uploaded instead of Game_GetScore.
                 AboutMidi.ABDan_TotleScore += AboutMidi.ABDan_Perfect;
-                UploadClassScore data2 = new UploadClassScore()
+                UploadClassScore uploadClassScore = new UploadClassScore()
                 { token = Singleton<GameManager>.Instance.userInfo.token, classNumber = Singleton<GameManager>.Instance.classRoomInfo.classNumber, name = Singleton<GameManager>.Instance.userInfo.name, account = Singleton<GameManager>.Instance.userInfo.account, score = AboutMidi.ABDan_TotleScore };
-                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, data2);
+                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, uploadClassScore);
             }
             else
             {
-                UploadClassScore data1 = new UploadClassScore()
+                UploadClassScore uploadClassScore = new UploadClassScore()
                 {
                     token = Singleton<GameManager>.Instance.userInfo.token,
                     classNumber = Singleton<GameManager>.Instance.classRoomInfo.classNumber,
@@ -625,7 +625,7 @@ public class FruitGameWindow : BaseUIWindow
                     account = Singleton<GameManager>.Instance.userInfo.account,
                     score = AboutMidi.Game_GetScore
                 };
-                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, data1);
+                SocketUnity.GetInstance().SendMsg(SendMgsEnum.uploadClassScore, uploadClassScore);
             }
         }
     }

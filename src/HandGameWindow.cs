@@ -45,7 +45,7 @@ public class HandGameWindow : BaseUIWindow
     private Transform GoldCoin;
     private Transform end;
     private Transform canvas;
-    private Transform animal;
+    private Transform endPos;
     private Transform midi_StarPos;
     private Transform hand;
     private System.Collections.Generic.List<int> clickNum;
@@ -223,12 +223,12 @@ public class HandGameWindow : BaseUIWindow
     /// </summary>
     public void ShowPuaseBg(object[] obj)
     {
-        int i = 0;
+        int type = 0;
         if (obj != null && obj.Length > 0)
         {
-            i = (int)obj[0];
+            type = (int)obj[0];
         }
-        if (i == 1)
+        if (type == 1)
         {
             pauseBg.Hide();
         }
@@ -344,10 +344,10 @@ public class HandGameWindow : BaseUIWindow
         {
             AboutMidi.MidiObj_ClickDrum.Add(end.GetChild(i));
         }
-        animal = transform.Find("RunWay/Pos/EndPos");
-        for (int i = 0; i < animal.childCount; i++)
+        endPos = transform.Find("RunWay/Pos/EndPos");
+        for (int i = 0; i < endPos.childCount; i++)
         {
-            AboutMidi.MidiObj_EndPos.Add(animal.GetChild(i));
+            AboutMidi.MidiObj_EndPos.Add(endPos.GetChild(i));
         }
     }
 

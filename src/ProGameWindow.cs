@@ -129,7 +129,7 @@ public class ProGameWindow : BaseUIWindow
         tipExit = transform.Find("Synchronous/exit").gameObject;
         pauseBg = transform.Find("PauseBg").gameObject;
         abDan = game_Head.transform.Find("ABDan").gameObject;
-        canvas = GameObject.Find("GameStart/Canvas").transform; ;
+        canvas = GameObject.Find("GameStart/Canvas").transform;
 
         RegisterEventClick(pause, (o) =>
         {
