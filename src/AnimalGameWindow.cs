@@ -348,7 +348,7 @@ public class AnimalGameWindow : BaseUIWindow
         for (int i = 0; i < 4; i++)
         {
             Image image = transform.Find("Combo/StarBoom/" + i).GetComponent<Image>();
-            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 22));
+            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName(AnimationName.Animal_StarBoom1 + i);
             anim.InitImage(image);
         }
     }

@@ -41,7 +41,7 @@ public class AnimationManager : MonoBehaviour
         for (int i = 0; i < 4; i++)
         {
             BaseAnimation obj = new BaseAnimation(7.0f, "overstar/", true, false);
-            AnimationName name = (AnimationName)(i +9);
+            AnimationName name = AnimationName.Fruit_StarBoom1 + i;
             AddAnimation(name, obj);
             obj.SetAssetBundle(AssetBundleName.androidstarboom);
         }
@@ -49,7 +49,7 @@ public class AnimationManager : MonoBehaviour
         for (int i = 0; i < 9; i++)
         {
             BaseAnimation obj = new BaseAnimation(0.4f, "AnimalHitAnim/", false, false);
-            AnimationName name = (AnimationName)(i + 13);
+            AnimationName name = AnimationName.Animal_CRASH + i;
             AddAnimation(name, obj);
             obj.SetAssetBundle(AssetBundleName.androidanimalhitanim);
         }
@@ -57,7 +57,7 @@ public class AnimationManager : MonoBehaviour
         for (int i = 0; i < 4; i++)
         {
             BaseAnimation obj = new BaseAnimation(7.0f, "overstar/", true, false);
-            AnimationName name = (AnimationName)(i+22);
+            AnimationName name = AnimationName.Animal_StarBoom1 + i;
             AddAnimation(name, obj);
             obj.SetAssetBundle(AssetBundleName.androidstarboom);
         }
@@ -65,7 +65,7 @@ public class AnimationManager : MonoBehaviour
         for (int i = 0; i < 6; i++)
         {
             BaseAnimation obj = new BaseAnimation(0.3f, "AnimalHitAnim/", false, false);
-            AnimationName name = (AnimationName)(i + 26);
+            AnimationName name = AnimationName.Num_Boom1 + i;
             AddAnimation(name, obj);
             obj. SetAssetBundle(AssetBundleName.androidanimalhitanim);
         }
@@ -73,7 +73,7 @@ public class AnimationManager : MonoBehaviour
         for (int i = 0; i < 5; i++)
         {
             BaseAnimation obj = new BaseAnimation(0.4f, string.Empty, false, false);
-            AnimationName name = (AnimationName)(i + 32);
+            AnimationName name = AnimationName.OverStar1 + i;
             AddAnimation(name, obj);
             obj.SetAssetBundle(AssetBundleName.androidoverstar);
         }
@@ -103,7 +103,7 @@ public class AnimationManager : MonoBehaviour
         for (int i = 0; i < 9; i++)
         {
             BaseAnimation obj = new BaseAnimation(0.5f, "HandHitAnim/", false, false);
-            AnimationName name = (AnimationName)(i + 46);
+            AnimationName name = AnimationName.Hand_CRASH + i;
             AddAnimation(name, obj);
             obj.SetAssetBundle(AssetBundleName.androidhandhit);
         }

@@ -337,7 +337,7 @@ public class FruitGameWindow : BaseUIWindow
             Image obj = transform.Find("Combo/StarBoom/" + i).GetComponent<Image>();
             // AnimationName values 9 to 12 are the combo star bursts; ComboEffects and Exit rely
             // on this same offset.
-            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName((AnimationName)i + 9);
+            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName(AnimationName.Fruit_StarBoom1 + i);
             anim.InitImage(obj);
         }
     }
@@ -433,7 +433,7 @@ public class FruitGameWindow : BaseUIWindow
         {
             for (int i = 0; i < 4; i++)
             {
-                var effect = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 9));
+                var effect = AnimationManager.GetInstance().GetAnimationByName(AnimationName.Fruit_StarBoom1 + i);
                 effect.AnimationStop();
             }
         }
@@ -441,7 +441,7 @@ public class FruitGameWindow : BaseUIWindow
         {
             for (int i = 0; i < 2; i++)
             {
-                var effect = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 9));
+                var effect = AnimationManager.GetInstance().GetAnimationByName(AnimationName.Fruit_StarBoom1 + i);
                 effect.AnimationPlay();
             }
         }
@@ -449,7 +449,7 @@ public class FruitGameWindow : BaseUIWindow
         {
             for (int i = 2; i < 4; i++)
             {
-                var effect = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 9));
+                var effect = AnimationManager.GetInstance().GetAnimationByName(AnimationName.Fruit_StarBoom1 + i);
                 effect.AnimationPlay();
             }
 
@@ -777,7 +777,7 @@ public class FruitGameWindow : BaseUIWindow
         }
         for (int i = 0; i < 4; i++)
         {
-            AnimationManager.GetInstance().GetAnimationByName((AnimationName)i + 9).AnimationStop();
+            AnimationManager.GetInstance().GetAnimationByName(AnimationName.Fruit_StarBoom1 + i).AnimationStop();
         }
         AboutMidi.MidiObj_ClickDrum.Clear();
         AboutMidi.MidiObj_EndPos.Clear();

@@ -241,7 +241,7 @@ public class GameOverWindow : BaseUIWindow
             Image Anim_Star_0 = transform.Find("Star/" + i + "/Anim").GetComponent<Image>();
             // Star animations occupy five consecutive AnimationName values starting at 32, so star
             // i maps to value 32 + i. OverStarAnime and Exit rely on the same mapping.
-            BaseAnimation BaseAnimation = AnimationManager.GetInstance().GetAnimationByName((AnimationName)32 + i);
+            BaseAnimation BaseAnimation = AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + i);
             BaseAnimation.InitImage(Anim_Star_0);
         }
     }
@@ -349,7 +349,7 @@ public class GameOverWindow : BaseUIWindow
     {
         // Frame 8 of each star animation reveals the full star image and plays the star sound at
         // half volume; the completion callback then decides whether the next star follows.
-        AnimationManager.GetInstance().GetAnimationByName((AnimationName)32 + n).SetPlayingEvent(8, 
+        AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + n).SetPlayingEvent(8, 
                                        () => {
                                            transform.Find("Star/" + n + "/Anim/Full").gameObject.Show();
                                            if (Singleton<GameManager>.Instance.SoundEffect == SetVoice.open)
@@ -696,7 +696,7 @@ public class GameOverWindow : BaseUIWindow
         for (int i = 0; i < 5; i++)
         {
             transform.Find("Star/" + i + "/Anim/Full").gameObject.Hide();
-            AnimationManager.GetInstance().GetAnimationByName((AnimationName)32 + i).AnimationStop();
+            AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + i).AnimationStop();
         }
         BookBgAnim.AnimationStop();
 

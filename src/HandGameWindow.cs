@@ -357,7 +357,7 @@ public class HandGameWindow : BaseUIWindow
         {
             var effect = transform.Find("Combo/StarBoom/" + i).GetComponent<Image>();
             // Animation names 22..25 are bound in order to the StarBoom images 0..3.
-            var anim = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(22 + i));
+            var anim = AnimationManager.GetInstance().GetAnimationByName(AnimationName.Animal_StarBoom1 + i);
             anim.InitImage(effect);
         }
     }
@@ -366,7 +366,7 @@ public class HandGameWindow : BaseUIWindow
     {
         // The drum animation is looked up by offset 46 plus the signal, so signal 0..8 maps to
         // animation 46..54.
-        AnimationManager.GetInstance().GetAnimationByName((AnimationName)(46 + signal)).AnimationPlay();
+        AnimationManager.GetInstance().GetAnimationByName(AnimationName.Hand_CRASH + signal).AnimationPlay();
     }
 
     private void PerfectComboCheck()

@@ -83,7 +83,7 @@ public class OneMoreEndWindow : BaseUIWindow
             Image star = transform.Find("Star/" + i + "/Anim").GetComponent<Image>();
             // Star animations take consecutive AnimationName values starting at 32, so star i uses
             // value i + 32; the five stars need 32 to 36.
-            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 32));
+            BaseAnimation anim = AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + i);
             anim.InitImage(star);
         }
 
@@ -312,7 +312,7 @@ public class OneMoreEndWindow : BaseUIWindow
     {
         // At frame 8 the full star is shown and the sound plays; on completion the next star plays
         // while n is still below FruitMode_Level, so level L shows L + 1 stars.
-        AnimationManager.GetInstance().GetAnimationByName((AnimationName)(n + 32)).SetPlayingEvent(8, delegate ()
+        AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + n).SetPlayingEvent(8, delegate ()
         {
             transform.Find("Star/" + n + "/Anim/Full").gameObject.Show();
             if (Singleton<GameManager>.Instance.SoundEffect == SetVoice.open)
@@ -410,7 +410,7 @@ public class OneMoreEndWindow : BaseUIWindow
         for (int i = 0; i < 5; i++)
         {
             transform.Find("Star/" + i + "/Anim/Full").gameObject.Hide();
-            AnimationManager.GetInstance().GetAnimationByName((AnimationName)(i + 32)).AnimationStop();
+            AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + i).AnimationStop();
         }
 
         AboutMidi.ReSet_MIDI();
