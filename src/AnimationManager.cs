@@ -77,11 +77,11 @@ public class AnimationManager : MonoBehaviour
             AddAnimation(name, obj);
             obj.SetAssetBundle(AssetBundleName.androidoverstar);
         }
-        BaseAnimation hoo = new BaseAnimation(3f, string.Empty, false, true);
-        AddAnimation(AnimationName.BookBgAnim, hoo);
-        hoo.SetAssetBundle(AssetBundleName.androidbookbg);
-        BaseAnimation bookFlaeh = new BaseAnimation(0.5f, string.Empty, true, false);
-        AddAnimation(AnimationName.BookFlash, bookFlaeh);
+        BaseAnimation bookBgAnim = new BaseAnimation(3f, string.Empty, false, true);
+        AddAnimation(AnimationName.BookBgAnim, bookBgAnim);
+        bookBgAnim.SetAssetBundle(AssetBundleName.androidbookbg);
+        BaseAnimation bookFlash = new BaseAnimation(0.5f, string.Empty, true, false);
+        AddAnimation(AnimationName.BookFlash, bookFlash);
         //triggle
         BaseAnimation missionWin = new BaseAnimation(2f, string.Empty, false, true);
         AddAnimation(AnimationName.MissionWin, missionWin);
