@@ -23,9 +23,9 @@ public class GameOverWindow : BaseUIWindow
     private List<Image> Combo100 = new List<Image>();
     private List<Image> Combo200 = new List<Image>();
     private List<Image> Combo300 = new List<Image>();
-    private int temp100;
-    private int temp200;
-    private int temp300;
+    private int rollMax100;
+    private int rollMax200;
+    private int rollMax300;
 
     private float cur_time_numberAnime;//数字动画所用的时间
     private int all_time_numberAnime = 2;//积分数字滚动的时长
@@ -238,11 +238,11 @@ public class GameOverWindow : BaseUIWindow
     {
         for (int i = 0; i < 5; i++)
         {
-            Image Anim_Star_0 = transform.Find("Star/" + i + "/Anim").GetComponent<Image>();
+            Image starImage = transform.Find("Star/" + i + "/Anim").GetComponent<Image>();
             // Star animations occupy five consecutive AnimationName values starting at 32, so star
             // i maps to value 32 + i. OverStarAnime and Exit rely on the same mapping.
-            BaseAnimation BaseAnimation = AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + i);
-            BaseAnimation.InitImage(Anim_Star_0);
+            BaseAnimation starAnimation = AnimationManager.GetInstance().GetAnimationByName(AnimationName.OverStar1 + i);
+            starAnimation.InitImage(starImage);
         }
     }
 
@@ -299,9 +299,9 @@ public class GameOverWindow : BaseUIWindow
         // The upper bound given to the rolling random digits matches the number of visible digit
         // images: two digits roll up to 99, one digit up to 9. Random.Range with int bounds
         // excludes the upper value, so the rolling numbers stay below it.
-        temp100 = Combo100.Count > 1 ? 99 : 9;
-        temp200 = Combo200.Count > 1 ? 99 : 9;
-        temp300 = Combo300.Count > 1 ? 99 : 9;
+        rollMax100 = Combo100.Count > 1 ? 99 : 9;
+        rollMax200 = Combo200.Count > 1 ? 99 : 9;
+        rollMax300 = Combo300.Count > 1 ? 99 : 9;
     }
 
     /// <summary>
@@ -554,9 +554,9 @@ public class GameOverWindow : BaseUIWindow
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_Totle, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_OverGet, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), MaxCombo, Singleton<MusicGameManager>.Instance.GameOverNumber);
-                MacroMethod.SetSpriteNumber(Random.Range(0, temp100), Combo100, Singleton<MusicGameManager>.Instance.GameOverNumber);
-                MacroMethod.SetSpriteNumber(Random.Range(0, temp200), Combo200, Singleton<MusicGameManager>.Instance.GameOverNumber);
-                MacroMethod.SetSpriteNumber(Random.Range(0, temp300), Combo300, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                MacroMethod.SetSpriteNumber(Random.Range(0, rollMax100), Combo100, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                MacroMethod.SetSpriteNumber(Random.Range(0, rollMax200), Combo200, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                MacroMethod.SetSpriteNumber(Random.Range(0, rollMax300), Combo300, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_Perfect, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_Miss, Singleton<MusicGameManager>.Instance.GameOverNumber);
             }

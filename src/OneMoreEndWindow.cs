@@ -41,9 +41,9 @@ public class OneMoreEndWindow : BaseUIWindow
     private List<Image> Combo200 = new List<Image>();
     private List<Image> Combo300 = new List<Image>();
 
-    private int temp100;
-    private int temp200;
-    private int temp300;
+    private int rollMax100;
+    private int rollMax200;
+    private int rollMax300;
 
     private float cur_time_numberAnime;
     /// <summary>
@@ -124,11 +124,11 @@ public class OneMoreEndWindow : BaseUIWindow
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_Totle, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_OverGet, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), MaxCombo, Singleton<MusicGameManager>.Instance.GameOverNumber);
-                // Combo rolls are limited to 8 or 98 by temp100..temp300, so they stay within the
-                // one or two digit slots currently shown.
-                MacroMethod.SetSpriteNumber(Random.Range(0, temp100), Combo100, Singleton<MusicGameManager>.Instance.GameOverNumber);
-                MacroMethod.SetSpriteNumber(Random.Range(0, temp200), Combo200, Singleton<MusicGameManager>.Instance.GameOverNumber);
-                MacroMethod.SetSpriteNumber(Random.Range(0, temp300), Combo300, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                // Combo rolls are limited to 8 or 98 by rollMax100..rollMax300, so they stay
+                // within the one or two digit slots currently shown.
+                MacroMethod.SetSpriteNumber(Random.Range(0, rollMax100), Combo100, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                MacroMethod.SetSpriteNumber(Random.Range(0, rollMax200), Combo200, Singleton<MusicGameManager>.Instance.GameOverNumber);
+                MacroMethod.SetSpriteNumber(Random.Range(0, rollMax300), Combo300, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_Perfect, Singleton<MusicGameManager>.Instance.GameOverNumber);
                 MacroMethod.SetSpriteNumber(Random.Range(0, 9999), Number_Miss, Singleton<MusicGameManager>.Instance.GameOverNumber);
             }
@@ -262,9 +262,9 @@ public class OneMoreEndWindow : BaseUIWindow
             Combo300[i].gameObject.Show();
         }
         // Upper bound for the combo roll: 99 when two digits are shown, 9 when one is shown.
-        temp100 = Combo100.Count > 1 ? 99 : 9;
-        temp200 = Combo200.Count > 1 ? 99 : 9;
-        temp300 = Combo300.Count > 1 ? 99 : 9;
+        rollMax100 = Combo100.Count > 1 ? 99 : 9;
+        rollMax200 = Combo200.Count > 1 ? 99 : 9;
+        rollMax300 = Combo300.Count > 1 ? 99 : 9;
     }
 
     private void HideSomething(List<Image> image)
