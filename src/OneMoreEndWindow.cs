@@ -155,76 +155,76 @@ public class OneMoreEndWindow : BaseUIWindow
     /// </summary>
     void Init()
     {
-        Image Max1 = transform.Find("Score/MaxCombo/K").GetComponent<Image>();
-        Image Max2 = transform.Find("Score/MaxCombo/H").GetComponent<Image>();
-        Image Max3 = transform.Find("Score/MaxCombo/D").GetComponent<Image>();
-        Image Max4 = transform.Find("Score/MaxCombo/S").GetComponent<Image>();
-        MaxCombo.Add(Max1);
-        MaxCombo.Add(Max2);
-        MaxCombo.Add(Max3);
-        MaxCombo.Add(Max4);
+        Image maxCombo_K = transform.Find("Score/MaxCombo/K").GetComponent<Image>();
+        Image maxCombo_H = transform.Find("Score/MaxCombo/H").GetComponent<Image>();
+        Image maxCombo_D = transform.Find("Score/MaxCombo/D").GetComponent<Image>();
+        Image maxCombo_S = transform.Find("Score/MaxCombo/S").GetComponent<Image>();
+        MaxCombo.Add(maxCombo_K);
+        MaxCombo.Add(maxCombo_H);
+        MaxCombo.Add(maxCombo_D);
+        MaxCombo.Add(maxCombo_S);
 
-        Image Number_Perfect1 = transform.Find("Score/Perfect/K").GetComponent<Image>();
-        Image Number_Perfect2 = transform.Find("Score/Perfect/H").GetComponent<Image>();
-        Image Number_Perfect3 = transform.Find("Score/Perfect/D").GetComponent<Image>();
-        Image Number_Perfect4 = transform.Find("Score/Perfect/S").GetComponent<Image>();
-        Number_Perfect.Add(Number_Perfect1);
-        Number_Perfect.Add(Number_Perfect2);
-        Number_Perfect.Add(Number_Perfect3);
-        Number_Perfect.Add(Number_Perfect4);
+        Image perfect_K = transform.Find("Score/Perfect/K").GetComponent<Image>();
+        Image perfect_H = transform.Find("Score/Perfect/H").GetComponent<Image>();
+        Image perfect_D = transform.Find("Score/Perfect/D").GetComponent<Image>();
+        Image perfect_S = transform.Find("Score/Perfect/S").GetComponent<Image>();
+        Number_Perfect.Add(perfect_K);
+        Number_Perfect.Add(perfect_H);
+        Number_Perfect.Add(perfect_D);
+        Number_Perfect.Add(perfect_S);
 
-        Image Number_Miss1 = transform.Find("Score/Miss/K").GetComponent<Image>();
-        Image Number_Miss2 = transform.Find("Score/Miss/H").GetComponent<Image>();
-        Image Number_Miss3 = transform.Find("Score/Miss/D").GetComponent<Image>();
-        Image Number_Miss4 = transform.Find("Score/Miss/S").GetComponent<Image>();
-        Number_Miss.Add(Number_Miss1);
-        Number_Miss.Add(Number_Miss2);
-        Number_Miss.Add(Number_Miss3);
-        Number_Miss.Add(Number_Miss4);
+        Image miss_K = transform.Find("Score/Miss/K").GetComponent<Image>();
+        Image miss_H = transform.Find("Score/Miss/H").GetComponent<Image>();
+        Image miss_D = transform.Find("Score/Miss/D").GetComponent<Image>();
+        Image miss_S = transform.Find("Score/Miss/S").GetComponent<Image>();
+        Number_Miss.Add(miss_K);
+        Number_Miss.Add(miss_H);
+        Number_Miss.Add(miss_D);
+        Number_Miss.Add(miss_S);
 
-        Image Number_Totle1 = transform.Find("Score/Totle/K").GetComponent<Image>();
-        Image Number_Totle2 = transform.Find("Score/Totle/H").GetComponent<Image>();
-        Image Number_Totle3 = transform.Find("Score/Totle/D").GetComponent<Image>();
-        Image Number_Totle4 = transform.Find("Score/Totle/S").GetComponent<Image>();
-        Number_Totle.Add(Number_Totle1);
-        Number_Totle.Add(Number_Totle2);
-        Number_Totle.Add(Number_Totle3);
-        Number_Totle.Add(Number_Totle4);
+        Image totle_K = transform.Find("Score/Totle/K").GetComponent<Image>();
+        Image totle_H = transform.Find("Score/Totle/H").GetComponent<Image>();
+        Image totle_D = transform.Find("Score/Totle/D").GetComponent<Image>();
+        Image totle_S = transform.Find("Score/Totle/S").GetComponent<Image>();
+        Number_Totle.Add(totle_K);
+        Number_Totle.Add(totle_H);
+        Number_Totle.Add(totle_D);
+        Number_Totle.Add(totle_S);
 
-        Image Number_Over1 = transform.Find("Score/Over/K").GetComponent<Image>();
-        Image Number_Over2 = transform.Find("Score/Over/H").GetComponent<Image>();
-        Image Number_Over3 = transform.Find("Score/Over/D").GetComponent<Image>();
-        Image Number_Over4 = transform.Find("Score/Over/S").GetComponent<Image>();
-        Number_OverGet.Add(Number_Over1);
-        Number_OverGet.Add(Number_Over2);
-        Number_OverGet.Add(Number_Over3);
-        Number_OverGet.Add(Number_Over4);
+        Image num_OverGet_K = transform.Find("Score/Over/K").GetComponent<Image>();
+        Image num_OverGet_H = transform.Find("Score/Over/H").GetComponent<Image>();
+        Image num_OverGet_D = transform.Find("Score/Over/D").GetComponent<Image>();
+        Image num_OverGet_S = transform.Find("Score/Over/S").GetComponent<Image>();
+        Number_OverGet.Add(num_OverGet_K);
+        Number_OverGet.Add(num_OverGet_H);
+        Number_OverGet.Add(num_OverGet_D);
+        Number_OverGet.Add(num_OverGet_S);
 
         // Each combo count has a one-digit layout and a two-digit layout; CheckCombo shows only
         // one of them.
-        Image Combo100_1 = transform.Find("Score/ComboCount/1/100/S").GetComponent<Image>();
-        Combo100_SingleCount.Add(Combo100_1);
+        Image Single_100_S = transform.Find("Score/ComboCount/1/100/S").GetComponent<Image>();
+        Combo100_SingleCount.Add(Single_100_S);
 
-        Image Combo100_2 = transform.Find("Score/ComboCount/2/100/D").GetComponent<Image>();
-        Image Combo100_3 = transform.Find("Score/ComboCount/2/100/S").GetComponent<Image>();
-        Combo100_TenCount.Add(Combo100_2);
-        Combo100_TenCount.Add(Combo100_3);
+        Image Ten_100_D = transform.Find("Score/ComboCount/2/100/D").GetComponent<Image>();
+        Image Ten_100_S = transform.Find("Score/ComboCount/2/100/S").GetComponent<Image>();
+        Combo100_TenCount.Add(Ten_100_D);
+        Combo100_TenCount.Add(Ten_100_S);
 
-        Image Combo200_1 = transform.Find("Score/ComboCount/1/200/S").GetComponent<Image>();
-        Combo200_SingleCount.Add(Combo200_1);
+        Image Single_200_S = transform.Find("Score/ComboCount/1/200/S").GetComponent<Image>();
+        Combo200_SingleCount.Add(Single_200_S);
 
-        Image Combo200_2 = transform.Find("Score/ComboCount/2/200/D").GetComponent<Image>();
-        Image Combo200_3 = transform.Find("Score/ComboCount/2/200/S").GetComponent<Image>();
-        Combo200_TenCount.Add(Combo200_2);
-        Combo200_TenCount.Add(Combo200_3);
+        Image Ten_200_D = transform.Find("Score/ComboCount/2/200/D").GetComponent<Image>();
+        Image Ten_200_S = transform.Find("Score/ComboCount/2/200/S").GetComponent<Image>();
+        Combo200_TenCount.Add(Ten_200_D);
+        Combo200_TenCount.Add(Ten_200_S);
 
-        Image Combo300_1 = transform.Find("Score/ComboCount/1/300/S").GetComponent<Image>();
-        Combo300_SingleCount.Add(Combo300_1);
+        Image Single_300_S = transform.Find("Score/ComboCount/1/300/S").GetComponent<Image>();
+        Combo300_SingleCount.Add(Single_300_S);
 
-        Image Combo300_2 = transform.Find("Score/ComboCount/2/300/D").GetComponent<Image>();
-        Image Combo300_3 = transform.Find("Score/ComboCount/2/300/S").GetComponent<Image>();
-        Combo300_TenCount.Add(Combo300_2);
-        Combo300_TenCount.Add(Combo300_3);
+        Image Ten_300_D = transform.Find("Score/ComboCount/2/300/D").GetComponent<Image>();
+        Image Ten_300_S = transform.Find("Score/ComboCount/2/300/S").GetComponent<Image>();
+        Combo300_TenCount.Add(Ten_300_D);
+        Combo300_TenCount.Add(Ten_300_S);
 
         back = transform.Find("Back").gameObject;
         back = transform.Find("Back").gameObject;
