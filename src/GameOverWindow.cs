@@ -313,7 +313,7 @@ public class GameOverWindow : BaseUIWindow
         // falls in the third band and sets level 2, so three stars play. If the note list is empty
         // the division gives NaN or infinity; NaN matches no band and leaves the previous level in
         // place.
-        float getRate = (float)AboutMidi.Game_GetScore / (float)AboutMidi.List_MidiData.Count;
+        float getRate = (float)AboutMidi.Game_GetScore / AboutMidi.List_MidiData.Count;
 
         if (getRate >= 0f && getRate <= 0.6f)
         {

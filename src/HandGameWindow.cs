@@ -469,7 +469,7 @@ public class HandGameWindow : BaseUIWindow
     {
         // Progress is the fraction of MIDI notes already judged, e.g. 30 of 120 gives a fill of
         // 0.25. A MIDI list with no entries makes this 0/0, which gives NaN.
-        slider.fillAmount = (float)AboutMidi.Cur_MidiIndex / (float)AboutMidi.List_MidiData.Count;
+        slider.fillAmount = (float)AboutMidi.Cur_MidiIndex / AboutMidi.List_MidiData.Count;
         // This maps the fill onto the star's local X, offset so that an empty bar sits at -245,
         // the reset value used in OnEnable. For example, with a width of 490 and a fill of 0.5 the
         // result is 245 - 490 + 245 = 0.

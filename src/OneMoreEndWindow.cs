@@ -227,7 +227,6 @@ public class OneMoreEndWindow : BaseUIWindow
         Combo300_TenCount.Add(Ten_300_S);
 
         back = transform.Find("Back").gameObject;
-        back = transform.Find("Back").gameObject;
         rank = transform.Find("Rank").gameObject;
 
         // Chooses the combo layout from the counts present at Awake; OnEnable chooses it again for
@@ -279,7 +278,7 @@ public class OneMoreEndWindow : BaseUIWindow
     {
         // Score-to-note ratio; with no notes this divides by zero, gives NaN or infinity, and
         // matches none of the NaN branches, leaving the previous level in place.
-        float result = (float)(AboutMidi.Game_GetScore) / (float)(AboutMidi.List_MidiData.Count);
+        float result = (float)AboutMidi.Game_GetScore / AboutMidi.List_MidiData.Count;
 
         // Bands map to star levels, for example 85 out of 100 gives 0.85, which is level 2, and 95
         // out of 100 gives level 4.
