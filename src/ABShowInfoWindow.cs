@@ -16,7 +16,7 @@ public class ABShowInfoWindow : BaseUIWindow {
     private Text tipStart;
     private Text tipEnd;
     private Text  tipNumber;
-    private int temp=0;
+    private int secondsLeft=0;
     void Awake()
     {
         CurrentUIType.uiWindowShowMode = UIWindowShowMode.Normal;
@@ -34,7 +34,7 @@ public class ABShowInfoWindow : BaseUIWindow {
     void OnEnable()
     {
         // The countdown restarts every time the window is shown.
-        temp = 3;
+        secondsLeft = 3;
         // Pro mode shows only the countdown tip. Other modes also show the range panel.
         if (Singleton<MusicGameManager>.Instance.MGMode == EGameMode.ProMode)
         {
@@ -58,12 +58,12 @@ public class ABShowInfoWindow : BaseUIWindow {
     /// </summary>
     IEnumerator ShowTimer()
     {
-        while (temp>0)
+        while (secondsLeft>0)
         {
-            tipNumber.text = temp.ToString();
+            tipNumber.text = secondsLeft.ToString();
             yield return new WaitForSeconds(1);
-            temp--;
-            if(temp<=0)
+            secondsLeft--;
+            if(secondsLeft<=0)
             {
                 tipInfo.Hide();
                 StopCoroutine("ShowTimer");

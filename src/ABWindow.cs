@@ -123,12 +123,12 @@ public class ABWindow : BaseUIWindow
     /// Rejects values above the maximum or below 1, shows the tip, and then runs action to undo the
     /// digit. Both strings must parse as integers, or int.Parse throws.
     /// </summary>
-    void CheckNumber(string number1,string numbers,string name,Action action=null)
+    void CheckNumber(string input,string max,string name,Action action=null)
     {
-        if (int.Parse(number1) > int.Parse(numbers)||int.Parse(number1)<1)
+        if (int.Parse(input) > int.Parse(max)||int.Parse(input)<1)
         {
             tip.sprite=Resources.Load<Sprite>("Image/"+ name);
-            SHowTip();
+            ShowTip();
             if (action != null)
                 action();
         }
@@ -163,7 +163,7 @@ public class ABWindow : BaseUIWindow
         endNumber.text = string.Empty;
     }
 
-    void SHowTip()
+    void ShowTip()
     {
         tipnumber.Show();
         tipExit.Hide();
@@ -180,13 +180,13 @@ public class ABWindow : BaseUIWindow
     {
         for (int i = 0; i < number.transform.childCount; i++)
         {
-           GameObject temp= number.transform.GetChild(i).gameObject;
+           GameObject key= number.transform.GetChild(i).gameObject;
            // Each keypad child's name must be its digit, or int.Parse throws here.
-           numDic.Add(temp,int.Parse(number.transform.GetChild(i).name));
-             EventTriggerListener.Get(temp).onClick = (go) =>
+           numDic.Add(key,int.Parse(number.transform.GetChild(i).name));
+             EventTriggerListener.Get(key).onClick = (go) =>
             {
                 int num;
-                numDic.TryGetValue(temp,out num);
+                numDic.TryGetValue(key,out num);
                 if(isStart)
                 {
                        // Digits are appended. Example: a 1 and then a 2 gives 12. With 10 bars, 12
@@ -223,14 +223,14 @@ public class ABWindow : BaseUIWindow
              {
                  if (startNumber.text.Length >= 1)
                  {
-                     string a = startNumber.text;
-                     a = a.Remove(a.Length - 1);
-                     startNumber.text = a;
-                     int b = 0;
+                     string text = startNumber.text;
+                     text = text.Remove(text.Length - 1);
+                     startNumber.text = text;
+                     int value = 0;
                      // Emptying the field leaves ResPath unchanged because TryParse fails.
-                     if (int.TryParse(a, out b))
+                     if (int.TryParse(text, out value))
                      {
-                         ResPath.ABStart = b;
+                         ResPath.ABStart = value;
                      }
                  }
              }
@@ -238,13 +238,13 @@ public class ABWindow : BaseUIWindow
              {
                  if (endNumber.text.Length >= 1)
                  {
-                     string a = endNumber.text;
-                     a = a.Remove(a.Length - 1);
-                     endNumber.text = a;
-                     int b = 0;
-                     if (int.TryParse(a, out b))
+                     string text = endNumber.text;
+                     text = text.Remove(text.Length - 1);
+                     endNumber.text = text;
+                     int value = 0;
+                     if (int.TryParse(text, out value))
                      {
-                         ResPath.ABEnd = b;
+                         ResPath.ABEnd = value;
                      }
                  }
              }
@@ -261,17 +261,17 @@ public class ABWindow : BaseUIWindow
             if(startNumber.text==string.Empty)
             {
                 tip.sprite = Resources.Load<Sprite>("Image/ABDan/inputStart");
-                     SHowTip();
+                     ShowTip();
             }
             else if(endNumber.text==string.Empty)
             {
                 tip.sprite = Resources.Load<Sprite>("Image/ABDan/inputEnd");
-                SHowTip();
+                ShowTip();
             }
             else if(int.Parse(startNumber.text)>int.Parse(endNumber.text))
             {
                 tip.sprite = Resources.Load<Sprite>("Image/ABDan/inputAgain");
-                SHowTip();
+                ShowTip();
             }
             else
                 {
