@@ -1,14 +1,14 @@
 /// <summary>
-/// A loading step: LoadingWindow calls Funtion(Para) when its progress reaches the step's key.
+/// A loading step: LoadingWindow calls Function(Para) when its progress reaches the step's key.
 /// </summary>
 public class LoadingPreacher
 {
     public object Para;
-    public PreacherFuntion Funtion;
+    public PreacherFuntion Function;
 
-    public LoadingPreacher(object para, PreacherFuntion funtion)
+    public LoadingPreacher(object para, PreacherFuntion function)
     {
         Para = para;
-        Funtion = funtion;
+        Function = function;
     }
 }

@@ -86,18 +86,18 @@ public class LoadingWindow : BaseUIWindow
             {
                 return;
             }
-            int temp = 0;
+            int target = 0;
             // Unity holds progress at 0.9 while allowSceneActivation is false, so 0.9 and above
             // count as 100.
             if (async.progress < 0.9f)
             {
-                temp = ((int)(async.progress * 100));
+                target = ((int)(async.progress * 100));
             }
             else
             {
-                temp = 100;
+                target = 100;
             }
-            if (now < temp)
+            if (now < target)
             {
                 // Displayed progress climbs at most one percent per frame, so every value 0–100 is
                 // visited and each mono_dic key gets its callback once.
@@ -108,7 +108,7 @@ public class LoadingWindow : BaseUIWindow
                 fill.fillAmount = now / 100f;
             }
             //此处检测当前是否有触发新事件的进度点
-            Check_Run_LoadFuntion(now);
+            Check_Run_LoadFunction(now);
 
             if (now == 100)
             {
@@ -139,7 +139,7 @@ public class LoadingWindow : BaseUIWindow
     /// 检测并使用委托的方式传入事件
     /// </summary>
     /// <param name="now"></param>
-    private void Check_Run_LoadFuntion(int now)
+    private void Check_Run_LoadFunction(int now)
     {
         // mono_dic may be null when the sender passed no callbacks.
         if (mono_dic != null)
@@ -151,7 +151,7 @@ public class LoadingWindow : BaseUIWindow
                 {
                     // Taken out first, so a stalled progress value does not run it again.
                     mono_dic.Remove(now);
-                    _preacher.Funtion(_preacher.Para);
+                    _preacher.Function(_preacher.Para);
                 }
             }
             catch
