@@ -12,7 +12,7 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
     public EGameMode _Mode;
     public static Transform _Root;
     private Transform barlinePar;
-    List<MidiGameObject> temp;
+    List<MidiGameObject> shownNotes;
 
     private Dictionary<EGameMode, Transform> canvas = new Dictionary<EGameMode, Transform>();
     public Transform FruitCanvas;
@@ -54,7 +54,7 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
         canvas.Add(EGameMode.AnimalMode, AnimalCanvas);
         canvas.Add(EGameMode.ProMode, ProCanvas);
         canvas.Add(EGameMode.HandMode, HandCanvas);
-        temp = new List<MidiGameObject>();
+        shownNotes = new List<MidiGameObject>();
         foreach (var item in canvas.Keys)
         {
             if (item == _Mode)
@@ -324,22 +324,22 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     break;
                 }
                 midiList[i].ShowMidiObj();
-                temp.Add(midiList[i]);
+                shownNotes.Add(midiList[i]);
             }
             // Shown items are removed after the scan, not during it, so indices do not shift while
             // iterating. The same list is then reused on the next tick.
-            for (int i = 0; i < temp.Count; i++)
+            for (int i = 0; i < shownNotes.Count; i++)
             {
-                midiList.Remove(temp[i]);
+                midiList.Remove(shownNotes[i]);
             }
 
-            temp.Clear();
+            shownNotes.Clear();
         }
 
         if (barList.Count > 0)
         {
             double cur = MidiPlayer.GetInstance().CurrentTime / 1000f;
-            List<BarObject> temp2 = new List<BarObject>();
+            List<BarObject> shownBars = new List<BarObject>();
             for (int i = 0; i < barList.Count; i++)
             {
                 // Bar lines follow the same rule as notes: each is shown Fruit_MoveTime seconds
@@ -353,11 +353,11 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
                     Debug.Log(MidiPlayer.GetInstance().CurrentTime / 1000f);
                 }
                 barList[i].ShowMidiObj();
-                temp2.Add(barList[i]);
+                shownBars.Add(barList[i]);
             }
-            for (int i = 0; i < temp2.Count; i++)
+            for (int i = 0; i < shownBars.Count; i++)
             {
-                barList.Remove(temp2[i]);
+                barList.Remove(shownBars[i]);
             }
         }
     }
@@ -994,10 +994,10 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
         }
         #region USB断开
         // Every 5 s the device is reopened on Android, so a drum that was unplugged can reconnect.
-        tempTime += Time.deltaTime;
-        if (tempTime > 5)
+        deviceCheckTime += Time.deltaTime;
+        if (deviceCheckTime > 5)
         {
-            tempTime = 0;
+            deviceCheckTime = 0;
             if (Application.platform == RuntimePlatform.Android)
             {
                 AndroidInterface.GetInstance().OpenMidiDevice();
@@ -1018,5 +1018,5 @@ public class GameModeManager : MonoBehaviour, IMsgReceiver, IMsgSender
     #endregion
     GameObject tempLight;
     int tempCount;
-    float tempTime;
+    float deviceCheckTime;
 }
