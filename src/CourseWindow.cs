@@ -47,10 +47,10 @@ public class CourseWindow : BaseUIWindow
 		// Rebuilds the song list and mode toggles only when the previous screen asked for a reset.
 		if (manager.isReset)
 		{
-			SetSomthing();
+			ResetSongList();
 		}
 	}
-	void SetSomthing()
+	void ResetSongList()
 	{
 		// -1 means no song is chosen, so a stale choice is not carried into the rebuilt list.
 		Singleton<GameManager>.Instance.chooseSongInfo.songId = -1;

@@ -112,7 +112,7 @@ public class SearchWindow : BaseUIWindow
         // search, results and selection stay on return.
         if (manager.isReset)
         {
-            SetSomthing();
+            ResetSearch();
             for (int i = 0; i < modeBtn.childCount; i++)
             {
                 // Every mode button goes back to enabled, unshaded and off until a song is picked
@@ -128,7 +128,7 @@ public class SearchWindow : BaseUIWindow
     /// Clears the selection and results and puts back the grey italic placeholder; searchtxt is
     /// emptied so the same keyword can be searched again.
     /// </summary>
-    private void SetSomthing()
+    private void ResetSearch()
     {
         // songId -1 means no song is chosen; every mode button handler checks for it.
         manager.chooseSongInfo.songId = -1;
