@@ -35,7 +35,7 @@ public class UnityHelper : MonoBehaviour {
     /// <param name="obj"></param>
     /// <param name="childName"></param>
     /// <returns></returns>
-    public static T GetChildNodeComponet<T>(GameObject obj,string childName) where T : Component
+    public static T GetChildNodeComponent<T>(GameObject obj,string childName) where T : Component
     {
         Transform ctf = null;
         ctf = FindChildNode(obj, childName);
@@ -57,7 +57,7 @@ public class UnityHelper : MonoBehaviour {
     /// <param name="goParent"></param>
     /// <param name="childName"></param>
     /// <returns></returns>
-    public static T AddChildNodeCompnent<T>(GameObject goParent,string childName) where T : Component
+    public static T AddChildNodeComponent<T>(GameObject goParent,string childName) where T : Component
     {
         Transform ctf = null;
         ctf = FindChildNode(goParent, childName);
