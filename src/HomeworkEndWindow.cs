@@ -187,7 +187,7 @@ public class HomeworkEndWindow : BaseUIWindow {
                 if (Singleton<GameManager>.Instance.praticeSong != null) {
                     int index = int.Parse(Singleton<GameManager>.Instance.praticeSong.index);
                     int dataCount = Singleton<GameManager>.Instance.praticeSongInfo.Count;
-                    CaculateNextSongIndex(index, dataCount);
+                    CalculateNextSongIndex(index, dataCount);
                 }
                 OpenUIWindow(WindowName.HomeworkStartWindow.ToString());
             }
@@ -198,7 +198,7 @@ public class HomeworkEndWindow : BaseUIWindow {
     /// song with isComplete 0 or 2, and makes it the current song. The caller checks first that
     /// such a song exists, so the walk always stops. If it didn't, the recursion would never end.
     /// </summary>
-    private void CaculateNextSongIndex(int index, int dataCount) {
+    private void CalculateNextSongIndex(int index, int dataCount) {
         if (Singleton<GameManager>.Instance.praticeSongInfo[index].isComplete == 2 || Singleton<GameManager>.Instance.praticeSongInfo[index].isComplete == 0) {
             Singleton<GameManager>.Instance.praticeSong = Singleton<GameManager>.Instance.praticeSongInfo[index];
         } else {
@@ -207,7 +207,7 @@ public class HomeworkEndWindow : BaseUIWindow {
             } else {
                 index = 0;
             }
-            CaculateNextSongIndex(index, dataCount);
+            CalculateNextSongIndex(index, dataCount);
         }
     }
 
