@@ -222,7 +222,7 @@ internal enum NumberType : int {
 
 public delegate void OnComplete();
 
-public delegate void PreacherFuntion(object param);
+public delegate void PreacherFunction(object param);
 
 /// <summary>
 /// Incoming codes share numbers with SendMgsEnum but not meanings: 3 here is classSongInfo, while

@@ -249,12 +249,12 @@ public class GameInterface : MonoBehaviour, IMsgReceiver, IMsgSender
         Dictionary<int, LoadingPreacher> all_action = new Dictionary<int, LoadingPreacher>();
 
         //1.加载音频
-        LoadingPreacher loadAudio = new LoadingPreacher(audio_path, new PreacherFuntion(Loading_Audio));
+        LoadingPreacher loadAudio = new LoadingPreacher(audio_path, new PreacherFunction(Loading_Audio));
         all_action.Add(UnityEngine.Random.Range(10, 20), loadAudio);
 
         //2.加载Midi
         object[] midi_obj = new object[] { midi_path, midi_tempo, audio_path, game_mode };
-        LoadingPreacher loadMidi = new LoadingPreacher(midi_obj, new PreacherFuntion(Loading_Midi));
+        LoadingPreacher loadMidi = new LoadingPreacher(midi_obj, new PreacherFunction(Loading_Midi));
         all_action.Add(50, loadMidi);
 
         return all_action;

@@ -4,9 +4,9 @@
 public class LoadingPreacher
 {
     public object Para;
-    public PreacherFuntion Function;
+    public PreacherFunction Function;
 
-    public LoadingPreacher(object para, PreacherFuntion function)
+    public LoadingPreacher(object para, PreacherFunction function)
     {
         Para = para;
         Function = function;
