@@ -260,12 +260,8 @@ namespace UnityEngine
             m_Pixels = new Color[Math.Max(0, w * h)];
         }
 
-        // The encoded image's bytes (kept as loaded).
-        public byte[] bytes { get; private set; }
-
         public bool LoadImage(byte[] data)
         {
-            bytes = data;
             // PNG: the size is in the IHDR chunk; other formats keep the current size.
             if (data != null && data.Length >= 24 && data[0] == 0x89 && data[1] == (byte)'P' && data[2] == (byte)'N' && data[3] == (byte)'G')
             {
